@@ -15,7 +15,6 @@ using System;
 using SO;
 using static Constants;
 using System.Threading.Tasks;
-using URLSchemes;
 
 public class AuthorizationController : MonoBehaviour
 {

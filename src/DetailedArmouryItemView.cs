@@ -4,10 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using Com.Allebex.Ragdoll;
 using Sfs2X.Util;
 using Sfs2X.Entities.Data;
-using Sfs2X.Requests.MMO;
 
 public class DetailedArmouryItemView : MonoBehaviour {
     public GameObject UpgradesContainer;

@@ -1,4 +1,3 @@
-using DunGen;
 using I2.Loc;
 using System;
 using System.Collections;

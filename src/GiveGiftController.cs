@@ -1,4 +1,3 @@
-using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;

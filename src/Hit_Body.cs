@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
-using Utils.Entity;
 
 /// <summary>
 /// Suffix selects the multiplier: 0 body, 1 head, 2 to 5 limb. Any other value keeps a multiplier

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using RogoDigital.Lipsync;
 using TMPro;
 using UnityEngine;
 using UnityEngine.AI;
