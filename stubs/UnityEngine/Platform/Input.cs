@@ -1,0 +1,62 @@
+// Stand-in for the Unity engine (Input, Touch, TouchPhase, KeyCode): no touches, no keys and the pointer at (0,0) unless a test sets them.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Ended = 3
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public enum KeyCode
+    {
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276
+    }
+
+    /// <summary>
+    /// Tests set the input with the setters below (touches, mousePosition, SetKey); it stays as set until
+    /// changed or until the engine resets.
+    /// </summary>
+    public static class Input
+    {
+        static Touch[] current = new Touch[0];
+        static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
+
+        static Input() { Engine.Resetting += () => { current = new Touch[0]; keysHeld.Clear(); mousePosition = Vector3.zero; }; }
+
+        /// <summary>The touches of this frame; a copy each time, as in Unity. Setting replaces them (null for none).</summary>
+        public static Touch[] touches
+        {
+            get => (Touch[])current.Clone();
+            set => current = value != null ? (Touch[])value.Clone() : new Touch[0];
+        }
+
+        public static int touchCount => current.Length;
+
+        public static Touch GetTouch(int index) { return current[index]; }
+
+        public static Vector3 mousePosition { get; set; }
+
+        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
+
+        /// <summary>For tests: hold a key down (true) or let it go (false).</summary>
+        public static void SetKey(KeyCode key, bool held)
+        {
+            if (held) keysHeld.Add(key);
+            else keysHeld.Remove(key);
+        }
+    }
+}
