@@ -6,27 +6,28 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material assigned;
-        bool ownsInstance;
+        // The renderer whose own copy `assigned` is, by instance id, so a cloned renderer makes its own copy too.
+        int ownerId;
 
         public bool enabled { get; set; } = true;
 
         /// <summary>
         /// As in Unity, reading gives this renderer its own copy of the material it was given ("name (Instance)"),
         /// so changes do not reach other renderers sharing that material. A renderer given none gets a blank one.
-        /// Setting a material makes that very material this renderer's own.
+        /// Setting a material makes that very material this renderer's own; a clone of the renderer makes its own copy.
         /// </summary>
         public Material material
         {
             get
             {
-                if (!ownsInstance)
+                if (ownerId != GetInstanceID() || assigned == null)
                 {
                     assigned = assigned != null ? new Material(assigned) : new Material { name = "Default-Material (Instance)" };
-                    ownsInstance = true;
+                    ownerId = GetInstanceID();
                 }
                 return assigned;
             }
-            set { assigned = value; ownsInstance = value != null; }
+            set { assigned = value; ownerId = GetInstanceID(); }
         }
 
         /// <summary>True while enabled and active and an enabled camera in the scene has its position in view.</summary>
