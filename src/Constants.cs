@@ -81,6 +81,7 @@ public class Constants
         Duel,
         Party,
         TeamParty,
+        Battle = Deathmatch,
     }
     
     public const int CHAT_ROOM_TYPE_GLOBAL = 0;
@@ -230,6 +231,7 @@ public class Constants
     public const int BOOSTER_ADRENALINE = 1;
     public const int BOOSTER_ONESHOT = 2;
     public const int BOOSTER_TRACKER = 3;
+    public enum BoosterType { Adrenaline = BOOSTER_ADRENALINE, OneShotKill = BOOSTER_ONESHOT, Tracker = BOOSTER_TRACKER }
     
     public const int REASON_CANNOT_INVITE_OFFLINE = 1;
     public const int REASON_CANNOT_INVITE_IN_BATTLE = 2;
@@ -334,10 +336,14 @@ public class Constants
     
     public const int INGAME_CURRENCY_MONEY = 1;
     public const int INGAME_CURRENCY_RUBIES = 2;
+    public enum Currency { Money = INGAME_CURRENCY_MONEY, Rubies = INGAME_CURRENCY_RUBIES }
+    public static class CurrencyType { public const int Gold = INGAME_CURRENCY_MONEY; }
     
     public const int SHOP_ITEM_GROUP_AVATAR = 1;
     public const int SHOP_ITEM_GROUP_EMBLEM = 2;
     public const int SHOP_ITEM_GROUP_BOOSTER = 3;
+    public enum ShopItemGroup { Cosmetic = SHOP_ITEM_GROUP_AVATAR, Emblem = SHOP_ITEM_GROUP_EMBLEM, Booster = SHOP_ITEM_GROUP_BOOSTER }
+    public enum ShopItemGroups { Avatar = SHOP_ITEM_GROUP_AVATAR, Emblem = SHOP_ITEM_GROUP_EMBLEM, Booster = SHOP_ITEM_GROUP_BOOSTER }
     
     /// <summary>
     /// Party and TeamParty share one label; use GetSimpleGameModeDescription when the two must be

@@ -224,7 +224,7 @@ public class DetailedArmouryItemView : MonoBehaviour {
         if (displayedArmor == null) displayedArmor = new UserArmor(DisplayedArmor.Slot, DisplayedArmor.ArmorId);
 
         // Mask items show no stat bars at all.
-        if (DisplayedArmor.Slot != Constants.ArmorSlot.Mask) {
+        if (DisplayedArmor.Slot != Constants.ArmorSlot.Face) {
             int equippedArmorValue = equippedArmor != null ? equippedArmor.GetModifiedStatValue(Constants.ArmorUpgrade.Armor) : 0;
             int equippedCamoValue = equippedArmor != null ? equippedArmor.GetModifiedStatValue(Constants.ArmorUpgrade.Camouflage) : 0;
 

@@ -4,7 +4,8 @@ public enum DigitType
     eIpNumber,
     eTwoNumberWithCharecter,
     eJustDate,
-    eCoordinates
+    eCoordinates,
+    eOneNumber = eSingleNubmer
 }
 public static class GPGSIds
 {

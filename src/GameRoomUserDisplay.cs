@@ -48,7 +48,7 @@ public class GameRoomUserDisplay : MonoBehaviour
         Avatar.sprite = IconRepository.Instance.GetAvatarIcon(SmartFoxConnection.LoggedInUser.Avatar);
         // The avatar id indexes the server avatar table, so an id missing there fails before the
         // effect is applied.
-        Equipment.Avatar equippedAvatar = SmartFoxConnection.ServerData.Avatars[SmartFoxConnection.LoggedInUser.Avatar];
+        global::Avatar equippedAvatar = SmartFoxConnection.ServerData.Avatars[SmartFoxConnection.LoggedInUser.Avatar];
         Avatar.GetComponent<UIEffectsController>().SetUIEffectByString(equippedAvatar.Effect);
 
         Name.text = SmartFoxConnection.LoggedInUser.GetPrintName();
@@ -82,7 +82,7 @@ public class GameRoomUserDisplay : MonoBehaviour
             IconRepository.Instance.RankIcons[IconRepository.Instance.RankIcons.Count - 1];
 
         Avatar.sprite = IconRepository.Instance.GetAvatarIcon(player.Avatar);
-        Equipment.Avatar equippedAvatar = SmartFoxConnection.ServerData.Avatars[player.Avatar];
+        global::Avatar equippedAvatar = SmartFoxConnection.ServerData.Avatars[player.Avatar];
         Avatar.GetComponent<UIEffectsController>().SetUIEffectByString(equippedAvatar.Effect);
 
         Name.text = player.PrintName;
@@ -116,7 +116,7 @@ public class GameRoomUserDisplay : MonoBehaviour
         }
         targetImage.gameObject.SetActive(true);
 
-        Equipment.Accessory equippedAccessory = SmartFoxConnection.ServerData.Accessories[accessorySlot][accessoryId];
+        global::Accessory equippedAccessory = SmartFoxConnection.ServerData.Accessories[accessorySlot][accessoryId];
         targetImage.sprite = Resources.Load<Sprite>("Images/Accessories/" + equippedAccessory.IconName);
     }
 }

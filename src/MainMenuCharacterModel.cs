@@ -291,7 +291,7 @@ public class MainMenuCharacterModel : MonoBehaviour
 			Destroy(RightDummyHand.transform.GetChild(i).gameObject);
 		}  
 
-		ItemInfo weaponInfo = SmartFoxConnection.ServerData.Weapons[SmartFoxConnection.LoggedInUser.ActiveWeapon.WeaponId];
+		Weapon weaponInfo = SmartFoxConnection.ServerData.Weapons[SmartFoxConnection.LoggedInUser.ActiveWeapon.WeaponId];
 
 		GameObject resource = Resources.Load<GameObject>("Prefabs/Guns/MainMenu/" + prefabName + "_MainMenu");
 		GameObject instance = null;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Constants;
+using static Constants;
 using Sfs2X.Entities.Data;
 
 [Serializable]
@@ -415,6 +415,7 @@ public class ServerData
     public List<ShopWeapon> ShopWeapons = new List<ShopWeapon>();
     public Dictionary<ArmorSlot, Dictionary<int, ArmorItem>> ArmorItems = new Dictionary<ArmorSlot, Dictionary<int, ArmorItem>>();
     public Dictionary<AccessorySlot, Dictionary<int, Accessory>> Accessories = new Dictionary<AccessorySlot, Dictionary<int, Accessory>>();
+    public Dictionary<int, List<SquadData>> UserSquads = new Dictionary<int, List<SquadData>>(); // squad search results read by FindSquadController; nothing fills it
 
     public List<int> VipStatuses = new List<int>();
     public List<Achievement> Achievements = new List<Achievement>();

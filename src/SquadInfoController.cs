@@ -3,7 +3,7 @@
 using System;
 using I2.Loc;
 using Sfs2X.Entities.Data;
-using SO.Database;
+using static SO.Database;
 using UnityEngine;
 using UnityEngine.UI;
 

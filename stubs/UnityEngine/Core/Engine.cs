@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -82,9 +84,19 @@ namespace UnityEngine
 
         // ---- frames ----
 
+        /// <summary>Runs one frame on the main thread's task scheduler, so that task continuations a script
+        /// schedules come back to the frame loop, as Unity's main-thread context does.</summary>
         public static void RunFrame()
         {
+            var frame = new Task(Frame);
+            frame.RunSynchronously(MainThread.Instance);
+            if (frame.IsFaulted) ExceptionDispatchInfo.Capture(frame.Exception.InnerException).Throw();
+        }
+
+        static void Frame()
+        {
             Time.Advance(FrameStep);
+            MainThread.Instance.RunQueued();
             if (pendingScene != null) LoadNow();
 
             foreach (var b in Behaviours())
@@ -105,6 +117,23 @@ namespace UnityEngine
                     toDestroy.Remove(item);
                     DestroyNow(item.obj);
                 }
+        }
+
+        sealed class MainThread : TaskScheduler
+        {
+            public static readonly MainThread Instance = new MainThread();
+            readonly Queue<Task> queue = new Queue<Task>();
+
+            protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
+            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return !taskWasPreviouslyQueued && TryExecuteTask(task); }
+            protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
+
+            public void RunQueued()
+            {
+                Task[] due;
+                lock (queue) { due = queue.ToArray(); queue.Clear(); }
+                foreach (var task in due) TryExecuteTask(task);
+            }
         }
 
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
