@@ -69,7 +69,7 @@ public class SceneFiller
         for (var type = c.GetType(); type != null && type.Assembly == game; type = type.BaseType)
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsDefined(typeof(HideInInspector))) continue;
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(HideInInspector))) continue;
                 if (Table.TryGetValue(type.Name + "." + f.Name, out var make)) { f.SetValue(c, make(c)); continue; }
                 var current = f.GetValue(c);
                 if (current is Object o && o != null) continue;
