@@ -20,15 +20,22 @@ public class SceneFiller
     readonly HashSet<Component> filled = new HashSet<Component>();
     static readonly Assembly game = typeof(SmartFoxConnection).Assembly;
 
-    /// <summary>The scene's one instance of a game controller, created (on an active root object) and filled once.</summary>
+    /// <summary>Game types whose object is shown from the start; every other screen or dialog starts hidden, as a scene's panels do.</summary>
+    public readonly HashSet<Type> Shown = new HashSet<Type>();
+
+    /// <summary>The scene's one instance of a game controller, created on its own root object and filled once.</summary>
     public T Controller<T>() where T : Component { return (T)Controller(typeof(T)); }
 
     public Component Controller(Type type)
     {
         if (controllers.TryGetValue(type, out var existing)) return existing;
         var go = new GameObject(type.Name, typeof(RectTransform));
+        if (!Shown.Contains(type)) go.SetActive(false);
         return Add(go, type);
     }
+
+    /// <summary>Table entry: the object of the scene's instance of a controller (a panel field that names the screen).</summary>
+    public Func<Component, object> ObjectOf<T>() where T : Component { return _ => Controller<T>().gameObject; }
 
     /// <summary>Adds a game component to an object, makes it the scene's instance of its type and fills it.</summary>
     public Component Add(GameObject go, Type type)
