@@ -20,6 +20,11 @@ public class SceneFiller
     readonly HashSet<Component> filled = new HashSet<Component>();
     static readonly Assembly game = typeof(SmartFoxConnection).Assembly;
 
+    /// <summary>The filler of the scene built last: tests reach the scene's objects through it.</summary>
+    public static SceneFiller Current { get; private set; }
+
+    public SceneFiller() { Current = this; }
+
     /// <summary>Game types whose object is shown from the start; every other screen or dialog starts hidden, as a scene's panels do.</summary>
     public readonly HashSet<Type> Shown = new HashSet<Type>();
 

@@ -88,12 +88,18 @@ public static partial class Scenes
         t["ComponentGetter.PanelPromoCodeRewards"] = scene.ObjectOf<PromoCodeRewardsController>();
         t["MainMenuController.RankMessageDialog"] = c => scene.Panel(c, "RankMessageDialog", typeof(SimpleMessageDialog)).GetComponent<SimpleMessageDialog>();
         t["MainMenuController.LoadingPanel"] = c => scene.Panel(c, "LoadingPanel", typeof(LoadingScreenMapInfo));
-        MainMenuScreens(scene);
+        MenuScreens(scene);
+        ArmouryScreens(scene);
+        SocialScreens(scene);
+        GameRoomScreens(scene);
         scene.Controller<MainMenuController>();
         scene.Controller<ComponentGetter>();
         scene.Controller<MainMenuSwitcher>();
     }
 
-    /// <summary>Each group of menu screens adds its table entries and objects (Scenes.*.cs).</summary>
-    static partial void MainMenuScreens(SceneFiller scene);
+    // Each group of menu screens adds its table entries and objects (Scenes.*.cs).
+    static partial void MenuScreens(SceneFiller scene);
+    static partial void ArmouryScreens(SceneFiller scene);
+    static partial void SocialScreens(SceneFiller scene);
+    static partial void GameRoomScreens(SceneFiller scene);
 }

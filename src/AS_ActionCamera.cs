@@ -93,6 +93,8 @@ public class AS_ActionCamera : MonoBehaviour
     /// </summary>
     public void ActionBullet(float time)
     {
+        // The camera object must run its Update to end the action and restore time.
+        gameObject.SetActive(true);
         InAction = true;
         actionTimer = time;
         if (actionCamera)

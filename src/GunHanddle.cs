@@ -35,14 +35,10 @@ public class GunHanddle : MonoBehaviour
 
     void Update()
     {
-        if (playerHUD.roundOver)
-        {
-            return;
-        }
-
+        // The scope display follows the rifle, also when death or the round's end took the zoom away.
         playerHUD.SwitchZoomingDisplay(CurrentGun.Zooming);
 
-        if (playerHUD.playerAlive)
+        if (playerHUD.playerAlive && !playerHUD.roundOver)
         {
             UpdateAimedTarget();
         }
