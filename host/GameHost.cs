@@ -20,6 +20,7 @@ public static class GameHost
     {
         Engine.RegisterScene("Authorization", Scenes.Authorization);
         Engine.RegisterScene("MainMenu", Scenes.MainMenu);
+        Scenes.RegisterMaps();
     }
 
     /// <summary>Starts the stand-in server where the server settings asset points the game, with the given data file.</summary>

@@ -89,6 +89,8 @@ public static partial class Scenes
         t["MainMenuController.RankMessageDialog"] = c => scene.Panel(c, "RankMessageDialog", typeof(SimpleMessageDialog)).GetComponent<SimpleMessageDialog>();
         t["MainMenuController.LoadingPanel"] = c => scene.Panel(c, "LoadingPanel", typeof(LoadingScreenMapInfo));
         MenuScreens(scene);
+        MenuDialogs(scene);
+        RewardScreens(scene);
         ArmouryScreens(scene);
         SocialScreens(scene);
         GameRoomScreens(scene);
@@ -99,7 +101,14 @@ public static partial class Scenes
 
     // Each group of menu screens adds its table entries and objects (Scenes.*.cs).
     static partial void MenuScreens(SceneFiller scene);
+    static partial void MenuDialogs(SceneFiller scene);
+    static partial void RewardScreens(SceneFiller scene);
     static partial void ArmouryScreens(SceneFiller scene);
     static partial void SocialScreens(SceneFiller scene);
     static partial void GameRoomScreens(SceneFiller scene);
+
+    /// <summary>Registers a builder for each map scene (Scenes.Map.cs).</summary>
+    public static void RegisterMaps() { MapScenes(); }
+
+    static partial void MapScenes();
 }
