@@ -56,6 +56,15 @@ public static partial class Scenes
         scene.Controller<IconRepository>();
         scene.Controller<UIColors>();
         scene.Controller<Purchaser>();
+        scene.Controller<VolumeControl>();
+        // The menu music's ambient sound is switched off in the scene until MusicController turns it on.
+        t["MusicController.musicSource"] = c =>
+        {
+            var music = SceneFiller.Child(c.gameObject, "Music").AddComponent<DarkTonic.MasterAudio.AmbientSound>();
+            music.enabled = false;
+            return music;
+        };
+        scene.Controller<MusicController>();
         t["MainMenuServerConnector.ServerSettings"] = _ => Resources.Load<SO.ServerSettings>("Scriptable Objects/Server Settings");
         // The screens each panel of the menu carries.
         t["MainMenuSwitcher.playerCharacter3D"] = _ =>

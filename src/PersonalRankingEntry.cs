@@ -22,7 +22,8 @@ public class PersonalRankingEntry : MonoBehaviour, IPointerClickHandler {
 		OnlineMarker.gameObject.SetActive(isOnline);
 		Ranking.text = ranking.ToString();
 		UserRank.text = userRank.ToString();
-		Flag.sprite = IconRepository.Instance.FlagIcons[flagId];
+		// FlagId starts at 1, as in the squad rows, so flag 1 is FlagIcons[0].
+		Flag.sprite = IconRepository.Instance.FlagIcons[flagId - 1];
 		Avatar.sprite = IconRepository.Instance.GetAvatarIcon(avatarId);
 		// A non-empty squad name is put in brackets before the name, e.g. "[Wolves] Ann"; an empty
 		// one adds nothing.

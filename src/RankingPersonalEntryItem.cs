@@ -14,7 +14,7 @@ public class RankingPersonalEntryItem : PersonalRankingEntry
 
     /// <summary>
     /// Keys as the event ranking rows read them: id, ranking, rank, avatarId, name, squadName,
-    /// score; isOnline and flagId when the entry carries them.
+    /// score; isOnline and flagId (1-based; the first flag when absent) when the entry carries them.
     /// </summary>
     public void DisplayRankingEntryInfo(SFSObject rankingEntry)
     {
@@ -23,7 +23,7 @@ public class RankingPersonalEntryItem : PersonalRankingEntry
             rankingEntry.ContainsKey("isOnline") && rankingEntry.GetBool("isOnline"),
             rankingEntry.GetInt("ranking"),
             rankingEntry.GetInt("rank"),
-            rankingEntry.ContainsKey("flagId") ? rankingEntry.GetInt("flagId") : 0,
+            rankingEntry.ContainsKey("flagId") ? rankingEntry.GetInt("flagId") : 1,
             rankingEntry.GetInt("avatarId"),
             rankingEntry.GetUtfString("name"),
             rankingEntry.GetUtfString("squadName"),

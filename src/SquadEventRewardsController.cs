@@ -16,8 +16,7 @@ public class SquadEventRewardsController : MonoBehaviour
 
     private void OnEnable()
     {
-        // Only ranking rewards are built on enable. DisplayScoreRewards is reached only through
-        // its own claim callback.
+        DisplayScoreRewards();
         DisplayRankingRewards();
     }
 

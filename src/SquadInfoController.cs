@@ -123,8 +123,8 @@ public partial class SquadInfoController : MonoBehaviour
             }
         }
         
-        // All four buttons start hidden. Only Join and Battle are turned on below, so Leave and
-        // Edit are never shown by this method.
+        // All four buttons start hidden. Join is turned on for outsiders; Battle, Leave and Edit
+        // for members.
         this.ButtonJoin.gameObject.SetActive(false);
         this.ButtonBattle.gameObject.SetActive(false);
         this.ButtonLeave.gameObject.SetActive(false);
@@ -141,6 +141,8 @@ public partial class SquadInfoController : MonoBehaviour
         else if (isCurrentUserMember)
         {
             this.ButtonBattle.gameObject.SetActive(true);
+            this.ButtonLeave.gameObject.SetActive(true);
+            this.ButtonEdit.gameObject.SetActive(true);
             if (squadData.MembersCount > 1 && (SmartFoxConnection.LoggedInUser.SquadRank == 5))
             {
                 ButtonLeave.GetComponent<Image>().color = ButtonDisabledColor;
@@ -151,11 +153,12 @@ public partial class SquadInfoController : MonoBehaviour
             }
         }
 
-        // A pending invite takes priority over the squad type for the Join label and colour.
+        // A pending invite takes priority over the squad type for the Join label and colour. The
+        // label is looked up with inactive objects included, since Join is often hidden here.
         if (SmartFoxConnection.LoggedInUser.HasSquadInvite(squadId))
         {
             ButtonJoin.GetComponent<Image>().color = DefaultButtonEnabledColor;
-            ButtonJoin.GetComponentInChildren<Text>().text = LocalizationManager.GetTranslation("Squad/btn_accept_invite");
+            ButtonJoin.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation("Squad/btn_accept_invite");
             return;
         }
 
@@ -165,25 +168,25 @@ public partial class SquadInfoController : MonoBehaviour
         {
             case 0:
                 ButtonJoin.GetComponent<Image>().color = DefaultButtonEnabledColor;
-                ButtonJoin.GetComponentInChildren<Text>().text = LocalizationManager.GetTranslation("Main Menu/button_join_squad");
+                ButtonJoin.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation("Main Menu/button_join_squad");
                 break;
 
             case 1:
                 if (SmartFoxConnection.LoggedInUser.HasSquadRequest(squadId))
                 {
                     ButtonJoin.GetComponent<Image>().color = DefaultButtonEnabledColor;
-                    ButtonJoin.GetComponentInChildren<Text>().text = LocalizationManager.GetTranslation("Main Menu/join_request_awaiting_approval");
+                    ButtonJoin.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation("Main Menu/join_request_awaiting_approval");
                 }
                 else
                 {
                     ButtonJoin.GetComponent<Image>().color = DefaultButtonEnabledColor;
-                    ButtonJoin.GetComponentInChildren<Text>().text = LocalizationManager.GetTranslation("Main Menu/button_join_request");
+                    ButtonJoin.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation("Main Menu/button_join_request");
                 }
                 break;
 
             case 2:
                 ButtonJoin.GetComponent<Image>().color = ButtonDisabledColor;
-                ButtonJoin.GetComponentInChildren<Text>().text = LocalizationManager.GetTranslation("Main Menu/squad_is_closed");
+                ButtonJoin.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation("Main Menu/squad_is_closed");
                 break;
 
             default:
@@ -637,7 +640,7 @@ public partial class SquadInfoController : MonoBehaviour
         ComponentGetter.Instance.PopupSelectSquadIcon.SelectIconById(this.squadData.Emblem);
         ComponentGetter.Instance.PopupSelectSquadIcon.OnSelect = (emblemId) =>
         {
-            PopupSelectSquadEmblem.gameObject.SetActive(false);
+            ComponentGetter.Instance.PopupSelectSquadIcon.gameObject.SetActive(false);
             serverConnector.EditSquad(squadData.SquadId, squadData.SquadName, squadData.Description,
                 emblemId, squadData.DisplayedAward, squadData.SquadType + 1, result =>
                 {

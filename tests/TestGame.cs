@@ -27,6 +27,7 @@ public static class TestGame
     {
         if (value == null || value is string || value.GetType().IsValueType) return () => value;
         var type = value.GetType();
+        if (value is Array array) return () => array.Clone();
         if (value is UnityEngine.Object || value is Delegate || type.GetConstructor(Type.EmptyTypes) == null) return () => null;
         return () => Activator.CreateInstance(type);
     }
