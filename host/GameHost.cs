@@ -30,6 +30,7 @@ public static class GameHost
         var standIn = new StandInServer(server.IP, server.Port);
         standIn.LoadFile(dataFile);
         standIn.Start();
+        Debug.Log("Game server stand-in listening on " + server.IP + ":" + server.Port);
         return standIn;
     }
 

@@ -1,5 +1,6 @@
 using DarkTonic.MasterAudio;
 using DG.Tweening;
+using System.Linq;
 using I2.Loc;
 using Facebook.Unity;
 using UnityEngine;
@@ -135,9 +136,8 @@ public class ArmouryController : MonoBehaviour {
                 if (ChosenArmorSlot == Constants.ArmorSlot.Head)
                     Instantiate(RemoveHelmetPrefab, ArmouryItemsView.content);
                 
-                // Rows follow the dictionary's Values order, and SelectItem indexes the same
-                // dictionary with the row index. The two only agree when keys run from 0 upward in
-                // that order.
+                // Rows follow the dictionary's Values order, and SelectItem takes the item at the
+                // row's position in that same order.
                 foreach (var item in SmartFoxConnection.ServerData.ArmorItems[ChosenArmorSlot].Values)
                 {
                     var itemId = currentId;
@@ -245,7 +245,7 @@ public class ArmouryController : MonoBehaviour {
                 DisplayEquippedAccessories();
                 break;
             case ArmouryType.Armor:
-                DetailedItemView.DisplayDetailedInfo(SmartFoxConnection.ServerData.ArmorItems[ChosenArmorSlot][id]);
+                DetailedItemView.DisplayDetailedInfo(SmartFoxConnection.ServerData.ArmorItems[ChosenArmorSlot].Values.ElementAt(id));
                 break;
         }
     }

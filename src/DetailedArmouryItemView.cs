@@ -48,15 +48,18 @@ public class DetailedArmouryItemView : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs when the server reports that an upgrade has finished delivering. It redraws whichever
-    /// item is on show. For armour it also refreshes the total, because upgrades change it.
+    /// Runs when the server reports that an upgrade has finished delivering. The profile is
+    /// reloaded for the new levels, then whichever item is on show is redrawn. For armour it also
+    /// refreshes the total, because upgrades change it.
     /// </summary>
     void OnUpgradeDelivered (ISFSObject result) {
-        if (DisplayedWeapon != null) DisplayDetailedInfo(DisplayedWeapon);
-        else if (DisplayedArmor != null) {
-            ArmorTotal.text = SmartFoxConnection.LoggedInUser.GetTotalArmor().ToString();
-            DisplayDetailedInfo(DisplayedArmor);
-        }
+        serverConnector.ReloadProfileInfo(() => {
+            if (DisplayedWeapon != null) DisplayDetailedInfo(DisplayedWeapon);
+            else if (DisplayedArmor != null) {
+                ArmorTotal.text = SmartFoxConnection.LoggedInUser.GetTotalArmor().ToString();
+                DisplayDetailedInfo(DisplayedArmor);
+            }
+        });
     }
 
     /// <summary>

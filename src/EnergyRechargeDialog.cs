@@ -103,6 +103,7 @@ public class EnergyRechargeDialog : MonoBehaviour
         {
             ObjectRestoreEnergy.SetActive(true);
             PayToRechargeButton.gameObject.SetActive(true);
+            buttonViewAd.gameObject.SetActive(true);
             TextEnergyAtMax.gameObject.SetActive(false);
             serverConnector.GetSecondsToEnergyRecharge((ISFSObject result) =>
             {
@@ -119,7 +120,6 @@ public class EnergyRechargeDialog : MonoBehaviour
         {
             ObjectRestoreEnergy.SetActive(false);
             PayToRechargeButton.gameObject.SetActive(false);
-            // The ad button is hidden only at full energy; nothing here shows it again.
             buttonViewAd.gameObject.SetActive(false);
             TextEnergyAtMax.gameObject.SetActive(true);
         }

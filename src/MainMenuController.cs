@@ -353,6 +353,25 @@ public class MainMenuController : MonoBehaviour
         MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(panel);
     }
 
+    /// <summary>
+    /// The fight-mode panel's buttons for a game the server finds (the game type as its int, as a
+    /// button passes it): the map panel opens, and a map whose energy cost the player has is
+    /// played.
+    /// </summary>
+    public void FindGame(int gameType)
+    {
+        SelectMap(map =>
+        {
+            // As in GameplayServerConnector.ToBattle, the callback is assigned before the request
+            // goes out; the reply names the room and the game type, the map is the one asked for.
+            serverConnector.CreateFindGameCallback = data =>
+            {
+                EnterBattle(data.GetUtfString("openRoom"), (Constants.GameType)data.GetInt("gameType"), map);
+            };
+            serverConnector.CreateOrFindGame(map.MapId, (Constants.GameType)gameType);
+        }, LocalizationManager.GetTranslation("Main Menu/button_battle"));
+    }
+
     #endregion
 
     #region Header
@@ -408,7 +427,8 @@ public class MainMenuController : MonoBehaviour
 
     public void UpdateCharacterModel()
     {
-        MainMenuSwitcher.Instance.playerCharacter3D.GetComponentInChildren<MainMenuCharacterModel>().BuildCharacterModelFromLocalUser();
+        // The weapon panel hides the model, so the search includes inactive objects.
+        MainMenuSwitcher.Instance.playerCharacter3D.GetComponentInChildren<MainMenuCharacterModel>(true).BuildCharacterModelFromLocalUser();
     }
 
     /// <summary>
@@ -526,10 +546,6 @@ public class MainMenuController : MonoBehaviour
         serverConnector.GameRoomStartedCallback = data =>
         {
             EnterBattle(data.GetUtfString("openRoom"), (Constants.GameType)data.GetInt("gameType"), SmartFoxConnection.ServerData.Maps[data.GetInt("map")]);
-        };
-        serverConnector.CreateFindGameCallback = data =>
-        {
-            EnterBattle(data.GetUtfString("openRoom"), (Constants.GameType)data.GetInt("gameType"), SmartFoxConnection.ServerData.Maps[data.GetInt("mapId")]);
         };
     }
 

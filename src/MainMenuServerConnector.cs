@@ -1148,12 +1148,13 @@ public class MainMenuServerConnector : MonoBehaviour
                 mainMenuProfileInfoCallback.Invoke();
             }
 
-            // profileInfoCallback is never cleared after it runs. The last callback passed to
-            // ReloadProfileInfo(Action) therefore fires on every later getProfileInfo reply,
-            // including replies to the no-argument overload and to profileUpdate pushes.
+            // The per-request callback runs once: it is cleared before it runs, so a later reply or
+            // profileUpdate push does not repeat it, while a reload it starts keeps its own.
             if (profileInfoCallback != null)
             {
-                profileInfoCallback.Invoke();
+                Action callback = profileInfoCallback;
+                profileInfoCallback = null;
+                callback.Invoke();
             }
         }
         else if (cmd == "spinWheel")

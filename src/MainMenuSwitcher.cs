@@ -179,7 +179,7 @@ public class MainMenuSwitcher : MonoBehaviour
         currentPanel.SetActive(true);
 
         // Touch rotation of the model is enabled on the main menu alone.
-        playerCharacter3D.GetComponentInChildren<TouchControlModelRotator>().RotationActive = currentPanel == mainMenuPanel;
+        playerCharacter3D.GetComponentInChildren<TouchControlModelRotator>(true).RotationActive = currentPanel == mainMenuPanel;
         
         if (!panelHistory.Contains(currentPanel))
         {
@@ -334,7 +334,7 @@ public class MainMenuSwitcher : MonoBehaviour
             playerCharacter3D.GetComponentInChildren<MainMenuCharacterModel>().ShowFullModel();
         }
 
-        playerCharacter3D.GetComponentInChildren<TouchControlModelRotator>().RotationActive = currentPanel == mainMenuPanel;
+        playerCharacter3D.GetComponentInChildren<TouchControlModelRotator>(true).RotationActive = currentPanel == mainMenuPanel;
 
         // Returning to these panels re-enables their item lists.
         if (currentPanel == weaponPanel)

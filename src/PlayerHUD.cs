@@ -1756,18 +1756,16 @@ public class PlayerHUD : MonoBehaviour
 
     public void OnZoom()
     {
-        // The label is built from ZoomFactor before SetZoom applies this slider value, so it shows
-        // the factor that was in force when the call began. RoundToInt turns 7.6 into "8x".
+        gunHanddle.CurrentGun.SetZoom(VerticalZoomSliderOn ? verticalZoomSlider.value : zoomSlider.value);
+        // The label shows the factor this slider value gives. RoundToInt turns 7.6 into "8x".
         string zoomFactor = (Mathf.RoundToInt(gunHanddle.CurrentGun.ZoomFactor)).ToString("0") + "x";
 
         if (!VerticalZoomSliderOn)
         {
-            gunHanddle.CurrentGun.SetZoom(zoomSlider.value);
             textZoomFactor.text = zoomFactor;
         }
         else
         {
-            gunHanddle.CurrentGun.SetZoom(verticalZoomSlider.value);
             textZoomFactorVertical.text = zoomFactor;
         }
 

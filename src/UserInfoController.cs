@@ -280,6 +280,7 @@ public class UserInfoController : MonoBehaviour
         // Hit percent rounded down, e.g. 37 hits of 120 shots gives 30%. Zero shots shows 0%
         // instead of dividing by zero.
         AccuracyDisplay.text = (userData.Shots > 0 ? (Mathf.FloorToInt(userData.ShotsHits * 100.0f / userData.Shots)).ToString() : "0") + "%";
+        AchievementsDisplay.text = userData.AchievementsObtained.ToString();
         ProfileViewsDisplay.text = userData.ProfileViews.ToString();
 
         SingleEventAwards.DisplayAwards(userData.GoldCups, userData.SilverCups, userData.BronzeCups);

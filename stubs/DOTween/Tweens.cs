@@ -26,22 +26,24 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>A rotation tweened through its Euler angles; in Fast mode each angle turns the short way (at most 180 degrees).</summary>
+        /// <summary>A rotation tweened through its Euler angles. Fast mode takes each angle's short way as DOTween does: an end above 360
+        /// is taken modulo 360, then a turn beyond 180 degrees goes the other way round; a negative end is not wrapped (-2295 from 0 turns -1935).</summary>
         internal static TweenerCore<Vector3> RotationTween(object target, DOGetter<Quaternion> getter, DOSetter<Quaternion> setter, Vector3 endValue, float duration)
         {
             TweenerCore<Vector3> t = null;
             t = VectorTween(target, () => getter().eulerAngles, v => setter(Quaternion.Euler(v)), endValue, duration);
             t.endFrom = start => t.isRelative
                 ? start + endValue
-                : start + new Vector3(ShortAngle(endValue.x - start.x), ShortAngle(endValue.y - start.y), ShortAngle(endValue.z - start.z));
+                : start + new Vector3(FastTurn(start.x, endValue.x), FastTurn(start.y, endValue.y), FastTurn(start.z, endValue.z));
             return t;
         }
 
-        private static float ShortAngle(float degrees)
+        private static float FastTurn(float start, float end)
         {
-            degrees %= 360f;
-            if (degrees > 180f) degrees -= 360f;
-            else if (degrees < -180f) degrees += 360f;
+            if (end > 360f) end %= 360f;
+            float degrees = end - start;
+            float size = Math.Abs(degrees);
+            if (size > 180f) degrees = degrees > 0 ? -(360f - size) : 360f - size;
             return degrees;
         }
 

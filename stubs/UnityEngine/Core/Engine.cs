@@ -297,6 +297,7 @@ namespace UnityEngine
             foreach (var go in objects.ToArray())
                 if (go.transform.parent == null && !go.keptOnLoad) DestroyNow(go);
             ActiveScene = name;
+            Debug.Log("Scene '" + name + "' loads");
             if (!sceneBuilders.TryGetValue(name, out var build)) Debug.LogError("Scene '" + name + "' is not registered");
             else using (Suspend()) build();
             operation.isDone = true;
