@@ -1,7 +1,6 @@
 // The MainMenu scene's settings, promo-code, profile, gift, VIP and achievement screens: what the
 // generic filler cannot guess for them (tab lists, dropdown options, slider ranges, list-row prefabs,
-// the inspector's nested display groups, avatar images with their effect, preview prefabs).
-using System;
+// the inspector's nested display groups, avatar images with their effect, helmet preview prefabs).
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;

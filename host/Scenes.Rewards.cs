@@ -18,8 +18,6 @@ public static partial class Scenes
     static partial void RewardScreens(SceneFiller scene)
     {
         var t = scene.Table;
-        // The notifications holder the daily claim schedules its reminder with (Scenes.cs shows it, nothing else creates it).
-        scene.Controller<AppNotifications>();
         foreach (var owner in new[] { "DailyMissionEntry", "DailyMissionCompletedDialog" })
         {
             foreach (var kind in new[] { "Money", "Diamonds", "Boosters" })

@@ -57,6 +57,7 @@ public static partial class Scenes
         scene.Controller<UIColors>();
         scene.Controller<Purchaser>();
         scene.Controller<VolumeControl>();
+        scene.Controller<AppNotifications>();
         // The menu music's ambient sound is switched off in the scene until MusicController turns it on.
         t["MusicController.musicSource"] = c =>
         {

@@ -27,10 +27,7 @@ public static class Battle
     public static StandInServer StartWithProfile(string changes, System.Func<bool> until)
     {
         var server = TestGame.Server();
-        var profile = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(GameHost.DataFile))["replies"]["getProfileInfo"].AsObject();
-        foreach (var change in System.Text.Json.Nodes.JsonNode.Parse("{" + changes + "}").AsObject().ToList())
-            profile[change.Key] = change.Value?.DeepClone();
-        server.Reply("getProfileInfo", TestGame.Json(profile.ToJsonString()));
+        server.Reply("getProfileInfo", Profile(changes));
         Google.GoogleSignIn.StandInAccount = GameHost.Account;
         SceneManager.LoadScene(GameHost.FirstScene);
         if (!Engine.RunUntil(until, 60)) throw new System.Exception("The start stopped in scene " + SceneManager.GetActiveScene().name);
@@ -67,6 +64,18 @@ public static class Battle
     {
         return Ready(Enter(gameType, profile), gameType == Constants.GameType.TeamBattle);
     }
+
+    /// <summary>The host's getProfileInfo reply with some values changed.</summary>
+    public static Sfs2X.Entities.Data.ISFSObject Profile(string changes)
+    {
+        var profile = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(GameHost.DataFile))["replies"]["getProfileInfo"].AsObject();
+        foreach (var change in System.Text.Json.Nodes.JsonNode.Parse("{" + changes + "}").AsObject().ToList())
+            profile[change.Key] = change.Value?.DeepClone();
+        return TestGame.Json(profile.ToJsonString());
+    }
+
+    public const string BattleStats = "{\"battleStats\":{\"score\":40,\"experience\":120,\"money\":300,\"rubies\":1,\"energy\":0,\"shots\":4," +
+        "\"shotsHits\":3,\"kills\":2,\"killsHeadshots\":1,\"deaths\":0,\"victory\":true,\"avengerCount\":0,\"longestKillStreak\":2}}";
 
     public static int BoostersSent(StandInServer server, BoosterType type)
     {
@@ -468,5 +477,79 @@ public class BattleTests : EngineTest
         Engine.RunFor(1f);
         Assert.False(oneShot.gameObject.activeSelf);
         Assert.Empty(OnlineGameManager.Instance.PowerupsOnMap);
+    }
+
+    // J54: gameEnd shows the winner and the round's mission progress, then reveals the scoreboard and the replay and
+    // finish buttons; ConfirmReplay sends wantsReplay, the other player's wish is marked, and startReplay starts a new
+    // round, spending one of each equipped accessory.
+    [Fact]
+    public void TheRoundEndsWithTheWinnerAndAReplayStartsANewRound()
+    {
+        var server = Battle.Start();
+        var hud = PlayerHUD.Instance;
+        server.Push("updatePlayerStats", TestGame.Json("{\"stats\":[{\"id\":1,\"score\":40,\"kills\":2,\"deaths\":0,\"vengeanceTargetId\":-1}]}"));
+        server.Push("gameEnd", TestGame.Json(Battle.BattleStats));
+        Engine.RunFrames(2);
+        Assert.True(hud.RoundOverPanel.activeSelf);
+        Assert.Equal("Sniper", hud.TextWinner.text);
+        Assert.StartsWith(Constants.GetMissionDescriptionByType(Constants.DailyMissionType.PlayBattles) + ": 2/3", hud.TextDailyMissions[0].text);
+        Assert.False(hud.ActionButtonsContainer.activeSelf);
+        var replay = hud.ObjectReplay.transform.parent.GetComponentsInChildren<UnityEngine.UI.Button>(true);
+        var finish = (UnityEngine.UI.Button)typeof(PlayerHUD).GetField("buttonFinish", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(hud);
+        Assert.False(finish.interactable);
+
+        Engine.RunFor(6f);
+        Assert.True(finish.interactable);
+        server.Push("waitingForReplay", TestGame.Json("{}"));
+        server.Push("updateWaitForReplayTimer", TestGame.Json("{\"timeLeft\":6200}"));
+        Engine.RunFrame();
+        Assert.True(hud.ObjectReplay.activeSelf);
+        Assert.Equal("07", hud.TextReplayTimer.text);
+
+        hud.ConfirmReplay();
+        Assert.NotNull(server.LastRequest("wantsReplay"));
+        Assert.False(finish.interactable);
+        server.Push("playerWantsReplay", TestGame.Json("{\"playerId\":2}"));
+        Engine.RunFrame();
+        var enemyRow = hud.scoreboardEntriesContainer.GetComponentsInChildren<ScoreboardEntry>().Single(e => e.playerName.text == "Enemy");
+        Assert.True(enemyRow.ImageWantsReplay.gameObject.activeSelf);
+
+        server.Push("startReplay", TestGame.Json("{}"));
+        Engine.RunFrames(2);
+        Assert.False(hud.RoundOverPanel.activeSelf);
+        Assert.False(hud.roundOver);
+        Assert.Empty(OnlineGameManager.Instance.OtherPlayers);
+        Assert.Equal(2, SmartFoxConnection.LoggedInUser.ActiveWeaponAccessories.Single(a => a.Slot == Constants.AccessorySlot.Charm).Count);
+    }
+
+    // J54: Finish leaves the room for the main menu, which shows the battle's stats; closing them shows the rank-up and the
+    // level-up the new profile brings, then the daily missions the server reports completed.
+    [Fact]
+    public void AfterTheRoundTheMenuShowsTheStatsRankUpLevelUpAndCompletedMissions()
+    {
+        var server = Battle.Start();
+        server.Push("gameEnd", TestGame.Json(Battle.BattleStats));
+        Engine.RunFrames(2);
+        server.Reply("getProfileInfo", Battle.Profile("\"rank\":3,\"level\":3"));
+        server.Reply("getCompletedDailyMissions", TestGame.Json("{\"completedMissions\":[{\"missionType\":0,\"reqAmount\":3,\"progress\":3,\"rewardType\":0,\"reward\":300,\"completed\":true}]}"));
+
+        PlayerHUD.Instance.ToMainMenu();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MainMenuController.Instance != null, 10));
+        Engine.RunFor(3f);
+        Assert.Equal("room_1", server.LastRequest(StandInServer.LeaveRoom).RoomName);
+        var menu = MainMenuController.Instance;
+        Assert.True(menu.BattleStatsDialog.gameObject.activeSelf);
+        Assert.Equal("40", menu.BattleStatsDialog.TextScore.text);
+        Assert.Equal("2", menu.BattleStatsDialog.TextKills.text);
+
+        menu.BattleStatsDialog.Close();
+        var rankUp = ComponentGetter.Instance.PanelNewRank;
+        Assert.True(rankUp.gameObject.activeSelf);
+        rankUp.Close();
+        Assert.True(menu.LevelUpDialog.gameObject.activeSelf);
+        menu.LevelUpDialog.Close();
+        Engine.RunFrames(2);
+        Assert.NotNull(server.LastRequest("getCompletedDailyMissions"));
+        Assert.True(menu.DailyMissionCompletedDialog.gameObject.activeSelf);
     }
 }

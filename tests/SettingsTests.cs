@@ -26,6 +26,7 @@ public class SettingsTests : EngineTest
         var settings = OpenSettings();
 
         Assert.Equal("Settings/player_id1001", settings.TextPlayerId.text);
+        Assert.Equal(GameHost.Account.Email, Control<Text>(settings, "textEmail").text);
         // No translation table ships, so the "%1 ms" term shows as itself once the reply came.
         Assert.Equal("Settings/ping", settings.TextPing.text);
 
