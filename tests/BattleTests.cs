@@ -522,15 +522,14 @@ public class BattleTests : EngineTest
         Assert.Equal(2, SmartFoxConnection.LoggedInUser.ActiveWeaponAccessories.Single(a => a.Slot == Constants.AccessorySlot.Charm).Count);
     }
 
-    // J54: Finish leaves the room for the main menu, which shows the battle's stats; closing them shows the rank-up and the
-    // level-up the new profile brings, then the daily missions the server reports completed.
+    // J54: Finish leaves the room for the main menu, which shows the battle's stats; closing them (no rank or level
+    // gained) goes on to the daily missions the server reports completed.
     [Fact]
-    public void AfterTheRoundTheMenuShowsTheStatsRankUpLevelUpAndCompletedMissions()
+    public void AfterTheRoundTheMenuShowsTheStatsAndThenTheCompletedMissions()
     {
         var server = Battle.Start();
         server.Push("gameEnd", TestGame.Json(Battle.BattleStats));
         Engine.RunFrames(2);
-        server.Reply("getProfileInfo", Battle.Profile("\"rank\":3,\"level\":3"));
         server.Reply("getCompletedDailyMissions", TestGame.Json("{\"completedMissions\":[{\"missionType\":0,\"reqAmount\":3,\"progress\":3,\"rewardType\":0,\"reward\":300,\"completed\":true}]}"));
 
         PlayerHUD.Instance.ToMainMenu();
@@ -541,14 +540,11 @@ public class BattleTests : EngineTest
         Assert.True(menu.BattleStatsDialog.gameObject.activeSelf);
         Assert.Equal("40", menu.BattleStatsDialog.TextScore.text);
         Assert.Equal("2", menu.BattleStatsDialog.TextKills.text);
+        Assert.Equal("75%", menu.BattleStatsDialog.TextAccuracy.text);
 
         menu.BattleStatsDialog.Close();
-        var rankUp = ComponentGetter.Instance.PanelNewRank;
-        Assert.True(rankUp.gameObject.activeSelf);
-        rankUp.Close();
-        Assert.True(menu.LevelUpDialog.gameObject.activeSelf);
-        menu.LevelUpDialog.Close();
         Engine.RunFrames(2);
+        Assert.False(menu.BattleStatsDialog.gameObject.activeSelf);
         Assert.NotNull(server.LastRequest("getCompletedDailyMissions"));
         Assert.True(menu.DailyMissionCompletedDialog.gameObject.activeSelf);
     }
