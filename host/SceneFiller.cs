@@ -77,16 +77,23 @@ public class SceneFiller
 
     public void Fill(Component c)
     {
-        if (!filled.Add(c)) return;
-        for (var type = c.GetType(); type != null && type.Assembly == game; type = type.BaseType)
+        if (filled.Add(c)) FillFields(c, c);
+    }
+
+    /// <summary>Fills the serialized fields of a component or of a [Serializable] class it holds (Unity creates those too).</summary>
+    void FillFields(object target, Component owner)
+    {
+        for (var type = target.GetType(); type != null && type.Assembly == game; type = type.BaseType)
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(HideInInspector))) continue;
-                if (Table.TryGetValue(type.Name + "." + f.Name, out var make)) { f.SetValue(c, make(c)); continue; }
-                var current = f.GetValue(c);
+                if (Table.TryGetValue(type.Name + "." + f.Name, out var make)) { f.SetValue(target, make(owner)); continue; }
+                var current = f.GetValue(target);
                 if (current is Object o && o != null) continue;
-                var value = Make(c, f.Name, f.FieldType);
-                if (value != null) f.SetValue(c, value);
+                var value = current ?? Make(owner, f.Name, f.FieldType);
+                if (value != null && !(value is Object) && f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && f.FieldType.Assembly == game)
+                    FillFields(value, owner);
+                if (value != null && current == null) f.SetValue(target, value);
             }
     }
 
@@ -106,6 +113,8 @@ public class SceneFiller
         }
         if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType())) return Array.CreateInstance(type.GetElementType(), 0);
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(type.GetGenericArguments()[0]))
+            return Activator.CreateInstance(type);
+        if (type.IsClass && type.Assembly == game && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
             return Activator.CreateInstance(type);
         return null;
     }

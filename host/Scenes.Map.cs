@@ -1,8 +1,9 @@
 // The map scenes (one per map the server data names): the player with the rifle and its cameras, the
 // battle HUD, the connector and managers, the spawn points, the enemy prefab "BotNewModel" with its hit
 // zones and the other pool items, and the Resources prefabs the battle loads (blank art).
-// The objects a map scene holds for play without server-side logic (the training range's target
-// spawner) and for the tutorial (its controller) are active only when the scene is loaded for that play.
+// The objects a map scene holds for play without server-side logic (the local powerup spawner and the
+// training range's target spawner) and for the tutorial (its controller) are active only when the scene
+// is loaded for that play.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,7 +22,7 @@ public static partial class Scenes
     /// <summary>Where the map scenes put their spawn points (tests aim at them): enemies ahead of the player along +z.</summary>
     public static readonly Vector3[] EnemySpawnPositions = { new Vector3(0f, 0f, 30f), new Vector3(8f, 0f, 40f), new Vector3(-8f, 0f, 50f) };
     public static readonly Vector3[] PowerupSpawnPositions = { new Vector3(0f, 1.7f, 20f), new Vector3(5f, 1.7f, 20f), new Vector3(-5f, 1.7f, 20f) };
-    public static readonly Vector3[] TrainingSpawnPositions = { new Vector3(0f, 0f, 25f), new Vector3(6f, 0f, 25f) };
+    public static readonly Vector3[] TrainingSpawnPositions = { new Vector3(-12f, 0f, 25f), new Vector3(12f, 0f, 25f) };
     /// <summary>Eye height of the player's view: the enemy's head zone is at this height.</summary>
     public const float EyeHeight = 1.7f;
     /// <summary>Screen point of the radial zoom slider's centre; its handle starts 60 px up and left of it.</summary>
@@ -120,19 +121,21 @@ public static partial class Scenes
         });
     }
 
+    /// <summary>A map scene; the maps share one layout here.</summary>
     public static void Map(string mapName)
     {
         RegisterBattleArt();
         var user = SmartFoxConnection.LoggedInUser;
         var scene = new SceneFiller();
         scene.Shown.UnionWith(new[] { typeof(GameplayServerConnector), typeof(OnlineGameManager), typeof(PlayerHUD), typeof(TimerManager), typeof(ScoreManager),
-            typeof(AbilitiesManager), typeof(MessageManager), typeof(BotManager), typeof(PowerupManager), typeof(ResourceManager), typeof(IngameComponentGetter),
+            typeof(AbilitiesManager), typeof(MessageManager), typeof(BotManager), typeof(ResourceManager), typeof(IngameComponentGetter),
             typeof(ThermoVisionController), typeof(AS_ActionCamera) });
         var t = scene.Table;
 
         // ---- the player: view root, camera, rifle ----
-        var player = Node("Player", null, Vector3.zero, typeof(AmbientSound));
+        var player = Node("Player", null, Vector3.zero, typeof(AmbientSound), typeof(CharacterController));
         player.tag = "Player";
+        player.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
         player.GetComponent<AmbientSound>().AmbientSoundGroup = "ingame_thermal_ambient";
         var fpsMain = Node("FPSmain", player, new Vector3(0f, EyeHeight, 0f));
         var camera = Node("FPSCamera", fpsMain, Vector3.zero, typeof(Camera), typeof(VignetteCustom), typeof(CustomCameraShaderEffect));
@@ -177,7 +180,6 @@ public static partial class Scenes
             point.Standing = true;
             point.Crouching = i % 2 == 1;
             point.Camouflage = SpawnPoint.CamouflageLevel.Medium;
-            point.CustomTrackerPosition = null;
         }
         var allies = Node("SpawnPositions_Allied", null, Vector3.zero);
         for (int i = 0; i < 2; i++) Node("AlliedPoint_" + i, allies, new Vector3(3f * (i + 1), 0f, -2f)).AddComponent<SpawnPoint>().Standing = true;
@@ -191,12 +193,14 @@ public static partial class Scenes
         {
             var aim = Node("DummyBotTarget_" + i, null, new Vector3(20f * (i * 2 - 1), 2f, 35f), typeof(DummyBotTarget));
             aim.tag = "DummyBotTarget";
+            Box<BoxCollider>(aim, Vector3.zero, new Vector3(0.5f, 0.5f, 0.5f));
         }
         t["OnlineGameManager.DummyTargets"] = _ => new GameObject[0];
 
         // ---- pool items and the enemy ----
         var bot = BotPrefab(scene);
         t["BotManager.botObject"] = _ => bot;
+        t["BotManager.botsToSpawn"] = _ => EnemySpawnPositions.Length;
         t["OnlineGameManager.OtherPlayerPrefab"] = _ => bot;
         t["OnlineGameManager.PowerupPrefabs"] = _ => PowerupItems.ToArray();
         PoolItems(scene, bot);
@@ -214,17 +218,19 @@ public static partial class Scenes
         scene.Controller<ResourceManager>();
         scene.Controller<AbilitiesManager>();
         scene.Controller<BotManager>();
-        scene.Controller<PowerupManager>();
         scene.Controller<OnlineGameManager>();
 
-        // Play without server-side logic: the training range's targets.
+        // Play without server-side logic: the local powerup spawner and the training range's targets.
         var training = Node("SpawnPositions_Training", null, Vector3.zero);
         for (int i = 0; i < TrainingSpawnPositions.Length; i++) Node("TrainingPoint_" + i, training, TrainingSpawnPositions[i]).AddComponent<SpawnPoint>().Standing = true;
         t["TrainingDummySpawner.spawnPositionsContainer"] = _ => training;
         t["TrainingDummySpawner.dummyObject"] = _ => DummyPrefab(scene);
         t["TrainingDummySpawner.targetsToSpawn"] = _ => TrainingSpawnPositions.Length;
-        if (DebugSettings.Asset.StandardGameLogicActive && !user.TutorialActive && !user.RunningServerSideLogic) scene.Shown.Add(typeof(TrainingDummySpawner));
+        t["DummyTarget.minHP"] = _ => 500;
+        if (DebugSettings.Asset.StandardGameLogicActive && !user.TutorialActive && !user.RunningServerSideLogic)
+            scene.Shown.UnionWith(new[] { typeof(TrainingDummySpawner), typeof(PowerupManager) });
         scene.Controller<TrainingDummySpawner>();
+        scene.Controller<PowerupManager>();
 
         // The tutorial's stages and dialogs.
         TutorialTable(scene, hud);
@@ -421,6 +427,6 @@ public static partial class Scenes
             return dialog.GetComponent<SimpleMessageDialog>();
         };
         t["TutorialController.firstEnemySpawnPoint"] = _ => Node("TutorialSpawn_1", null, EnemySpawnPositions[0], typeof(SpawnPoint));
-        t["TutorialController.secondEnemySpawnPoint"] = _ => Node("TutorialSpawn_2", null, EnemySpawnPositions[1], typeof(SpawnPoint));
+        t["TutorialController.secondEnemySpawnPoint"] = _ => Node("TutorialSpawn_2", null, new Vector3(0f, 0f, 45f), typeof(SpawnPoint));
     }
 }

@@ -159,6 +159,7 @@ public class BotManager : MonoBehaviour
         EnemyAdvanced enemyScript = botObjectInstance.GetComponent<EnemyAdvanced>();
         enemyScript.InitModelRandom();
         enemyScript.spawnPoint = spawnPosition;
+        enemyScript.spawnPointComponent = spawnPosition.GetComponent<SpawnPoint>();
         enemyScript.playerIndex = index;
         scoreManager.GetPlayerData(index).damageManager = botObjectInstance.GetComponent<DamageManager>();
 
@@ -196,6 +197,7 @@ public class BotManager : MonoBehaviour
         EnemyAdvanced enemyScript = botObjectInstance.GetComponent<EnemyAdvanced>();
         enemyScript.InitModelRandom();
         enemyScript.spawnPoint = spawnPosition;
+        enemyScript.spawnPointComponent = spawnPosition.GetComponent<SpawnPoint>();
         enemyScript.playerIndex = index;
         scoreManager.GetPlayerData(index).damageManager = botObjectInstance.GetComponent<DamageManager>();
 

@@ -61,9 +61,9 @@ public class GunMecanim : Gun {
 
 		// The ability bonus is a percentage factor (100 + bonus) / 100. Values where lower is
 		// faster are divided by it and the others multiplied, so a bonus always speeds the gun up.
-		FireSpeed /= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusSpeed)) / 100);
-		ReloadSpeed *= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusSpeed)) / 100);
-		KickRecoverySpeed *= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusSpeed)) / 100);
+		FireSpeed /= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusSpeed)) / 100f);
+		ReloadSpeed *= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusSpeed)) / 100f);
+		KickRecoverySpeed *= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusSpeed)) / 100f);
 
 		if(FireSpeed <= 0) FireSpeed = 0;
 
@@ -77,10 +77,10 @@ public class GunMecanim : Gun {
 		ZoomNoise = Mathf.Max(ZoomNoise, 0.0f);
 		KickPower = Mathf.Max(KickPower, 0.0f);
 
-		ZoomNoise /= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusAccuracy)) / 100);
-		ZoomSpeed *= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusAccuracy)) / 100);
+		ZoomNoise /= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusAccuracy)) / 100f);
+		ZoomSpeed *= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusAccuracy)) / 100f);
 		AimSpeed = 1.25f;
-		KickPower /= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusAccuracy)) / 100);
+		KickPower /= ((100 + SmartFoxConnection.LoggedInUser.GetTotalAbilityValue(Constants.AbilityType.BonusAccuracy)) / 100f);
 
 		if(ZoomNoise <= 0) ZoomNoise = 0;
 		if(KickPower <= 0) KickPower = 0;

@@ -10,10 +10,10 @@ public static class Battle
     public const int LocalId = 1, EnemyId = 2, AllyId = 3;
 
     /// <summary>A player's stats as the server sends them (newPlayerStats, setPlayerStats).</summary>
-    public static string Stats(int id, int userId, string name, int team = 0, int score = 0, int kills = 0)
+    public static string Stats(int id, int userId, string name, int team = 0)
     {
         return "{\"id\":" + id + ",\"userId\":" + userId + ",\"isBot\":false,\"botNameId\":0,\"team\":" + team + ",\"name\":\"" + name + "\",\"squadName\":\"\"," +
-               "\"rank\":1,\"avatar\":1,\"maxHealth\":100,\"score\":" + score + ",\"kills\":" + kills + ",\"deaths\":0,\"vengeanceTargetId\":-1,\"face\":1,\"head\":1," +
+               "\"rank\":1,\"avatar\":1,\"maxHealth\":100,\"score\":0,\"kills\":0,\"deaths\":0,\"vengeanceTargetId\":-1,\"face\":1,\"head\":1," +
                "\"body\":1,\"arms\":1,\"legs\":1,\"weapon\":1,\"weaponLevel\":1,\"helmetLevel\":1,\"charmId\":-1,\"camouflageId\":-1,\"bulletsId\":-1}";
     }
 
@@ -24,10 +24,11 @@ public static class Battle
     }
 
     /// <summary>The host's start with some of the profile's values (getProfileInfo) changed, run until the condition holds.</summary>
-    public static StandInServer StartWithProfile(string changes, System.Func<bool> until)
+    public static StandInServer StartWithProfile(string changes, System.Func<bool> until, bool botArmoury = false)
     {
         var server = TestGame.Server();
         server.Reply("getProfileInfo", Profile(changes));
+        if (botArmoury) server.LoginData = BotArmoury();
         Google.GoogleSignIn.StandInAccount = GameHost.Account;
         SceneManager.LoadScene(GameHost.FirstScene);
         if (!Engine.RunUntil(until, 60)) throw new System.Exception("The start stopped in scene " + SceneManager.GetActiveScene().name);
@@ -65,6 +66,30 @@ public static class Battle
         return Ready(Enter(gameType, profile), gameType == Constants.GameType.TeamBattle);
     }
 
+    /// <summary>
+    /// The host's login data with the armour and rifles the game's own bots wear (tutorial bots: armour 0 and 6, rifles 1
+    /// and 10; random bots: armour 0 or 1, rifles 1 to 10), made from the data's first items.
+    /// </summary>
+    public static Sfs2X.Entities.Data.ISFSObject BotArmoury()
+    {
+        var login = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(GameHost.DataFile))["login"];
+        var data = login["serverData"];
+        foreach (var slot in new[] { "armorFace", "armorHead", "armorBody", "armorArms", "armorLegs" })
+            foreach (int id in new[] { 0, 6 })
+            {
+                var item = data[slot][0].DeepClone();
+                item["armorId"] = id;
+                data[slot].AsArray().Add(item);
+            }
+        for (int id = 3; id <= 10; id++)
+        {
+            var rifle = data["weapons"][0].DeepClone();
+            rifle["weaponId"] = id;
+            data["weapons"].AsArray().Add(rifle);
+        }
+        return TestGame.Json(login.ToJsonString());
+    }
+
     /// <summary>The host's getProfileInfo reply with some values changed.</summary>
     public static Sfs2X.Entities.Data.ISFSObject Profile(string changes)
     {
@@ -83,6 +108,21 @@ public static class Battle
     }
 
     public static EnemyAdvanced Enemy(int id = EnemyId) { return OnlineGameManager.Instance.OtherPlayers[id]; }
+
+    /// <summary>Drags a finger across the screen by as much as turns the view onto the point, as the player aims.</summary>
+    public static void AimAt(Vector3 point)
+    {
+        var fps = TestGame.Scene<FPSController>();
+        Vector3 eye = fps.FPSCamera.transform.position, to = point - eye;
+        float yaw = Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg;
+        float pitch = -Mathf.Atan2(to.y, (float)System.Math.Sqrt(to.x * to.x + to.z * to.z)) * Mathf.Rad2Deg;
+        Vector3 now = fps.FPSmain.transform.localEulerAngles;
+        float turn = (yaw - now.y + 540f) % 360f - 180f, tilt = pitch - (now.x > 180f ? now.x - 360f : now.x);
+        Input.touches = new[] { new Touch { fingerId = 5, position = new Vector2(400f, 300f), deltaPosition = new Vector2(turn / fps.sensitivityX, -tilt / fps.sensitivityY), phase = TouchPhase.Moved } };
+        Engine.RunFrame();
+        Input.touches = null;
+        Engine.RunFrame();
+    }
 
     /// <summary>Shown as the HUD shows it: OptimizedVisibility moves hidden elements off screen.</summary>
     public static bool OnScreen(GameObject go) { return go.activeInHierarchy && go.transform.localPosition.x < 6000f; }
@@ -118,6 +158,7 @@ public class BattleTests : EngineTest
     {
         var server = TestGame.StartToMainMenu();
         SmartFoxConnection.LoggedInUser.CurrentGameRoomName = "room_1";
+        SmartFoxConnection.LoggedInUser.RunningServerSideLogic = true;
         TestGame.Load("Village");
         Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 5);
 
@@ -246,6 +287,20 @@ public class BattleTests : EngineTest
 
         Assert.Equal(gun.ClipSize, gun.Clip);
         Assert.Equal("x " + (gun.ClipSize + 1), hud.AmmoTextZooming.text);
+    }
+
+    // J46: the scope cannot be raised while the rifle reloads.
+    [Fact]
+    public void TheZoomButtonDoesNothingWhileReloading()
+    {
+        Battle.Enter();
+        var hud = PlayerHUD.Instance;
+        EmptyTheRifle(hud);
+
+        hud.OnActionButtonZoom();
+        Engine.RunFrame();
+        Assert.False(TestGame.Scene<GunMecanim>().Zooming);
+        Assert.True(Battle.OnScreen(hud.gunGraphicsCrosshair));
     }
 
     // J48: pressing reload outside the safe zone fails: the plain clip, no bonus.
@@ -494,7 +549,6 @@ public class BattleTests : EngineTest
         Assert.Equal("Sniper", hud.TextWinner.text);
         Assert.StartsWith(Constants.GetMissionDescriptionByType(Constants.DailyMissionType.PlayBattles) + ": 2/3", hud.TextDailyMissions[0].text);
         Assert.False(hud.ActionButtonsContainer.activeSelf);
-        var replay = hud.ObjectReplay.transform.parent.GetComponentsInChildren<UnityEngine.UI.Button>(true);
         var finish = (UnityEngine.UI.Button)typeof(PlayerHUD).GetField("buttonFinish", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(hud);
         Assert.False(finish.interactable);
 
@@ -547,5 +601,67 @@ public class BattleTests : EngineTest
         Assert.False(menu.BattleStatsDialog.gameObject.activeSelf);
         Assert.NotNull(server.LastRequest("getCompletedDailyMissions"));
         Assert.True(menu.DailyMissionCompletedDialog.gameObject.activeSelf);
+    }
+
+    static GameObject HudPart(string field)
+    {
+        return (GameObject)typeof(PlayerHUD).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(PlayerHUD.Instance);
+    }
+
+    // J55: leaving asks first (cancel keeps playing); confirming leaves the room once and goes back to the main menu.
+    [Fact]
+    public void LeavingTheBattleAsksAndThenLeavesTheRoomForTheMenu()
+    {
+        var server = Battle.Start();
+        var hud = PlayerHUD.Instance;
+        var confirmation = TestGame.Scene<ConfirmationDialog>();
+        var fps = TestGame.Scene<FPSController>();
+
+        hud.LeaveBattle();
+        Assert.True(confirmation.gameObject.activeSelf);
+        Assert.Equal("Ingame/confirm_leave_battle", confirmation.QuestionMessage.text);
+        Assert.True(fps.cameraLocked);
+        confirmation.OnCancel();
+        Assert.False(fps.cameraLocked);
+        Assert.Null(server.LastRequest(StandInServer.LeaveRoom));
+
+        hud.LeaveBattle();
+        confirmation.OnConfirm();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MainMenuController.Instance != null, 10));
+        Assert.Single(server.Requests, r => r.Command == StandInServer.LeaveRoom && r.RoomName == "room_1");
+    }
+
+    // J55: a lost connection shows its panel; Reconnect shows the attempt, logs in again and returns to the main menu.
+    [Fact]
+    public void ALostConnectionShowsThePanelAndReconnectLogsBackIn()
+    {
+        var server = Battle.Start();
+        var hud = PlayerHUD.Instance;
+        server.DropConnection();
+        Engine.RunFrame();
+        Assert.True(HudPart("panelConnectionLost").activeSelf);
+        Assert.True(HudPart("connectionLost").activeSelf);
+
+        hud.Reconnect();
+        Assert.True(HudPart("reconnectAttempt").activeSelf);
+        Assert.False(HudPart("connectionLost").activeSelf);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MainMenuController.Instance != null, 10));
+        Assert.Equal(2, server.Requests.Count(r => r.Command == StandInServer.Login));
+        Assert.Equal("sniper@example.com", server.LastRequest(StandInServer.Login).Params.GetUtfString("email"));
+    }
+
+    // J55: a reconnect that cannot reach the server shows the connection-problems message.
+    [Fact]
+    public void AFailedReconnectShowsConnectionProblems()
+    {
+        var server = Battle.Start();
+        server.Stop();
+        Engine.RunFrame();
+
+        PlayerHUD.Instance.Reconnect();
+        Engine.RunFrame();
+        Assert.True(HudPart("connectionProblems").activeSelf);
+        Assert.False(HudPart("reconnectAttempt").activeSelf);
+        Assert.Equal("Village", SceneManager.GetActiveScene().name);
     }
 }
