@@ -22,11 +22,12 @@ public class GameRoomTests : EngineTest
         return server;
     }
 
-    // J41: the fight mode's battle button → map panel → a map → createOrFindGame; the reply's room is joined and the map's scene loads under the loading screen.
+    // J41: the fight mode's battle button → map panel → a map → createOrFindGame; the reply's room is joined, the map's scene loads
+    // under the loading screen and the server's players appear on it.
     [Fact]
     public void FightModeFindsAGameOnTheChosenMapAndLoadsItsScene()
     {
-        var server = Start("Harbor");
+        var server = Start();
         server.Reply("createOrFindGame", TestGame.Json("{\"openRoom\": \"Game_7\", \"gameType\": 1}"));
         Switcher.OpenPanel(Switcher.selectFightModePanel);
         Menu.FindGame((int)Constants.GameType.TeamBattle);
@@ -47,10 +48,12 @@ public class GameRoomTests : EngineTest
         Assert.Equal("Maps/harbor_country, Maps/harbor", loading.TextMapName.text);
         Assert.Equal("Game Modes/team_deathmatch", loading.TextGameMode.text);
 
-        Engine.RunFrame();
+        Assert.True(Engine.RunUntil(() => server.LastRequest("playerEnter") != null, 5));
         Assert.Equal("Harbor", SceneManager.GetActiveScene().name);
         Assert.Equal("Game_7", SmartFoxConnection.LoggedInUser.CurrentGameRoomName);
         Assert.Equal(Constants.GameType.TeamBattle, SmartFoxConnection.LoggedInUser.CurrentGameType);
+        Battle.Ready(server, team: true);
+        Assert.True(Battle.Enemy().gameObject.activeInHierarchy);
     }
 
     // J41: a map above the player's level cannot be picked.
