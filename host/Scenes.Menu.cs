@@ -27,5 +27,17 @@ public static partial class Scenes
         t["BattleStatsDialogController.CurRank"] = c => WithText(SceneFiller.Child(c.gameObject, "CurRank")).AddComponent<Image>();
         t["BattleStatsDialogController.NextRank"] = c => WithText(SceneFiller.Child(c.gameObject, "NextRank")).AddComponent<Image>();
         t["BattleStatsDialogController.ExtraRankReward"] = c => WithText(SceneFiller.Child(c.gameObject, "ExtraRankReward"));
+        // The rank-up and level-up dialogs' reward slots: each an object named for its reward, holding its amount's text.
+        foreach (var reward in new[] { "RewardWheelSpins", "RewardRubies", "RewardMoney", "RewardBoosters" })
+            t["RankUpDialogController." + reward] = c => new RankUpDialogController.Reward { ObjectReward = RewardSlot(c, reward, out var value), TextValue = value };
+        foreach (var reward in new[] { "RewardEnergy", "RewardRubies", "RewardMoney", "RewardOneShot", "RewardAdrenaline", "RewardTracker" })
+            t["LevelUpDialogController." + reward] = c => new LevelUpDialogController.LevelUpReward { ObjectReward = RewardSlot(c, reward, out var value), TextValue = value };
+    }
+
+    static GameObject RewardSlot(Component dialog, string name, out Text value)
+    {
+        var slot = SceneFiller.Child(dialog.gameObject, name);
+        value = (Text)SceneFiller.Part(SceneFiller.Child(slot, "Value"), typeof(Text));
+        return slot;
     }
 }

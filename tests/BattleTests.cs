@@ -576,14 +576,16 @@ public class BattleTests : EngineTest
         Assert.Equal(2, SmartFoxConnection.LoggedInUser.ActiveWeaponAccessories.Single(a => a.Slot == Constants.AccessorySlot.Charm).Count);
     }
 
-    // J54: Finish leaves the room for the main menu, which shows the battle's stats; closing them (no rank or level
-    // gained) goes on to the daily missions the server reports completed.
+    // J54: Finish leaves the room for the main menu, which shows the battle's stats; closing them goes on to the rank
+    // gained (its rewards), then the level gained (its reward), then the daily missions the server reports completed.
     [Fact]
-    public void AfterTheRoundTheMenuShowsTheStatsAndThenTheCompletedMissions()
+    public void AfterTheRoundTheMenuShowsTheStatsTheNewRankAndLevelAndThenTheCompletedMissions()
     {
-        var server = Battle.Start();
+        var server = Battle.Start(profile: "\"rankProgress\":480");
         server.Push("gameEnd", TestGame.Json(Battle.BattleStats));
         Engine.RunFrames(2);
+        // The profile the menu reloads: rank 2 → 3 (480 + 40 points of 500), level 2 → 3 (180 + 120 experience of 300).
+        server.Reply("getProfileInfo", Battle.Profile("\"rank\":3,\"rankProgress\":20,\"level\":3,\"experience\":300"));
         server.Reply("getCompletedDailyMissions", TestGame.Json("{\"completedMissions\":[{\"missionType\":0,\"reqAmount\":3,\"progress\":3,\"rewardType\":0,\"reward\":300,\"completed\":true}]}"));
 
         PlayerHUD.Instance.ToMainMenu();
@@ -596,9 +598,28 @@ public class BattleTests : EngineTest
         Assert.Equal("2", menu.BattleStatsDialog.TextKills.text);
         Assert.Equal("75%", menu.BattleStatsDialog.TextAccuracy.text);
 
+        // Rank 3's rewards (the server data's second rank reward): 1000 money, 10 diamonds, a booster and a spin.
         menu.BattleStatsDialog.Close();
-        Engine.RunFrames(2);
+        var rankUp = ComponentGetter.Instance.PanelNewRank;
         Assert.False(menu.BattleStatsDialog.gameObject.activeSelf);
+        Assert.True(rankUp.gameObject.activeSelf);
+        Assert.Equal("user_rank_3", rankUp.TextRank.text);
+        Assert.Equal(new[] { "1000", "10", "1", "1" }, new[] { rankUp.RewardMoney, rankUp.RewardRubies, rankUp.RewardBoosters, rankUp.RewardWheelSpins }
+            .Select(r => r.TextValue.gameObject.activeInHierarchy ? r.TextValue.text : null));
+        Assert.False(menu.LevelUpDialog.gameObject.activeSelf);
+
+        // Level 3's reward (the second level reward): 600 money and 4 diamonds, no boosters.
+        rankUp.Close();
+        var levelUp = menu.LevelUpDialog;
+        Assert.False(rankUp.gameObject.activeSelf);
+        Assert.True(levelUp.gameObject.activeSelf);
+        Assert.Equal("3", levelUp.TextLevel.text);
+        Assert.Equal(new[] { "600", "4", null, null }, new[] { levelUp.RewardMoney, levelUp.RewardRubies, levelUp.RewardOneShot, levelUp.RewardEnergy }
+            .Select(r => r.TextValue.gameObject.activeInHierarchy ? r.TextValue.text : null));
+        Assert.Null(server.LastRequest("getCompletedDailyMissions"));
+
+        levelUp.Close();
+        Engine.RunFrames(2);
         Assert.NotNull(server.LastRequest("getCompletedDailyMissions"));
         Assert.True(menu.DailyMissionCompletedDialog.gameObject.activeSelf);
     }
