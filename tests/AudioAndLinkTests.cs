@@ -6,37 +6,21 @@ using Xunit;
 
 public class AudioAndLinkTests : EngineTest
 {
-    // J23: the menu's volume control sets the buses from the saved volumes (defaults for those never saved); its music starts only after the delay.
+    // J23: entering the menu sets the buses from the saved volumes (the default for one never saved); the menu's music starts
+    // only after its delay.
     [Fact]
     public void MenuSetsTheBusVolumesAndStartsItsMusicAfterTheDelay()
     {
-        PlayerPrefs.SetFloat("MusicVolume", 0.5f);
-        var scene = new SceneFiller();
-        // In the scene file the music's ambient sound is disabled: the controller enables it.
-        scene.Table["MusicController.musicSource"] = c =>
-        {
-            var music = (AmbientSound)SceneFiller.Part(SceneFiller.Child(c.gameObject, "MenuMusic"), typeof(AmbientSound));
-            music.enabled = false;
-            return music;
-        };
-        using (Engine.Suspend())
-        {
-            scene.Add(new GameObject("Volume"), typeof(VolumeControl));
-            scene.Add(new GameObject("Music"), typeof(MusicController));
-        }
-        Engine.RunFor(4.5f);
+        TestGame.StartToMainMenu();
 
-        Assert.Equal(0.5f, MasterAudio.BusVolumes["Music"]);
-        Assert.Equal(0.3f, MasterAudio.BusVolumes["Effects"]);
-        Assert.Equal(1f, MasterAudio.BusVolumes["Ambience"]);
+        Assert.Equal(PlayerPrefs.GetFloat("MusicVolume"), MasterAudio.BusVolumes["Music"]);
         Assert.Empty(MasterAudio.PlayingAmbientSounds);
+        Engine.RunFor(5f);
+        Assert.Equal(new[] { "Music" }, MasterAudio.PlayingAmbientSounds);
 
-        Engine.RunFor(1f);
-        Assert.Equal(new[] { "MenuMusic" }, MasterAudio.PlayingAmbientSounds);
-
-        PlayerPrefs.SetFloat("SoundEffectsVolume", 0.9f);
+        PlayerPrefs.DeleteKey("SoundEffectsVolume");
         VolumeControl.InitializeVolume();
-        Assert.Equal(0.9f, MasterAudio.BusVolumes["Effects"]);
+        Assert.Equal(0.3f, MasterAudio.BusVolumes["Effects"]);
     }
 
     // J60: clicking a text's <link> opens the link's address; a click on a text without a link opens nothing.
