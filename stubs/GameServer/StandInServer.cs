@@ -64,7 +64,6 @@ namespace GameServer
         /// <summary>Writes each request received to the console.</summary>
         public bool LogRequests { get; set; }
         public IReadOnlyList<ReceivedRequest> Requests { get { return requests; } }
-        public int ConnectedClients { get { return clients.Count; } }
 
         public StandInServer(string host, int port)
         {

@@ -12,9 +12,6 @@ namespace UnityEngine
             Engine.Resetting += () => generator = new System.Random();
         }
 
-        /// <summary>Seeds the generator, so a test gets the same numbers every run.</summary>
-        public static void InitState(int seed) { generator = new System.Random(seed); }
-
         /// <summary>An int from min (inclusive) to max (exclusive); min when the two are equal.</summary>
         public static int Range(int min, int max)
         {

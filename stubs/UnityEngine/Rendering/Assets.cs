@@ -49,10 +49,8 @@ namespace UnityEngine
         public int GetInt(string name) { return (int)GetFloat(name); }
 
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public Vector4 GetVector(string name) { return vectors.TryGetValue(name, out var value) ? value : default; }
 
         public void SetTexture(string name, Texture value) { textures[name] = value; }
-        public Texture GetTexture(string name) { return textures.TryGetValue(name, out var value) ? value : null; }
     }
 
     public class Shader : Object
@@ -65,6 +63,5 @@ namespace UnityEngine
         public static Shader Find(string name) { return new Shader { name = name }; }
 
         public static void SetGlobalFloat(string name, float value) { globalFloats[name] = value; }
-        public static float GetGlobalFloat(string name) { return globalFloats.TryGetValue(name, out var value) ? value : 0f; }
     }
 }

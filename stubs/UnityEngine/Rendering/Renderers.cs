@@ -56,8 +56,6 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
 
         public void SetBlendShapeWeight(int index, float value) { blendShapeWeights[index] = value; }
-
-        public float GetBlendShapeWeight(int index) { return blendShapeWeights.TryGetValue(index, out var value) ? value : 0f; }
     }
 
     public class TrailRenderer : Renderer

@@ -11,14 +11,11 @@ namespace Sfs2X.Entities.Data
         ISFSObject GetSFSObject(int index);
         void AddInt(int value);
         void AddSFSObject(ISFSObject value);
-        void AddSFSArray(ISFSArray value);
     }
 
     public class SFSArray : ISFSArray
     {
         readonly List<object> items = new List<object>();
-
-        public static SFSArray NewInstance() { return new SFSArray(); }
 
         public int Count { get { return items.Count; } }
         public int Size() { return items.Count; }
@@ -26,7 +23,6 @@ namespace Sfs2X.Entities.Data
 
         public void AddInt(int value) { items.Add(value); }
         public void AddSFSObject(ISFSObject value) { items.Add(value); }
-        public void AddSFSArray(ISFSArray value) { items.Add(value); }
 
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 

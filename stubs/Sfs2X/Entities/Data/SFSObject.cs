@@ -29,7 +29,6 @@ namespace Sfs2X.Entities.Data
     {
         readonly Dictionary<string, object> data = new Dictionary<string, object>();
 
-        public static SFSObject NewInstance() { return new SFSObject(); }
 
         /// <summary>
         /// A JSON object as an SFSObject: objects become SFSObjects, arrays SFSArrays, whole numbers int
