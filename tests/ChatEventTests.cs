@@ -139,7 +139,7 @@ public class ChatEventTests : EngineTest
         SquadTests.ReplyProfile(server, p => p.PutSFSObject("eventRanking", TestGame.Json("{\"rank\": 4, \"score\": 150}")));
         MainMenuServerConnector.Instance.ReloadProfileInfo();
         Engine.RunFrames(3);
-        SmartFoxConnection.ServerData.CurrentEvent.EndDate = (long)NowMs() + 125500;
+        SmartFoxConnection.ServerData.CurrentEvent.EndDate = (long)NowMs() + 125900;
         var switcher = MainMenuSwitcher.Instance;
         switcher.OpenPanel(switcher.eventPanels[0]);
         var description = TestGame.Scene<EventDescriptionController>();

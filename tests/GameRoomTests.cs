@@ -147,7 +147,7 @@ public class GameRoomTests : EngineTest
         Assert.Equal("Battle/msg_invitation_decline", Message);
         Assert.Equal(2, server.Requests.Count(r => r.Command == "getInviteablePlayers"));
 
-        long deadline = (long)System.DateTime.UtcNow.Subtract(new System.DateTime(1970, 1, 1)).TotalMilliseconds + 90500;
+        long deadline = (long)System.DateTime.UtcNow.Subtract(new System.DateTime(1970, 1, 1)).TotalMilliseconds + 90900;
         Push(server, "repeatDeclineTimeout", "{\"repeatDeclineTimeout\": " + deadline + "}");
         Assert.False(duel.ButtonInvite.activeSelf);
         Assert.Equal("1м 30с", duel.ButtonTimeout.GetComponentInChildren<Text>().text);

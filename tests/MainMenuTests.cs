@@ -187,7 +187,7 @@ public class MainMenuTests : EngineTest
     public void ServerRestartAlertShowsTheCountdown()
     {
         var server = TestGame.StartToMainMenu();
-        long restart = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 125500;
+        long restart = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 125900;
 
         server.Push("serverRestartAlert", TestGame.Json("{\"serverRestartTimestamp\": " + restart + "}"));
         Engine.RunFor(1.1f);

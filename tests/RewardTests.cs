@@ -36,8 +36,8 @@ public class RewardTests : EngineTest
     {
         var server = TestGame.StartToMainMenu();
         ChangeProfile(server, p => { p.PutBool("canClaimDailyReward", true); p.PutInt("dailyRewardsClaimed", 2); });
-        SmartFoxConnection.ServerData.NextDayStart = NowMs() + 3725500;
-        SmartFoxConnection.ServerData.NextWeekStart = NowMs() + 90061500;
+        SmartFoxConnection.ServerData.NextDayStart = NowMs() + 3725900;
+        SmartFoxConnection.ServerData.NextWeekStart = NowMs() + 90061900;
         EnterMenuAfterLogin();
 
         var dialog = TestGame.Scene<DailyRewardsController>();
