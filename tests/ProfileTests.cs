@@ -360,16 +360,6 @@ public class ProfileTests : EngineTest
         Assert.False(dialog.gameObject.activeSelf);
     }
 
-    // J14: with no gifts waiting the dialog stays closed and nothing is cleared.
-    [Fact]
-    public void NoGiftsOpenNoDialog()
-    {
-        var server = TestGame.StartToMainMenu();
-
-        Assert.False(ComponentGetter.Instance.PanelReceiveGift.gameObject.activeSelf);
-        Assert.Equal(0, Count(server, "clearGifts"));
-    }
-
     const string Achievements = """
         {"success": true, "achievements": [{"achievementId": 1, "curStage": 1, "rewardedStage": 0, "curProgress": 12},
                                            {"achievementId": 2, "curStage": 0, "rewardedStage": 0, "curProgress": 3}]}

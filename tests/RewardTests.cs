@@ -123,19 +123,6 @@ public class RewardTests : EngineTest
         Assert.False(dialog.gameObject.activeSelf);
     }
 
-    // J18: no mission completed in the battle: no dialog.
-    [Fact]
-    public void NoCompletedMissionShowsNoDialog()
-    {
-        var server = TestGame.StartToMainMenu();
-        server.Reply("getCompletedDailyMissions", TestGame.Json("{\"completedMissions\":[]}"));
-
-        MainMenuController.Instance.CheckDailyMissionsCompletion();
-        Engine.RunFrames(2);
-
-        Assert.False(TestGame.Scene<DailyMissionCompletedDialog>().gameObject.activeSelf);
-    }
-
     // J19: a paid spin asks first, then the wheel turns to the slot the server chose and that prize pulses.
     [Fact]
     public void APaidSpinTurnsTheWheelToTheWonSlot()

@@ -136,12 +136,6 @@ namespace GameServer
             }
         }
 
-        /// <summary>Reports this lag (milliseconds) to the clients that enabled the lag monitor, as a PING_PONG event.</summary>
-        public void ReportLag(int lagValue)
-        {
-            foreach (var client in clients) if (client.LagMonitorEnabled) client.PingPong(lagValue);
-        }
-
         /// <summary>The last request received with this command (an extension command or Login, Logout, JoinRoom, LeaveRoom), or null.</summary>
         public ReceivedRequest LastRequest(string command)
         {

@@ -1,4 +1,4 @@
-// Small replacement for the Master Audio plug-in (DarkTonic.MasterAudio.MasterAudio): no sound device; what is played and stopped is recorded and logged, bus volumes are kept.
+// Small replacement for the Master Audio plug-in (DarkTonic.MasterAudio.MasterAudio): no sound device; what is played is recorded, what is played and stopped is logged, bus volumes are kept.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,8 +8,6 @@ namespace DarkTonic.MasterAudio
     {
         /// <summary>Every sound group played, in order (PlaySound).</summary>
         public static readonly List<string> PlayedSounds = new List<string>();
-        /// <summary>Every sound group stopped, in order (StopAllOfSound).</summary>
-        public static readonly List<string> StoppedSounds = new List<string>();
         /// <summary>The sound groups of the ambient loops now playing (AmbientSound components that are enabled).</summary>
         public static readonly List<string> PlayingAmbientSounds = new List<string>();
         /// <summary>Bus volumes by bus name, as last set (a bus never set is at full volume).</summary>
@@ -20,7 +18,6 @@ namespace DarkTonic.MasterAudio
             Engine.Resetting += () =>
             {
                 PlayedSounds.Clear();
-                StoppedSounds.Clear();
                 PlayingAmbientSounds.Clear();
                 BusVolumes.Clear();
             };
@@ -34,7 +31,6 @@ namespace DarkTonic.MasterAudio
 
         public static void StopAllOfSound(string sType)
         {
-            StoppedSounds.Add(sType);
             Debug.Log("[MasterAudio] stop all of " + sType);
         }
 

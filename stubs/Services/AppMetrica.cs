@@ -1,4 +1,4 @@
-// Stand-in for the Yandex AppMetrica plug-in: records every event and revenue reported, and logs it.
+// Stand-in for the Yandex AppMetrica plug-in: records every event reported, and logs every event and revenue.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,9 +20,6 @@ public class AppMetrica
     public readonly List<(string Name, IDictionary<string, object> Parameters)> Events =
         new List<(string, IDictionary<string, object>)>();
 
-    /// <summary>Every revenue reported, in order.</summary>
-    public readonly List<YandexAppMetricaRevenue> Revenues = new List<YandexAppMetricaRevenue>();
-
     public void ReportEvent(string message)
     {
         ReportEvent(message, null);
@@ -36,7 +33,6 @@ public class AppMetrica
 
     public void ReportRevenue(YandexAppMetricaRevenue revenue)
     {
-        Revenues.Add(revenue);
         Debug.Log("AppMetrica: revenue " + revenue.Price + " " + revenue.Currency);
     }
 }

@@ -30,8 +30,6 @@ namespace Sfs2X
         public Room LastJoinedRoom { get; private set; }
         public List<Room> JoinedRooms { get; } = new List<Room>();
 
-        internal bool LagMonitorEnabled { get; private set; }
-
         public void Connect(string host, int port)
         {
             if (IsConnected)
@@ -51,10 +49,7 @@ namespace Sfs2X
             ConnectionLost(ClientDisconnectionReason.MANUAL);
         }
 
-        public void EnableLagMonitor(bool enabled, int interval)
-        {
-            LagMonitorEnabled = enabled;
-        }
+        public void EnableLagMonitor(bool enabled, int interval) { }
 
         public void Send(IRequest request)
         {
@@ -141,8 +136,6 @@ namespace Sfs2X
             if (room != null) Raise(SFSEvent.EXTENSION_RESPONSE, "cmd", cmd, "params", parameters, "room", room);
             else Raise(SFSEvent.EXTENSION_RESPONSE, "cmd", cmd, "params", parameters);
         }
-
-        internal void PingPong(int lagValue) { Raise(SFSEvent.PING_PONG, "lagValue", lagValue); }
 
         internal void ConnectionLost(string reason)
         {

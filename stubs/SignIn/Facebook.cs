@@ -29,10 +29,6 @@ namespace Facebook.Unity
         /// </summary>
         public static FacebookStandInAccount StandInAccount;
 
-        /// <summary>Every FB.LogAppEvent call, in order.</summary>
-        public static readonly List<(string Name, float? ValueToSum, Dictionary<string, object> Parameters)> AppEvents =
-            new List<(string, float?, Dictionary<string, object>)>();
-
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
 
@@ -43,7 +39,6 @@ namespace Facebook.Unity
             Engine.Resetting += () =>
             {
                 StandInAccount = null;
-                AppEvents.Clear();
                 IsInitialized = false;
                 IsLoggedIn = false;
                 loggedInAccount = null;
@@ -98,7 +93,6 @@ namespace Facebook.Unity
         public static void LogAppEvent(string logEvent, float? valueToSum, Dictionary<string, object> parameters)
         {
             RequireInit();
-            AppEvents.Add((logEvent, valueToSum, parameters));
             Debug.Log("FB: app event " + logEvent);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Firebase (Firebase, Firebase.Auth): the signed-in user is the one the host or a test set.
+// Stand-in for Firebase (Firebase, Firebase.Auth): nothing here signs a user in, so nobody is signed in.
 using System;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -29,33 +29,11 @@ namespace Firebase.Auth
 
     public class FirebaseAuth
     {
-        private static FirebaseUser standInUser;
         private static FirebaseAuth defaultInstance;
 
         static FirebaseAuth()
         {
-            Engine.Resetting += () =>
-            {
-                standInUser = null;
-                defaultInstance = null;
-            };
-        }
-
-        /// <summary>
-        /// The user signed in (set by the host or a test); null: nobody is. Setting it raises StateChanged,
-        /// as a sign-in or sign-out does. Cleared on Engine.Resetting.
-        /// </summary>
-        public static FirebaseUser StandInUser
-        {
-            get { return standInUser; }
-            set
-            {
-                if (standInUser == value) return;
-                standInUser = value;
-                Debug.Log("FirebaseAuth: " + (value == null ? "signed out" : "signed in as " + value.UserId));
-                if (defaultInstance != null && defaultInstance.StateChanged != null)
-                    defaultInstance.StateChanged(defaultInstance, EventArgs.Empty);
-            }
+            Engine.Resetting += () => defaultInstance = null;
         }
 
         public static FirebaseAuth DefaultInstance
@@ -65,6 +43,6 @@ namespace Firebase.Auth
 
         public event EventHandler StateChanged;
 
-        public FirebaseUser CurrentUser { get { return standInUser; } }
+        public FirebaseUser CurrentUser { get { return null; } }
     }
 }

@@ -26,9 +26,6 @@ namespace Sfs2X.Util
     /// <summary>The reasons a CONNECTION_LOST event gives.</summary>
     public static class ClientDisconnectionReason
     {
-        public const string IDLE = "idle";
-        public const string KICK = "kick";
-        public const string BAN = "ban";
         public const string MANUAL = "manual";
         public const string UNKNOWN = "unknown";
     }

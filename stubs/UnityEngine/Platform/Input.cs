@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (Input, Touch, TouchPhase, KeyCode): no touches, no keys and the pointer at (0,0) unless a test sets them.
-using System.Collections.Generic;
+// Stand-in for the Unity engine (Input, Touch, TouchPhase, KeyCode): no keys, and no touches and the pointer at (0,0) unless a test sets them.
 
 namespace UnityEngine
 {
@@ -27,15 +26,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Tests set the input with the setters below (touches, mousePosition, SetKey); it stays as set until
+    /// Tests set the input with the setters below (touches, mousePosition); it stays as set until
     /// changed or until the engine resets.
     /// </summary>
     public static class Input
     {
         static Touch[] current = new Touch[0];
-        static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 
-        static Input() { Engine.Resetting += () => { current = new Touch[0]; keysHeld.Clear(); mousePosition = Vector3.zero; }; }
+        static Input() { Engine.Resetting += () => { current = new Touch[0]; mousePosition = Vector3.zero; }; }
 
         /// <summary>The touches of this frame; a copy each time, as in Unity. Setting replaces them (null for none).</summary>
         public static Touch[] touches
@@ -50,13 +48,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; set; }
 
-        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-
-        /// <summary>For tests: hold a key down (true) or let it go (false).</summary>
-        public static void SetKey(KeyCode key, bool held)
-        {
-            if (held) keysHeld.Add(key);
-            else keysHeld.Remove(key);
-        }
+        public static bool GetKey(KeyCode key) { return false; }
     }
 }
