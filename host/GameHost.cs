@@ -1,5 +1,6 @@
 // The start of the program: does the engine's part. It registers the scene builders, starts the stand-in
-// game server with its data, sets the sign-in account and loads the first scene; Program runs the frames.
+// game server with its data, sets the sign-in account and the push registration id and loads the first
+// scene; Program runs the frames.
 using System;
 using System.IO;
 using GameServer;
@@ -14,12 +15,16 @@ public static class GameHost
     /// <summary>The made-up account the Google sign-in stand-in signs in as.</summary>
     public static GoogleSignInUser Account => new GoogleSignInUser { DisplayName = "Sniper", Email = "sniper@example.com", IdToken = "google-token" };
 
+    /// <summary>The made-up registration id the push service stand-in hands the game.</summary>
+    public const string PushRegistrationId = "push-registration-id";
+
     public static string DataFile => Path.Combine(AppContext.BaseDirectory, "ServerData.json");
 
     public static void RegisterScenes()
     {
         Engine.RegisterScene("Authorization", Scenes.Authorization);
         Engine.RegisterScene("MainMenu", Scenes.MainMenu);
+        Engine.RegisterScene("Administration", Scenes.Administration);
         Scenes.RegisterMaps();
     }
 
@@ -34,13 +39,14 @@ public static class GameHost
         return standIn;
     }
 
-    /// <summary>Everything up to the first frame: scenes, server, account, the first scene.</summary>
-    public static StandInServer Start()
+    /// <summary>Everything up to the first frame: scenes, server, account, the first scene (or the one named).</summary>
+    public static StandInServer Start(string scene = FirstScene)
     {
         RegisterScenes();
         var server = StartServer(DataFile);
         GoogleSignIn.StandInAccount = Account;
-        SceneManager.LoadScene(FirstScene);
+        UTNotifications.Manager.StandInRegistrationId = PushRegistrationId;
+        SceneManager.LoadScene(scene);
         return server;
     }
 }

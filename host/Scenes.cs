@@ -30,6 +30,15 @@ public static partial class Scenes
         loading.Method = nameof(AuthorizationController.LoadMainMenu);
     }
 
+    /// <summary>The admin tool: the connector logs in to the "Administrator" zone; its button reloads the server's data files.</summary>
+    public static void Administration()
+    {
+        var scene = new SceneFiller();
+        scene.Shown.Add(typeof(AdministrationServerConnector));
+        scene.Table["AdministrationServerConnector.ServerSettings"] = _ => Resources.Load<SO.ServerSettings>("Scriptable Objects/Server Settings");
+        scene.Controller<AdministrationServerConnector>();
+    }
+
     /// <summary>The art the Resources folder holds under folders the game lists with LoadAll (named as the server data names it).</summary>
     static void RegisterIcons()
     {

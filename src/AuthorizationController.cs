@@ -202,7 +202,12 @@ public class AuthorizationController : MonoBehaviour
 			"невозможен, пароль для нее был сброшен.");
 
 		// Configuring the keys to catch the server's callbacks, to be activated accordingly
+		// (removed first: a refused login brings the sign-in back here on the same connection)
 
+		sfs.RemoveEventListener(SFSEvent.CONNECTION, OnConnection);
+		sfs.RemoveEventListener(SFSEvent.LOGIN, OnLogin);
+		sfs.RemoveEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
+		sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
 		sfs.AddEventListener(SFSEvent.CONNECTION, OnConnection);
 		sfs.AddEventListener(SFSEvent.LOGIN, OnLogin);
 		sfs.AddEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
@@ -425,6 +430,7 @@ public class AuthorizationController : MonoBehaviour
 		}
 		if (DebugSettings.Asset.UseDebuggingAccount)
 		{
+			sfs.Send(new LoginRequest("", "", ZoneSignUp));
 			LoginPanel.SetActive(true);
 		}
 	}

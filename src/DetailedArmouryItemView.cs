@@ -564,6 +564,7 @@ public class DetailedArmouryItemView : MonoBehaviour {
                             // Sends the request without a local callback. The screen is updated by
                             // OnUpgradeDelivered when the server pushes the finished upgrade.
                             serverConnector.SkipWeaponUpgradeDelay(DisplayedWeapon.WeaponId);
+                            AppNotifications.Instance.CancelUpgradeDeliveredNotification(DisplayedWeapon.WeaponId, true);
                         },
                         () => {
                             //just hide the dialog
@@ -585,6 +586,7 @@ public class DetailedArmouryItemView : MonoBehaviour {
                         I2.Loc.LocalizationManager.GetTranslation("Equipment/msg_confirm_speed_up"),
                         () => {
                             serverConnector.SkipArmorUpgradeDelay(DisplayedArmor.ArmorId);
+                            AppNotifications.Instance.CancelUpgradeDeliveredNotification(DisplayedArmor.ArmorId, false);
                         },
                         () => {
                             //just hide the dialog

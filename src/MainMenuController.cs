@@ -490,8 +490,16 @@ public class MainMenuController : MonoBehaviour
         });
 
         // A lost connection is re-established and logged in again; the connector sends
-        // startSession, and the profile is then fetched as after the first login.
+        // startSession, and the profile is then fetched as after the first login. When the
+        // server cannot be reached, Authorization shows that it is unable to connect.
         serverConnector.SetConnectionLostCallback(evt => { serverConnector.AttemptConnect(); });
+        serverConnector.SetConnectionErrorCallback(() =>
+        {
+            // Once only: the connector's listeners stay on the connection Authorization tries
+            // next, and its failure would load the scene again.
+            serverConnector.SetConnectionErrorCallback(null);
+            SceneManager.LoadScene("Authorization");
+        });
         serverConnector.SetLoggedInCallback(evt => { serverConnector.ReloadProfileInfo(); });
 
         // Game rooms.

@@ -4,23 +4,19 @@ using Xunit;
 
 public class AdminTests : EngineTest
 {
-    // J06: the admin tool connects, logs in to the "Administrator" zone and asks the server to reload its data files.
+    // J06: the admin tool's scene connects, logs in to the "Administrator" zone, and its button asks the server to reload its data files.
     [Fact]
     public void ReloadDataFilesLogsInAsAdministratorAndSendsTheCommand()
     {
         var server = TestGame.Server();
-        var scene = new SceneFiller();
-        scene.Table["AdministrationServerConnector.ServerSettings"] = _ => Resources.Load<SO.ServerSettings>("Scriptable Objects/Server Settings");
-        AdministrationServerConnector admin;
-        using (Engine.Suspend())
-            admin = (AdministrationServerConnector)scene.Add(new GameObject("Administration"), typeof(AdministrationServerConnector));
+        TestGame.Load("Administration");
         Engine.RunFrames(3);
 
         var login = server.LastRequest(StandInServer.Login);
         Assert.Equal("Administrator", login.Zone);
         Assert.Equal("administrator", login.UserName);
 
-        admin.ReloadDataFiles();
+        TestGame.Scene<AdministrationServerConnector>().ReloadDataFiles();
 
         var reload = server.LastRequest("reloadDataFiles");
         Assert.NotNull(reload);

@@ -241,7 +241,7 @@ public class ArmouryTests : EngineTest
         Assert.Null(server.LastRequest("purchaseArmor"));
     }
 
-    // J27: a stat upgrade starts a countdown and a reminder; tapping it offers the skip; the delivered push shows the next level.
+    // J27: a stat upgrade starts a countdown and a reminder; tapping it offers the skip, which cancels the reminder; the delivered push shows the next level.
     [Fact]
     public void AnUpgradeCountsDownCanBeSkippedAndIsDelivered()
     {
@@ -269,6 +269,7 @@ public class ArmouryTests : EngineTest
         Assert.Equal("Equipment/msg_confirm_speed_up", MainMenuController.Instance.ConfirmationDialog.QuestionMessage.text);
         Confirm();
         Assert.Equal(1, server.LastRequest("skipWeaponUpgradeDelay").Params.GetInt("weaponId"));
+        Assert.DoesNotContain(UTNotifications.Manager.Instance.Scheduled, n => n.TriggerInSeconds == 300);
 
         server.Reply("getProfileInfo", Profile(p => p.GetSFSArray("weapons").GetSFSObject(0).PutInt("damage", 3)));
         server.Push("weaponUpgradeDelivered", TestGame.Json("{\"weaponId\":1}"));

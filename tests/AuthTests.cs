@@ -83,7 +83,7 @@ public class AuthTests : EngineTest
         Assert.Null(server.LastRequest("startSession"));
     }
 
-    // J01: a login refused with saved credentials clears them and signs in with Google again.
+    // J01: a login refused with saved credentials clears them and signs in with Google again, starting one session.
     [Fact]
     public void RefusedLoginClearsSavedAccountAndSignsInAgain()
     {
@@ -97,6 +97,7 @@ public class AuthTests : EngineTest
         Assert.True(Engine.RunUntil(MainMenuTests.InMainMenu, 60));
         var emails = server.Requests.Where(r => r.Command == StandInServer.Login).Select(r => r.Params.GetUtfString("email"));
         Assert.Equal(new[] { "old@example.com", GameHost.Account.Email }, emails);
+        Assert.Single(server.Requests, r => r.Command == "startSession");
     }
 
     // J02: with the debug account, the form logs in by name and hashed password and enters the game.
@@ -138,28 +139,29 @@ public class AuthTests : EngineTest
         Assert.Equal(Utils.Sha256("pass123"), login.Password);
     }
 
-    // J02: a sign-up error and login errors 3 and 200 show their message in the form.
+    // J02: login errors 3 and 200 show their message in the form, and so does a sign-up error after them.
     [Fact]
     public void SignUpAndLoginErrorsShowInTheForm()
     {
         var server = StartAuthorization(debugAccount: true, setUp: s => s.Reply("$SignUp.Submit", TestGame.Json("{\"errorMessage\": \"Name taken\"}")));
         var form = TestGame.Scene<AuthorizationFormController>();
-        form.SignupUsernameInput.text = "taken";
-        form.OnSignup();
-        Engine.RunFrames(2);
-        Assert.True(form.ErrorMessagePanel.activeSelf);
-        Assert.Equal("Name taken", form.ErrorMessageText.text);
-
         foreach (var (code, message) in new[] { (3, "Неправильно указаны имя пользователя и/или пароль."),
             (200, "В данный аккаунт был произведен вход с другого устройства! Вход в запись невозможен, пароль для нее был сброшен.") })
         {
             form.ErrorMessagePanel.SetActive(false);
             server.RefuseLogin(code);
             form.OnLogin();
+            Assert.True(Engine.RunUntil(() => server.LastRequest(StandInServer.Login).Zone == "MainGameZone", 5));
+            server.AcceptLogin();
             Engine.RunFrames(3);
             Assert.True(form.ErrorMessagePanel.activeSelf);
             Assert.Equal(message, form.ErrorMessageText.text);
         }
+
+        form.SignupUsernameInput.text = "taken";
+        form.OnSignup();
+        Engine.RunFrames(2);
+        Assert.Equal("Name taken", form.ErrorMessageText.text);
         Assert.Equal("Authorization", SceneManager.GetActiveScene().name);
     }
 

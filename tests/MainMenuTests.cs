@@ -166,6 +166,20 @@ public class MainMenuTests : EngineTest
         Assert.Null(SmartFoxConnection.LoggedInUser.Username);
     }
 
+    // J05: a reconnect that cannot reach the server goes back to Authorization, where the unable-to-connect panel shows.
+    [Fact]
+    public void ReconnectWithNoServerShowsUnableToConnect()
+    {
+        var server = TestGame.StartToMainMenu();
+        server.Stop();
+
+        Func<GameObject> panel = () => TestGame.Scene<AuthorizationFormController>().transform.Find("unableConnectToServerPanel").gameObject;
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Authorization" && panel().activeSelf, 5));
+        var shown = panel();
+        Engine.RunFor(1);
+        Assert.True(shown && shown.activeSelf);
+    }
+
     // J05: logging out tells the server to forget the device and returns to Authorization without the saved account.
     [Fact]
     public void LogoutForgetsTheDeviceAndReturnsToAuthorization()

@@ -38,14 +38,12 @@ public class ServiceTests : EngineTest
     [Fact]
     public void MenuRegistersThePushIdWithTheServer()
     {
-        Manager.StandInRegistrationId = "push-id-7";
-
         var server = TestGame.StartToMainMenu();
 
         var register = server.LastRequest("registerPush");
         Assert.NotNull(register);
         Assert.Equal("FCM", register.Params.GetUtfString("provider"));
-        Assert.Equal("push-id-7", register.Params.GetUtfString("id"));
+        Assert.Equal(GameHost.PushRegistrationId, register.Params.GetUtfString("id"));
     }
 
     // J59: the daily rewards reminder follows its "Notifications" bit (32): set for 13:00 tomorrow, and cancelled when the bit is off.

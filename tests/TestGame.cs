@@ -50,9 +50,8 @@ public static class TestGame
     /// <summary>The host's start, signed in with the host's account, run until the main menu is up.</summary>
     public static StandInServer StartToMainMenu()
     {
-        var server = Server();
-        Google.GoogleSignIn.StandInAccount = GameHost.Account;
-        SceneManager.LoadScene(GameHost.FirstScene);
+        ResetGameStatics();
+        var server = GameHost.Start();
         if (!Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MainMenuController.Instance != null, 60))
             throw new Exception("The main menu did not open; scene " + SceneManager.GetActiveScene().name);
         Engine.RunFrames(3);
