@@ -362,11 +362,16 @@ public class MainMenuController : MonoBehaviour
     {
         SelectMap(map =>
         {
+            if (SmartFoxConnection.LoggedInUser.Energy < map.EnergyCost)
+            {
+                DisplayErrorMessage(LocalizationManager.GetTranslation("Battle/no_energy"));
+                return;
+            }
             // As in GameplayServerConnector.ToBattle, the callback is assigned before the request
             // goes out; the reply names the room and the game type, the map is the one asked for.
             serverConnector.CreateFindGameCallback = data =>
             {
-                EnterBattle(data.GetUtfString("openRoom"), (Constants.GameType)data.GetInt("gameType"), map);
+                EnterBattle(data.GetUtfString("openRoom"), (Constants.GameType)data.GetInt("gameType"), map, true);
             };
             serverConnector.CreateOrFindGame(map.MapId, (Constants.GameType)gameType);
         }, LocalizationManager.GetTranslation("Main Menu/button_battle"));
@@ -545,7 +550,7 @@ public class MainMenuController : MonoBehaviour
         };
         serverConnector.GameRoomStartedCallback = data =>
         {
-            EnterBattle(data.GetUtfString("openRoom"), (Constants.GameType)data.GetInt("gameType"), SmartFoxConnection.ServerData.Maps[data.GetInt("map")]);
+            EnterBattle(data.GetUtfString("openRoom"), (Constants.GameType)data.GetInt("gameType"), SmartFoxConnection.ServerData.Maps[data.GetInt("map")], false);
         };
     }
 
@@ -573,9 +578,10 @@ public class MainMenuController : MonoBehaviour
     }
 
     /// <summary>
-    /// Joins the game room and loads its map, as GameplayServerConnector.ToBattle does.
+    /// Joins the game room and loads its map, as GameplayServerConnector.ToBattle does; a game found
+    /// with createOrFindGame is joined in progress, a started game room waits for its players.
     /// </summary>
-    private void EnterBattle(string roomName, Constants.GameType gameType, Map map)
+    private void EnterBattle(string roomName, Constants.GameType gameType, Map map, bool joiningInProgress)
     {
         SmartFoxConnection.Connection.Send(new JoinRoomRequest(roomName));
 
@@ -585,7 +591,7 @@ public class MainMenuController : MonoBehaviour
         user.CurrentGameType = gameType;
         user.CurrentGamePlayerId = -1;
         user.RunningServerSideLogic = true;
-        user.JoiningGameInProgress = true;
+        user.JoiningGameInProgress = joiningInProgress;
 
         LoadingPanel.SetActive(true);
         LoadingPanel.GetComponent<LoadingScreenMapInfo>().DisplayMapInfo(map, gameType);

@@ -734,6 +734,7 @@ public class OnlineGameManager : MonoBehaviour {
           break;
       }
       message = message.Replace("%2", I2.Loc.LocalizationManager.GetTranslation("Ingame/" + powerupText));
+      messageManager.AddMessage(message);
       GameObject powerup = PowerupsOnMap[sfsObject.GetInt("spawnId")].gameObject;
       // The particle is spawned at the powerup's transform, so this must run before the powerup is
       // despawned.

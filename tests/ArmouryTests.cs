@@ -123,7 +123,7 @@ public class ArmouryTests : EngineTest
 
         armour.ChooseArmorSlot((int)Constants.ArmorSlot.Head);
         Engine.RunFrame();
-        Assert.Equal(2, armour.ArmouryItemsView.content.childCount); // the remove-helmet row and the helmet
+        Assert.Equal(4, armour.ArmouryItemsView.content.childCount); // the remove-helmet row and the three helmets
         Assert.True(view.StatBattery.gameObject.activeSelf);
         Assert.Equal("60", view.StatBattery.TextValue.text);
         armour.ChooseArmorSlot((int)Constants.ArmorSlot.Face);

@@ -24,11 +24,10 @@ public static class Battle
     }
 
     /// <summary>The host's start with some of the profile's values (getProfileInfo) changed, run until the condition holds.</summary>
-    public static StandInServer StartWithProfile(string changes, System.Func<bool> until, bool botArmoury = false)
+    public static StandInServer StartWithProfile(string changes, System.Func<bool> until)
     {
         var server = TestGame.Server();
         server.Reply("getProfileInfo", Profile(changes));
-        if (botArmoury) server.LoginData = BotArmoury();
         Google.GoogleSignIn.StandInAccount = GameHost.Account;
         SceneManager.LoadScene(GameHost.FirstScene);
         if (!Engine.RunUntil(until, 60)) throw new System.Exception("The start stopped in scene " + SceneManager.GetActiveScene().name);
@@ -64,30 +63,6 @@ public static class Battle
     public static StandInServer Start(Constants.GameType gameType = Constants.GameType.Deathmatch, string profile = null)
     {
         return Ready(Enter(gameType, profile), gameType == Constants.GameType.TeamBattle);
-    }
-
-    /// <summary>
-    /// The host's login data with the armour and rifles the game's own bots wear (tutorial bots: armour 0 and 6, rifles 1
-    /// and 10; random bots: armour 0 or 1, rifles 1 to 10), made from the data's first items.
-    /// </summary>
-    public static Sfs2X.Entities.Data.ISFSObject BotArmoury()
-    {
-        var login = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(GameHost.DataFile))["login"];
-        var data = login["serverData"];
-        foreach (var slot in new[] { "armorFace", "armorHead", "armorBody", "armorArms", "armorLegs" })
-            foreach (int id in new[] { 0, 6 })
-            {
-                var item = data[slot][0].DeepClone();
-                item["armorId"] = id;
-                data[slot].AsArray().Add(item);
-            }
-        for (int id = 3; id <= 10; id++)
-        {
-            var rifle = data["weapons"][0].DeepClone();
-            rifle["weaponId"] = id;
-            data["weapons"].AsArray().Add(rifle);
-        }
-        return TestGame.Json(login.ToJsonString());
     }
 
     /// <summary>The host's getProfileInfo reply with some values changed.</summary>
@@ -408,8 +383,8 @@ public class BattleTests : EngineTest
         return container.GetComponentsInChildren<ScoreboardEntry>().Select(e => text(e).text).ToArray();
     }
 
-    // J51: the scoreboard button shows every player by score, the local player highlighted, over hidden action buttons;
-    // a second tap closes it.
+    // J51: the scoreboard button shows every player by score, the local player highlighted, over hidden action buttons,
+    // re-sorted when the scores change; a second tap closes it.
     [Fact]
     public void TheScoreboardListsPlayersByScoreAndClosesAgain()
     {
@@ -426,6 +401,9 @@ public class BattleTests : EngineTest
         Assert.Equal(new[] { "50", "30" }, Rows(hud.scoreboardEntriesContainer, e => e.score));
         var sniper = hud.scoreboardEntriesContainer.GetComponentsInChildren<ScoreboardEntry>()[1];
         Assert.Equal(new Color(1, 1, 0), sniper.playerName.color);
+        server.Push("updatePlayerStats", TestGame.Json("{\"stats\":[{\"id\":1,\"score\":70,\"kills\":3,\"deaths\":2,\"vengeanceTargetId\":-1}]}"));
+        Engine.RunFrame();
+        Assert.Equal(new[] { "Sniper", "Enemy" }, Rows(hud.scoreboardEntriesContainer, e => e.playerName));
 
         hud.ToggleScoreboard();
         Assert.False(hud.scoreboardPanel.activeSelf);
@@ -505,7 +483,7 @@ public class BattleTests : EngineTest
     }
 
     // J53: powerups appear where the server puts them; shooting one sends powerupHit; the server's powerupRemoved takes it
-    // (the collect sound for the local player), and powerupDespawned shrinks an untaken one away.
+    // (the collect sound for the local player, the pickup message), and powerupDespawned shrinks an untaken one away.
     [Fact]
     public void PowerupsComeAndGoByTheServersPushesAndAShotOneIsReported()
     {
@@ -527,6 +505,7 @@ public class BattleTests : EngineTest
         Engine.RunFrame();
         Assert.False(health.gameObject.activeSelf);
         Assert.Contains("ingame_collect_powerup", DarkTonic.MasterAudio.MasterAudio.PlayedSounds);
+        Assert.Equal("Ingame/msg_powerup", PlayerHUD.Instance.messagesContainer.GetComponentInChildren<UnityEngine.UI.Text>().text);
 
         server.Push("powerupDespawned", TestGame.Json("{\"spawnId\":1}"));
         Engine.RunFor(1f);

@@ -14,12 +14,16 @@ public class GameRoomTests : EngineTest
     /// <summary>The map panel's shown tiles, after a SelectMap opened it.</summary>
     static GameRoomMapSelector[] MapTiles() { return ComponentGetter.Instance.PanelSelectMap.GetComponentsInChildren<GameRoomMapSelector>(); }
 
-    /// <summary>The menu up, with the map's scene given a trivial builder (the map scene itself is J45's).</summary>
-    static StandInServer Start(string mapScene = null)
+    static StandInServer Start() { return TestGame.StartToMainMenu(); }
+
+    /// <summary>The room's start: the battle waits for the other players until the server's gameReady.</summary>
+    static void StartsWaitingForThePlayers(StandInServer server)
     {
-        var server = TestGame.StartToMainMenu();
-        if (mapScene != null) Engine.RegisterScene(mapScene, () => { });
-        return server;
+        Assert.True(Engine.RunUntil(() => server.LastRequest("playerEnter") != null, 5));
+        Engine.RunFrame();
+        Assert.True(PlayerHUD.Instance.panelWaitingForOtherPlayers.activeSelf);
+        Push(server, "gameReady", "{}");
+        Assert.False(PlayerHUD.Instance.panelWaitingForOtherPlayers.activeSelf);
     }
 
     // J41: the fight mode's battle button → map panel → a map → createOrFindGame; the reply's room is joined, the map's scene loads
@@ -56,15 +60,19 @@ public class GameRoomTests : EngineTest
         Assert.True(Battle.Enemy().gameObject.activeInHierarchy);
     }
 
-    // J41: a map above the player's level cannot be picked.
+    // J41: a map costing more energy than the player has shows the no-energy message; one above the player's level cannot be picked.
     [Fact]
-    public void AMapAboveThePlayersLevelCannotBePicked()
+    public void AMapAboveThePlayersEnergyOrLevelIsNotPlayed()
     {
         var server = Start();
-        SmartFoxConnection.LoggedInUser.Level = 0;
+        SmartFoxConnection.LoggedInUser.Energy = 1;
         Switcher.OpenPanel(Switcher.selectFightModePanel);
         Menu.FindGame((int)Constants.GameType.Deathmatch);
+        MapTiles()[1].ButtonSelectMap.onClick.Invoke();
+        Assert.Equal("Battle/no_energy", Message);
 
+        SmartFoxConnection.LoggedInUser.Level = 0;
+        Menu.FindGame((int)Constants.GameType.Deathmatch);
         Assert.False(MapTiles()[1].ButtonSelectMap.interactable);
         Assert.Null(server.LastRequest("createOrFindGame"));
     }
@@ -90,11 +98,12 @@ public class GameRoomTests : EngineTest
         Engine.RunFrames(2);
     }
 
-    // J42: the duel room: invite a friend (withdraw, invite again), they accept, the owner picks a map and plays; their join and the room's start take the owner into the battle on that map.
+    // J42: the duel room: invite a friend (withdraw, invite again), they accept, the owner picks a map and plays; their join and the room's start take the owner into the battle on that map,
+    // which waits for the players until the server's gameReady.
     [Fact]
     public void DuelOwnerInvitesPicksAMapAndPlays()
     {
-        var server = Start("Harbor");
+        var server = Start();
         Switcher.OpenPanel(Switcher.duelGameRoomPanel);
         var duel = Menu.DuelDialog;
         Assert.False(duel.OwnerSlot.ButtonPlay.gameObject.activeSelf);
@@ -131,6 +140,7 @@ public class GameRoomTests : EngineTest
         Assert.Equal("Harbor", SceneManager.GetActiveScene().name);
         Assert.Equal("Duel_3", server.LastRequest(StandInServer.JoinRoom).RoomName);
         Assert.Equal(Constants.GameType.Duel, SmartFoxConnection.LoggedInUser.CurrentGameType);
+        StartsWaitingForThePlayers(server);
     }
 
     // J42: a declined invitation is told and the list reloads; the server's repeat-decline timeout then blocks inviting until its end.
@@ -175,11 +185,12 @@ public class GameRoomTests : EngineTest
         Assert.True(Switcher.mainMenuPanel.activeSelf);
     }
 
-    // J43: the party room: invite, accept into a seat, team party, a map, play; the joined seat turns ready and the room's start loads the map as a team party.
+    // J43: the party room: invite, accept into a seat, team party, a map, play; the joined seat turns ready and the room's start loads the map as a team party,
+    // which waits for the players until the server's gameReady.
     [Fact]
     public void PartyOwnerSeatsAPlayerChoosesTypeAndMapAndPlays()
     {
-        var server = Start("Harbor");
+        var server = Start();
         Switcher.OpenPanel(Switcher.partyGameRoomPanel);
         var party = Menu.PartyDialog;
         Assert.False(party.UserSlots[0].ButtonPlay.gameObject.activeSelf);
@@ -208,6 +219,7 @@ public class GameRoomTests : EngineTest
         Assert.Equal("Harbor", SceneManager.GetActiveScene().name);
         Assert.Equal("Party_5", server.LastRequest(StandInServer.JoinRoom).RoomName);
         Assert.Equal(Constants.GameType.TeamParty, SmartFoxConnection.LoggedInUser.CurrentGameType);
+        StartsWaitingForThePlayers(server);
     }
 
     // J43: with less energy than the chosen map costs, the party's play button says so and cannot be pressed.

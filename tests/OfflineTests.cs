@@ -21,7 +21,7 @@ public class OfflineTests : EngineTest
     [Fact]
     public void TheTutorialRunsItsStagesAndEndsInTheFirstBattle()
     {
-        var server = Battle.StartWithProfile("\"tutorialDone\":false", () => SceneManager.GetActiveScene().name == "Village" && TutorialController.Instance != null, botArmoury: true);
+        var server = Battle.StartWithProfile("\"tutorialDone\":false", () => SceneManager.GetActiveScene().name == "Village" && TutorialController.Instance != null);
         var tutorial = TutorialController.Instance;
         var hud = PlayerHUD.Instance;
         Assert.True(SmartFoxConnection.LoggedInUser.TutorialActive);
@@ -70,7 +70,7 @@ public class OfflineTests : EngineTest
     [Fact]
     public void TheTutorialIgnoresZoomBeforeItsStage()
     {
-        Battle.StartWithProfile("\"tutorialDone\":false", () => SceneManager.GetActiveScene().name == "Village" && TutorialController.Instance != null, botArmoury: true);
+        Battle.StartWithProfile("\"tutorialDone\":false", () => SceneManager.GetActiveScene().name == "Village" && TutorialController.Instance != null);
 
         PlayerHUD.Instance.OnActionButtonZoom();
         Engine.RunFrame();
@@ -81,7 +81,7 @@ public class OfflineTests : EngineTest
     /// <summary>A map loaded in a joined room without the server's battle logic: the game's local play with bots.</summary>
     static StandInServer StartLocalPlay()
     {
-        var server = Battle.StartWithProfile("", () => SceneManager.GetActiveScene().name == "MainMenu" && MainMenuController.Instance != null, botArmoury: true);
+        var server = TestGame.StartToMainMenu();
         SmartFoxConnection.Connection.Send(new Sfs2X.Requests.JoinRoomRequest("room_1"));
         SmartFoxConnection.LoggedInUser.CurrentGameRoomName = "room_1";
         SmartFoxConnection.LoggedInUser.RunningServerSideLogic = false;
@@ -166,7 +166,7 @@ public class OfflineTests : EngineTest
     [Fact]
     public void TheEnemyPositionCheckPutsABotOnEverySpawnPoint()
     {
-        var server = Battle.StartWithProfile("", () => SceneManager.GetActiveScene().name == "MainMenu" && MainMenuController.Instance != null, botArmoury: true);
+        var server = TestGame.StartToMainMenu();
         DebugSettings.Asset.EnemyPositionsTest = true;
         try
         {

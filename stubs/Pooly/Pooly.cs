@@ -85,6 +85,7 @@ namespace Ez.Pooly
                 return;
             clone.gameObject.SendMessage("OnDespawned");
             clone.gameObject.SetActive(false);
+            clone.SetParent(null);   // back to the pool, off its parent, as the real pool keeps its clones
             item.Despawned.Add(clone);
         }
 
