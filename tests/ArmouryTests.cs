@@ -263,7 +263,7 @@ public class ArmouryTests : EngineTest
         Assert.Equal("4 Timer/minutes. 59 Timer/seconds.", damage.WaitTimer.text);
         Engine.RunFor(2.05f);
         Assert.Equal("4 Timer/minutes. 57 Timer/seconds.", damage.WaitTimer.text);
-        Assert.Contains(UTNotifications.Manager.Instance.Scheduled, n => n.TriggerInSeconds == 300);
+        Assert.Contains(UTNotifications.Manager.Instance.Scheduled, n => n.TriggerInSeconds == 300 && n.Text == "Your Items/Weapons/Hunter upgrade has been delivered");
 
         damage.Purchase();
         Assert.Equal("Equipment/msg_confirm_speed_up", MainMenuController.Instance.ConfirmationDialog.QuestionMessage.text);

@@ -259,7 +259,7 @@ public class GameRoomTests : EngineTest
         Push(server, "gameInvitation", "{\"invitingUserName\": \"Rival\", \"gameType\": 2}");
         var dialog = Menu.ReceiveInvitationDialog;
         Assert.True(dialog.gameObject.activeSelf);
-        Assert.Equal("Battle/msg_invitation Battle/invite_duel", dialog.InviteText.text);
+        Assert.Equal("Rival invites you to Battle/invite_duel", dialog.InviteText.text);
 
         dialog.Accept();
         Assert.NotNull(server.LastRequest("acceptGameInvitation"));
@@ -281,7 +281,7 @@ public class GameRoomTests : EngineTest
         var server = Start();
         var dialog = Menu.ReceiveInvitationDialog;
         Push(server, "gameInvitation", "{\"invitingUserName\": \"Rival\", \"gameType\": 3}");
-        Assert.Equal("Battle/msg_invitation Battle/invite_party", dialog.InviteText.text);
+        Assert.Equal("Rival invites you to Battle/invite_party", dialog.InviteText.text);
         dialog.Decline();
         Assert.NotNull(server.LastRequest("declineInvitation"));
         Assert.False(dialog.gameObject.activeSelf);

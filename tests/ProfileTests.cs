@@ -118,6 +118,7 @@ public class ProfileTests : EngineTest
         var weapons = profile.WeaponsController;
         Assert.True(weapons.gameObject.activeInHierarchy);
         Assert.Equal(2, weapons.WeaponsScrollView.content.childCount);
+        Assert.Equal("Rifles: 2", weapons.WeaponsCountDisplay.text);
         Assert.StartsWith("Items/Weapons/Marksman ", weapons.Name.text);
         Assert.Equal("45", weapons.WeaponStats.TextKills.text);
         Assert.StartsWith("Items/Armor/helmet_1 ", weapons.HelmetStats.TextName.text);
@@ -350,6 +351,7 @@ public class ProfileTests : EngineTest
         var dialog = ComponentGetter.Instance.PanelReceiveGift;
 
         Assert.True(dialog.gameObject.activeInHierarchy);
+        Assert.Equal("A gift from Hawk", Control<Text>(dialog, "textFrom").text);
         Assert.Equal("300", Control<Text>(dialog, "textMoneyAmount").text);
         Assert.False(dialog.transform.Find("giftRubies").gameObject.activeSelf);
         Assert.Equal(1, Count(server, "clearGifts"));

@@ -150,7 +150,7 @@ public class RewardTests : EngineTest
         wheel.SpinWheel();
         var confirm = TestGame.Scene<ConfirmationDialog>();
         Assert.True(confirm.gameObject.activeSelf);
-        Assert.Equal("Main Menu/msg_confirm_pay_to_spin", confirm.QuestionMessage.text);
+        Assert.Equal("Spin the wheel for 10 diamonds?", confirm.QuestionMessage.text);
         confirm.OnConfirm();
         Engine.RunFor(2);
         Assert.False(wheel.ButtonSpin.interactable);
@@ -175,6 +175,7 @@ public class RewardTests : EngineTest
         var wheel = TestGame.Scene<WheelOfFortuneDialogController>();
         wheel.gameObject.SetActive(true);
         Assert.Equal("0", wheel.TextSpinRubiesCost.text);
+        Assert.Equal("Free spins: 1", wheel.TextFreeSpinsLeft.text);
 
         wheel.SpinWheel();
         Engine.RunFor(4);

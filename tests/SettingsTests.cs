@@ -27,8 +27,7 @@ public class SettingsTests : EngineTest
 
         Assert.Equal("Settings/player_id1001", settings.TextPlayerId.text);
         Assert.Equal(GameHost.Account.Email, Control<Text>(settings, "textEmail").text);
-        // No translation table ships, so the "%1 ms" term shows as itself once the reply came.
-        Assert.Equal("Settings/ping", settings.TextPing.text);
+        Assert.Matches(@"^\d+ ms$", settings.TextPing.text);
 
         settings.ToggleBlood.isOn = false;
         settings.LanguageDropdown.value = 1;
