@@ -432,8 +432,8 @@ public class MainMenuController : MonoBehaviour
     }
 
     /// <summary>
-    /// Makes every later profile reload redraw the header, and redraws it now for the reload the
-    /// caller has just received.
+    /// Makes every later profile reload redraw the header and rebuild the character model, and
+    /// does both now for the reload the caller has just received.
     /// </summary>
     public void SetupProfileReloadedCallback()
     {
@@ -445,6 +445,7 @@ public class MainMenuController : MonoBehaviour
     {
         UpdateCurrentUserInfo();
         UpdateResourcesDisplay();
+        UpdateCharacterModel();
     }
 
     private void UpdateUsersOnlineDisplay()

@@ -41,8 +41,11 @@ public class MainMenuTests : EngineTest
         Assert.Equal("5000", menu.MoneyText.text);
         Assert.Equal("50", menu.DiamondsText.text);
         Assert.Equal("30/30", menu.EnergyText.text);
-
         var switcher = MainMenuSwitcher.Instance;
+        var model = switcher.playerCharacter3D.GetComponent<MainMenuCharacterModel>();
+        Assert.Equal("body_1_mesh", model.MeshBody.sharedMesh.name);
+        Assert.Equal("Gun_MainMenu(Clone)", model.LeftDummyHand.transform.GetChild(0).name);
+
         switcher.OpenPanel(switcher.searchSquadPanel);
         Assert.True(switcher.searchSquadPanel.activeSelf);
         Assert.False(switcher.mainMenuPanel.activeSelf);
@@ -61,7 +64,7 @@ public class MainMenuTests : EngineTest
         Assert.True(Application.QuitRequested);
     }
 
-    // J07: money pushes and a profile update reach the header and its notification marker.
+    // J07: money pushes and a profile update reach the header, its notification marker and the character model.
     [Fact]
     public void ServerPushesUpdateTheHeaderAndTheNotificationMarker()
     {
@@ -76,9 +79,12 @@ public class MainMenuTests : EngineTest
         var profile = HostProfile();
         profile.PutBool("newSquadInvites", true);
         server.Reply("getProfileInfo", profile);
+        var model = MainMenuSwitcher.Instance.playerCharacter3D.GetComponent<MainMenuCharacterModel>();
+        model.MeshBody.sharedMesh = null;
         server.Push("profileUpdate", TestGame.Json("{}"));
         Engine.RunFrames(3);
         Assert.True(menu.NotificationsMarker.activeSelf);
+        Assert.Equal("body_1_mesh", model.MeshBody.sharedMesh.name);
     }
 
     // J07: entering after a login shows the terms to accept, the gifts received, the daily reward and the subscription's claim.
