@@ -107,6 +107,9 @@ public static partial class Scenes
         scene.Controller<MainMenuController>();
         scene.Controller<ComponentGetter>();
         scene.Controller<MainMenuSwitcher>();
+        // Dialogs that only the menu's buttons open (MainMenuSwitcher.OpenPanelWitoutClosingCurrent), hidden until then.
+        scene.Controller<WheelOfFortuneDialogController>();
+        scene.Controller<EnergyRechargeDialog>();
     }
 
     // Each group of menu screens adds its table entries and objects (Scenes.*.cs).

@@ -143,7 +143,7 @@ public class RewardTests : EngineTest
         var server = TestGame.StartToMainMenu();
         server.Reply("spinWheel", TestGame.Json("{\"success\":true,\"result\":3}"));
         var wheel = TestGame.Scene<WheelOfFortuneDialogController>();
-        wheel.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(wheel.gameObject);
         Assert.Equal("500", wheel.WheelSlotRewards[3].GetComponentInChildren<Text>().text);
         Assert.Equal("10", wheel.TextSpinRubiesCost.text);
 
@@ -173,7 +173,7 @@ public class RewardTests : EngineTest
         server.Reply("spinWheel", TestGame.Json("{\"success\":true,\"result\":1}"));
         SmartFoxConnection.LoggedInUser.FreeWheelSpins = 1;
         var wheel = TestGame.Scene<WheelOfFortuneDialogController>();
-        wheel.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(wheel.gameObject);
         Assert.Equal("0", wheel.TextSpinRubiesCost.text);
         Assert.Equal("Free spins: 1", wheel.TextFreeSpinsLeft.text);
 
@@ -193,7 +193,7 @@ public class RewardTests : EngineTest
         var server = TestGame.StartToMainMenu();
         SmartFoxConnection.LoggedInUser.Diamonds = 5;
         var wheel = TestGame.Scene<WheelOfFortuneDialogController>();
-        wheel.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(wheel.gameObject);
 
         wheel.SpinWheel();
         Engine.RunFrames(2);
@@ -212,7 +212,7 @@ public class RewardTests : EngineTest
         server.Reply("getSecondsToEnergyRecharge", TestGame.Json("{\"secondsLeft\":3725}"));
         SmartFoxConnection.LoggedInUser.Energy = 12;
         var dialog = TestGame.Scene<EnergyRechargeDialog>();
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
         Engine.RunFrames(2);
 
         Assert.Equal("12/30", dialog.TextCurrentEnergy.text);
@@ -234,13 +234,13 @@ public class RewardTests : EngineTest
         var server = TestGame.StartToMainMenu();
         var dialog = TestGame.Scene<EnergyRechargeDialog>();
         var adButton = dialog.transform.Find("buttonViewAd");
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
         Assert.True(dialog.TextEnergyAtMax.gameObject.activeSelf);
         Assert.False(adButton.gameObject.activeSelf);
-        dialog.gameObject.SetActive(false);
+        MainMenuSwitcher.Instance.BackStepMenu();
 
         SmartFoxConnection.LoggedInUser.Energy = 12;
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
         Assert.True(adButton.gameObject.activeSelf);
         dialog.OnViewAd();
         Engine.RunFrames(1);
@@ -257,7 +257,7 @@ public class RewardTests : EngineTest
         SmartFoxConnection.LoggedInUser.Energy = 12;
         SmartFoxConnection.LoggedInUser.Diamonds = 2;
         var dialog = TestGame.Scene<EnergyRechargeDialog>();
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
 
         dialog.OnPay();
         Engine.RunFrames(1);
