@@ -33,8 +33,8 @@ public static partial class Scenes
             return dialog;
         };
         t["DailyRewardsController.ButtonClaim"] = c => SceneFiller.Part(SceneFiller.Child(c.gameObject, "ButtonClaim"), typeof(Button)).gameObject;
-        // The missions panel shows the profile's daily missions, one row each (the made-up profile has two).
-        t["DailyMissionsController.DailyMissions"] = c => new List<DailyMissionEntry>(SceneFiller.Many(2,
+        // The missions panel shows the profile's daily missions, one row each (three, as the battle screen's list).
+        t["DailyMissionsController.DailyMissions"] = c => new List<DailyMissionEntry>(SceneFiller.Many(3,
             i => (DailyMissionEntry)scene.Add(SceneFiller.Child(c.gameObject, "Mission" + (i + 1)), typeof(DailyMissionEntry))));
         // The wheel: eight slots on a turning container, each filled with a reward icon.
         foreach (var kind in new[] { "Money", "Diamonds", "Boosters", "Accessory" })

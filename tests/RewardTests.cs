@@ -96,6 +96,7 @@ public class RewardTests : EngineTest
         Assert.Equal("Missions/kill_enemies (10/10)", missions[1].Description.text);
         Assert.True(missions[1].Completed.gameObject.activeSelf);
         Assert.False(missions[1].NotCompleted.gameObject.activeSelf);
+        Assert.Equal("Missions/perform_headshots (2/5)", missions[2].Description.text);
     }
 
     // J18: after a battle the menu asks which missions were completed and shows each in turn.
