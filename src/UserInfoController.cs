@@ -193,7 +193,8 @@ public class UserInfoController : MonoBehaviour
 
     public void UpdateUserInfo()
     {
-        // Both squad areas start hidden and are only reopened by the checks below.
+        // Both squad areas start hidden: the squad check below reopens the member area,
+        // DisplayPermittedActions the join request area.
         SquadMemberArea.SetActive(false);
         SquadRequestInviteArea.SetActive(false);
 
@@ -336,6 +337,13 @@ public class UserInfoController : MonoBehaviour
             && !userData.HasSquadInvite(SmartFoxConnection.LoggedInUser.Squad)
             && !userData.HasSquadRequest(SmartFoxConnection.LoggedInUser.Squad));
         ButtonInviteToSquad.gameObject.SetActive(canInviteToSquad);
+
+        // A player who asked to join the viewer's squad gets the request area, where ButtonInvite
+        // accepts and ButtonRejectRequest rejects; the viewer needs the rank that inviting needs.
+        var canAnswerJoinRequest = SmartFoxConnection.LoggedInUser.SquadRank >= Constants.SQUAD_RANK_VICE_COMMANDER
+            && userData.HasSquadRequest(SmartFoxConnection.LoggedInUser.Squad);
+        SquadRequestInviteArea.SetActive(canAnswerJoinRequest);
+        RequestInviteStatusText.text = canAnswerJoinRequest ? LocalizationManager.GetTranslation("Profile/squad_join_request") : "";
     }
 
     public void ViewRankInfo()

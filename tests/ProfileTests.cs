@@ -160,6 +160,7 @@ public class ProfileTests : EngineTest
         var profile = ShowProfile(server, 2002);
         // Hawk is in a squad, so the invite is offered only to a squadless player.
         Assert.False(profile.ButtonInviteToSquad.gameObject.activeSelf);
+        Assert.False(profile.SquadRequestInviteArea.activeSelf);
         server.Reply("changeFriendStatus", TestGame.Json("""{"success": true}"""));
         server.Reply("getProfileInfo", Profile("""{"squad": 5, "squadName": "Foxes", "squadRank": 4, "squadMembers": 3, "friends": [2002]}"""));
 
@@ -196,6 +197,8 @@ public class ProfileTests : EngineTest
         MainMenuController.Instance.DisplayUserInfoPanel(2002);
         Engine.RunFrames(2);
         var profile = TestGame.Scene<UserInfoController>();
+        Assert.True(profile.SquadRequestInviteArea.activeSelf);
+        Assert.Equal("Profile/squad_join_request", profile.RequestInviteStatusText.text);
         server.Reply("acceptJoinRequest", TestGame.Json("""{"success": true}"""));
         server.Reply("rejectJoinRequest", TestGame.Json("""{"success": true}"""));
 
