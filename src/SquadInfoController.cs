@@ -129,12 +129,10 @@ public partial class SquadInfoController : MonoBehaviour
         this.ButtonBattle.gameObject.SetActive(false);
         this.ButtonLeave.gameObject.SetActive(false);
         this.ButtonEdit.gameObject.SetActive(false);
-        // Join is offered to a viewer outside any squad, only while the squad has room, and only
-        // when no invite is pending. With a pending invite, Join stays hidden here even though its
-        // label is set below.
+        // Join is offered to a viewer outside any squad, only while the squad has room. With a
+        // pending invite it accepts the invite (its label is set below).
         if (!SmartFoxConnection.LoggedInUser.IsSquadMember() 
-            && squadData.MembersCount < squadData.MaxMembers
-            && !SmartFoxConnection.LoggedInUser.HasSquadInvite(this.squadData.SquadId))
+            && squadData.MembersCount < squadData.MaxMembers)
         {
             this.ButtonJoin.gameObject.SetActive(true);
         }

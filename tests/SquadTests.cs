@@ -218,6 +218,30 @@ public class SquadTests : EngineTest
         Assert.Equal(1, Count(server, "requestJoinSquad"));
     }
 
+    // J33: with an invite pending, even a closed squad's page offers Join as accept-invite; it asks, then sends acceptInvite.
+    [Fact]
+    public void APendingInviteIsAcceptedFromTheSquadsPage()
+    {
+        var server = TestGame.StartToMainMenu();
+        ReplyProfile(server, p => p.PutSFSArray("squadInvites", TestGame.Json("{\"i\": [{\"squadId\": 7, \"userId\": 1002, \"emblemId\": 2, \"squadName\": \"Wolves\", \"squadScore\": 1200}]}").GetSFSArray("i")));
+        MainMenuServerConnector.Instance.ReloadProfileInfo();
+        Engine.RunFrames(3);
+        var squad = OpenSquad(server, Wolves(type: 3));
+        Assert.True(squad.ButtonJoin.gameObject.activeSelf);
+        Assert.Equal("Squad/btn_accept_invite", Label(squad.ButtonJoin));
+        server.Reply("acceptInvite", Ok);
+        ReplyProfile(server, p => InWolves(p, 1));
+        server.Reply("getSquadInfo", Wolves(type: 3, playerRank: 1));
+
+        squad.OnJoin();
+        Assert.Equal("Squad/msg_confirm_join", Confirmation.QuestionMessage.text);
+        Confirmation.OnConfirm();
+        Engine.RunFrames(6);
+
+        Assert.Equal(7, server.LastRequest("acceptInvite").Params.GetInt("squadId"));
+        Assert.True(squad.ButtonBattle.gameObject.activeSelf);
+    }
+
     // J33: a member leaves after confirming; the profile reload and redraw offer Join again.
     [Fact]
     public void LeavingTheSquadAsksThenOffersJoinAgain()
