@@ -17,7 +17,7 @@ public class FriendsController : MonoBehaviour {
 		// adding to it.
 		Utils.RemoveChildrenFromTransform(ScrollRectFriends.content);
 		MainMenuServerConnector.Instance.GetFriendRankings(delegate(ISFSObject response) {
-			ISFSArray sfsUsers = response.GetSFSArray("users");
+			ISFSArray sfsUsers = response.GetSFSArray("playerRankings");
 			foreach(ISFSObject sfsFriend in sfsUsers) {
 				GameObject entry = Instantiate(PrefabFriendEntry, ScrollRectFriends.content);
 				entry.GetComponent<FriendEntry>().DisplayFriendData(sfsFriend);

@@ -280,15 +280,15 @@ public class ChatEventTests : EngineTest
         var server = TestGame.StartToMainMenu();
         const string ranking = "[{\"id\": 1002, \"ranking\": 1, \"rank\": 3, \"avatarId\": 2, \"name\": \"Ghost\", \"squadName\": \"Wolves\", \"score\": 900, \"isOnline\": true, \"flagId\": 3}, " +
             "{\"id\": 1001, \"ranking\": 2, \"rank\": 2, \"avatarId\": 1, \"name\": \"Sniper\", \"squadName\": \"\", \"score\": 250, \"isOnline\": true, \"flagId\": 1}]";
-        server.Reply("getFriendRankings", TestGame.Json("{\"users\": [{\"id\": 1002, \"name\": \"Ghost\", \"squadName\": \"Wolves\", \"avatarId\": 2, \"rank\": 3}], \"playerRankings\": " + ranking + "}"));
+        server.Reply("getFriendRankings", TestGame.Json("{\"playerRankings\": " + ranking + "}"));
         server.Reply("getPlayerRankings", TestGame.Json("{\"playerRankings\": " + ranking + "}"));
 
         var friends = TestGame.Scene<FriendsController>();
         friends.gameObject.SetActive(true);
         Engine.RunFrames(3);
-        var friend = friends.ScrollRectFriends.content.GetComponentsInChildren<FriendEntry>().Single();
-        Assert.Equal("<color=#0BC8F9FF>[Wolves]</color> Ghost", friend.TextUsername.text);
-        Assert.Equal("avatar_2", friend.ImageAvatar.sprite.name);
+        var friendRows = friends.ScrollRectFriends.content.GetComponentsInChildren<FriendEntry>();
+        Assert.Equal(new[] { "<color=#0BC8F9FF>[Wolves]</color> Ghost", "Sniper" }, friendRows.Select(f => f.TextUsername.text));
+        Assert.Equal("avatar_2", friendRows[0].ImageAvatar.sprite.name);
 
         var friendRanking = TestGame.Scene<FriendRankingController>();
         friendRanking.gameObject.SetActive(true);
