@@ -118,6 +118,7 @@ public class ProfileTests : EngineTest
         var weapons = profile.WeaponsController;
         Assert.True(weapons.gameObject.activeInHierarchy);
         Assert.Equal(2, weapons.WeaponsScrollView.content.childCount);
+        Assert.Equal("Rifles: 2", weapons.WeaponsCountDisplay.text);
         Assert.StartsWith("Items/Weapons/Marksman ", weapons.Name.text);
         Assert.Equal("45", weapons.WeaponStats.TextKills.text);
         Assert.StartsWith("Items/Armor/helmet_1 ", weapons.HelmetStats.TextName.text);
@@ -159,6 +160,7 @@ public class ProfileTests : EngineTest
         var profile = ShowProfile(server, 2002);
         // Hawk is in a squad, so the invite is offered only to a squadless player.
         Assert.False(profile.ButtonInviteToSquad.gameObject.activeSelf);
+        Assert.False(profile.SquadRequestInviteArea.activeSelf);
         server.Reply("changeFriendStatus", TestGame.Json("""{"success": true}"""));
         server.Reply("getProfileInfo", Profile("""{"squad": 5, "squadName": "Foxes", "squadRank": 4, "squadMembers": 3, "friends": [2002]}"""));
 
@@ -195,6 +197,8 @@ public class ProfileTests : EngineTest
         MainMenuController.Instance.DisplayUserInfoPanel(2002);
         Engine.RunFrames(2);
         var profile = TestGame.Scene<UserInfoController>();
+        Assert.True(profile.SquadRequestInviteArea.activeSelf);
+        Assert.Equal("Profile/squad_join_request", profile.RequestInviteStatusText.text);
         server.Reply("acceptJoinRequest", TestGame.Json("""{"success": true}"""));
         server.Reply("rejectJoinRequest", TestGame.Json("""{"success": true}"""));
 
@@ -350,6 +354,7 @@ public class ProfileTests : EngineTest
         var dialog = ComponentGetter.Instance.PanelReceiveGift;
 
         Assert.True(dialog.gameObject.activeInHierarchy);
+        Assert.Equal("A gift from Hawk", Control<Text>(dialog, "textFrom").text);
         Assert.Equal("300", Control<Text>(dialog, "textMoneyAmount").text);
         Assert.False(dialog.transform.Find("giftRubies").gameObject.activeSelf);
         Assert.Equal(1, Count(server, "clearGifts"));

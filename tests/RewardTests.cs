@@ -96,6 +96,7 @@ public class RewardTests : EngineTest
         Assert.Equal("Missions/kill_enemies (10/10)", missions[1].Description.text);
         Assert.True(missions[1].Completed.gameObject.activeSelf);
         Assert.False(missions[1].NotCompleted.gameObject.activeSelf);
+        Assert.Equal("Missions/perform_headshots (2/5)", missions[2].Description.text);
     }
 
     // J18: after a battle the menu asks which missions were completed and shows each in turn.
@@ -130,14 +131,14 @@ public class RewardTests : EngineTest
         var server = TestGame.StartToMainMenu();
         server.Reply("spinWheel", TestGame.Json("{\"success\":true,\"result\":3}"));
         var wheel = TestGame.Scene<WheelOfFortuneDialogController>();
-        wheel.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(wheel.gameObject);
         Assert.Equal("500", wheel.WheelSlotRewards[3].GetComponentInChildren<Text>().text);
         Assert.Equal("10", wheel.TextSpinRubiesCost.text);
 
         wheel.SpinWheel();
         var confirm = TestGame.Scene<ConfirmationDialog>();
         Assert.True(confirm.gameObject.activeSelf);
-        Assert.Equal("Main Menu/msg_confirm_pay_to_spin", confirm.QuestionMessage.text);
+        Assert.Equal("Spin the wheel for 10 diamonds?", confirm.QuestionMessage.text);
         confirm.OnConfirm();
         Engine.RunFor(2);
         Assert.False(wheel.ButtonSpin.interactable);
@@ -160,8 +161,9 @@ public class RewardTests : EngineTest
         server.Reply("spinWheel", TestGame.Json("{\"success\":true,\"result\":1}"));
         SmartFoxConnection.LoggedInUser.FreeWheelSpins = 1;
         var wheel = TestGame.Scene<WheelOfFortuneDialogController>();
-        wheel.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(wheel.gameObject);
         Assert.Equal("0", wheel.TextSpinRubiesCost.text);
+        Assert.Equal("Free spins: 1", wheel.TextFreeSpinsLeft.text);
 
         wheel.SpinWheel();
         Engine.RunFor(4);
@@ -179,7 +181,7 @@ public class RewardTests : EngineTest
         var server = TestGame.StartToMainMenu();
         SmartFoxConnection.LoggedInUser.Diamonds = 5;
         var wheel = TestGame.Scene<WheelOfFortuneDialogController>();
-        wheel.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(wheel.gameObject);
 
         wheel.SpinWheel();
         Engine.RunFrames(2);
@@ -198,7 +200,7 @@ public class RewardTests : EngineTest
         server.Reply("getSecondsToEnergyRecharge", TestGame.Json("{\"secondsLeft\":3725}"));
         SmartFoxConnection.LoggedInUser.Energy = 12;
         var dialog = TestGame.Scene<EnergyRechargeDialog>();
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
         Engine.RunFrames(2);
 
         Assert.Equal("12/30", dialog.TextCurrentEnergy.text);
@@ -220,13 +222,13 @@ public class RewardTests : EngineTest
         var server = TestGame.StartToMainMenu();
         var dialog = TestGame.Scene<EnergyRechargeDialog>();
         var adButton = dialog.transform.Find("buttonViewAd");
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
         Assert.True(dialog.TextEnergyAtMax.gameObject.activeSelf);
         Assert.False(adButton.gameObject.activeSelf);
-        dialog.gameObject.SetActive(false);
+        MainMenuSwitcher.Instance.BackStepMenu();
 
         SmartFoxConnection.LoggedInUser.Energy = 12;
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
         Assert.True(adButton.gameObject.activeSelf);
         dialog.OnViewAd();
         Engine.RunFrames(1);
@@ -243,7 +245,7 @@ public class RewardTests : EngineTest
         SmartFoxConnection.LoggedInUser.Energy = 12;
         SmartFoxConnection.LoggedInUser.Diamonds = 2;
         var dialog = TestGame.Scene<EnergyRechargeDialog>();
-        dialog.gameObject.SetActive(true);
+        MainMenuSwitcher.Instance.OpenPanelWitoutClosingCurrent(dialog.gameObject);
 
         dialog.OnPay();
         Engine.RunFrames(1);
