@@ -32,6 +32,10 @@ public static partial class Scenes
         };
         t["UserInfoController.Avatar"] = c => DialogAvatar(c.gameObject, "Avatar");
         t["UserInfoController.ButtonFriendUnfriend"] = c => DialogButton(c.gameObject, "ButtonFriendUnfriend");
+        // The join request's status and its accept and reject buttons stand in the request area.
+        t["UserInfoController.RequestInviteStatusText"] = c => SceneFiller.Part(SceneFiller.Child(((UserInfoController)c).SquadRequestInviteArea, "RequestInviteStatusText"), typeof(Text));
+        t["UserInfoController.ButtonInvite"] = c => DialogButton(((UserInfoController)c).SquadRequestInviteArea, "ButtonInvite");
+        t["UserInfoController.ButtonRejectRequest"] = c => DialogButton(((UserInfoController)c).SquadRequestInviteArea, "ButtonRejectRequest");
         t["UserInfoController.SingleEventAwards"] = c => DialogGroup<UserInfoController.EventAwardsDisplay>(c, "SingleEventAwards");
         t["UserInfoController.SquadEventAwards"] = c => DialogGroup<UserInfoController.EventAwardsDisplay>(c, "SquadEventAwards");
         t["UserInfoController.PlayerBattleEntryPrefab"] = _ => scene.Prefab("PlayerBattleEntry", typeof(PlayerBattleEntry));

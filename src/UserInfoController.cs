@@ -343,7 +343,7 @@ public class UserInfoController : MonoBehaviour
         var canAnswerJoinRequest = SmartFoxConnection.LoggedInUser.SquadRank >= Constants.SQUAD_RANK_VICE_COMMANDER
             && userData.HasSquadRequest(SmartFoxConnection.LoggedInUser.Squad);
         SquadRequestInviteArea.SetActive(canAnswerJoinRequest);
-        RequestInviteStatusText.text = canAnswerJoinRequest ? LocalizationManager.GetTranslation("Profile/squad_join_request") : "";
+        RequestInviteStatusText.text = LocalizationManager.GetTranslation("Main Menu/join_request_awaiting_approval");
     }
 
     public void ViewRankInfo()

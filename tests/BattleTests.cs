@@ -505,7 +505,7 @@ public class BattleTests : EngineTest
         Engine.RunFrame();
         Assert.False(health.gameObject.activeSelf);
         Assert.Contains("ingame_collect_powerup", DarkTonic.MasterAudio.MasterAudio.PlayedSounds);
-        Assert.Equal("Ingame/msg_powerup", PlayerHUD.Instance.messagesContainer.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Assert.Equal("Sniper picked up Ingame/powerup_medikit", PlayerHUD.Instance.messagesContainer.GetComponentInChildren<UnityEngine.UI.Text>().text);
 
         server.Push("powerupDespawned", TestGame.Json("{\"spawnId\":1}"));
         Engine.RunFor(1f);

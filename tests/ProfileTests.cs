@@ -197,8 +197,8 @@ public class ProfileTests : EngineTest
         MainMenuController.Instance.DisplayUserInfoPanel(2002);
         Engine.RunFrames(2);
         var profile = TestGame.Scene<UserInfoController>();
-        Assert.True(profile.SquadRequestInviteArea.activeSelf);
-        Assert.Equal("Profile/squad_join_request", profile.RequestInviteStatusText.text);
+        Assert.True(profile.ButtonInvite.gameObject.activeInHierarchy && profile.ButtonRejectRequest.gameObject.activeInHierarchy);
+        Assert.Equal("Main Menu/join_request_awaiting_approval", profile.RequestInviteStatusText.text);
         server.Reply("acceptJoinRequest", TestGame.Json("""{"success": true}"""));
         server.Reply("rejectJoinRequest", TestGame.Json("""{"success": true}"""));
 
