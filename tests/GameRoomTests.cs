@@ -14,8 +14,6 @@ public class GameRoomTests : EngineTest
     /// <summary>The map panel's shown tiles, after a SelectMap opened it.</summary>
     static GameRoomMapSelector[] MapTiles() { return ComponentGetter.Instance.PanelSelectMap.GetComponentsInChildren<GameRoomMapSelector>(); }
 
-    static StandInServer Start() { return TestGame.StartToMainMenu(); }
-
     /// <summary>The room's start: the battle waits for the other players until the server's gameReady.</summary>
     static void StartsWaitingForThePlayers(StandInServer server)
     {
@@ -31,7 +29,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void FightModeFindsAGameOnTheChosenMapAndLoadsItsScene()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         server.Reply("createOrFindGame", TestGame.Json("{\"openRoom\": \"Game_7\", \"gameType\": 1}"));
         Switcher.OpenPanel(Switcher.selectFightModePanel);
         Menu.FindGame((int)Constants.GameType.TeamBattle);
@@ -64,7 +62,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void AMapAboveThePlayersEnergyOrLevelIsNotPlayed()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         SmartFoxConnection.LoggedInUser.Energy = 1;
         Switcher.OpenPanel(Switcher.selectFightModePanel);
         Menu.FindGame((int)Constants.GameType.Deathmatch);
@@ -103,7 +101,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void DuelOwnerInvitesPicksAMapAndPlays()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         Switcher.OpenPanel(Switcher.duelGameRoomPanel);
         var duel = Menu.DuelDialog;
         Assert.False(duel.OwnerSlot.ButtonPlay.gameObject.activeSelf);
@@ -147,7 +145,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void ADeclinedDuelInvitationIsToldAndTheDeclineTimeoutBlocksInviting()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         Switcher.OpenPanel(Switcher.duelGameRoomPanel);
         var duel = Menu.DuelDialog;
         OpenInviteDialog(server, duel.InvitePlayer).Invite();
@@ -170,7 +168,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void TheGuestLeavingEmptiesTheDuelSeatAndTheRoomClosingReturnsToTheMenu()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         Switcher.OpenPanel(Switcher.duelGameRoomPanel);
         var duel = Menu.DuelDialog;
         OpenInviteDialog(server, duel.InvitePlayer).Invite();
@@ -190,7 +188,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void PartyOwnerSeatsAPlayerChoosesTypeAndMapAndPlays()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         Switcher.OpenPanel(Switcher.partyGameRoomPanel);
         var party = Menu.PartyDialog;
         Assert.False(party.UserSlots[0].ButtonPlay.gameObject.activeSelf);
@@ -226,7 +224,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void PartyPlayButtonSaysNoEnergyForAMapThePlayerCannotAfford()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         SmartFoxConnection.LoggedInUser.Energy = 1;
         Switcher.OpenPanel(Switcher.partyGameRoomPanel);
         var party = Menu.PartyDialog;
@@ -244,7 +242,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void PartyGuestRoomFollowsTheOwnersChangesAndLeavingPlayers()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         Push(server, "playerEnterGameRoom", "{\"gameType\": 3, \"map\": 0, \"invitingPlayer\": " + Player(2001, "Host") +
             ", \"otherPlayers\": [" + Player(1001, "Sniper") + ", " + Rival + "]}");
         var party = Menu.PartyDialog;
@@ -267,7 +265,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void AcceptingADuelInvitationOpensTheInvitersRoom()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         Push(server, "gameInvitation", "{\"invitingUserName\": \"Rival\", \"gameType\": 2}");
         var dialog = Menu.ReceiveInvitationDialog;
         Assert.True(dialog.gameObject.activeSelf);
@@ -290,7 +288,7 @@ public class GameRoomTests : EngineTest
     [Fact]
     public void DecliningOrLosingAnInvitationClosesIt()
     {
-        var server = Start();
+        var server = TestGame.StartToMainMenu();
         var dialog = Menu.ReceiveInvitationDialog;
         Push(server, "gameInvitation", "{\"invitingUserName\": \"Rival\", \"gameType\": 3}");
         Assert.Equal("Rival invites you to Battle/invite_party", dialog.InviteText.text);
