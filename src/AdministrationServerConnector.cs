@@ -40,6 +40,7 @@ public class AdministrationServerConnector : MonoBehaviour
         // CONNECTION and LOGIN events.
         sfs.AddEventListener(SFSEvent.CONNECTION, OnConnection);
         sfs.AddEventListener(SFSEvent.LOGIN, OnLogin);
+        sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
     }
 
     // Update is called once per frame
@@ -95,6 +96,18 @@ public class AdministrationServerConnector : MonoBehaviour
     private void OnLogin(BaseEvent evt)
     {
         Debug.Log("Logged in as admin");
+    }
+
+    private void OnExtensionResponse(BaseEvent evt)
+    {
+        string cmd = (string)evt.Params["cmd"];
+        ISFSObject parameters = (SFSObject)evt.Params["params"];
+
+        // Replies to commands sent without waiting have no callback and are left alone.
+        if (responseHandler.HasResponseCallback(cmd))
+        {
+            responseHandler.HandleResponse(cmd, parameters);
+        }
     }
 
     /// <summary>
