@@ -202,12 +202,10 @@ public class AuthorizationController : MonoBehaviour
 			"невозможен, пароль для нее был сброшен.");
 
 		// Configuring the keys to catch the server's callbacks, to be activated accordingly
-		// (removed first: a refused login brings the sign-in back here on the same connection)
+		// (all removed first: a refused login brings the sign-in back here on the same connection,
+		// and a failed reconnect hands on a connection that still carries the earlier scene's listeners)
 
-		sfs.RemoveEventListener(SFSEvent.CONNECTION, OnConnection);
-		sfs.RemoveEventListener(SFSEvent.LOGIN, OnLogin);
-		sfs.RemoveEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
-		sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
+		sfs.RemoveAllEventListeners();
 		sfs.AddEventListener(SFSEvent.CONNECTION, OnConnection);
 		sfs.AddEventListener(SFSEvent.LOGIN, OnLogin);
 		sfs.AddEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);

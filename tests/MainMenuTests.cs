@@ -184,6 +184,16 @@ public class MainMenuTests : EngineTest
         var shown = panel();
         Engine.RunFor(1);
         Assert.True(shown && shown.activeSelf);
+
+        // The server comes back and the sign-in starts again on the same run: the menu's listeners must not answer too.
+        server.Start();
+        int since = server.Requests.Count;
+        TestGame.Load("Authorization");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MainMenuController.Instance != null, 10));
+        Engine.RunFrames(3);
+        var sent = server.Requests.Skip(since).Select(r => r.Command).ToList();
+        Assert.Single(sent, StandInServer.Login);
+        Assert.Single(sent, "startSession");
     }
 
     // J05: logging out tells the server to forget the device and returns to Authorization without the saved account.
