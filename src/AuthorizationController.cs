@@ -102,7 +102,8 @@ public class AuthorizationController : MonoBehaviour
 
 	void signInToGooglePlay()
 	{
-		GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished);
+		// Without a scheduler the continuation would run on the thread pool; it calls PlayerPrefs and SmartFox, so it runs on the main thread.
+		GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	#endregion

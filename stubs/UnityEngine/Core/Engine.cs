@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -85,11 +86,15 @@ namespace UnityEngine
         // ---- frames ----
 
         /// <summary>Runs one frame on the main thread's task scheduler, so that task continuations a script
-        /// schedules come back to the frame loop, as Unity's main-thread context does.</summary>
+        /// schedules come back to the frame loop, as Unity's main-thread context does; the frame also has
+        /// that context as its SynchronizationContext (TaskScheduler.FromCurrentSynchronizationContext).</summary>
         public static void RunFrame()
         {
             var frame = new Task(Frame);
-            frame.RunSynchronously(MainThread.Instance);
+            var outside = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(MainThreadContext.Instance);
+            try { frame.RunSynchronously(MainThread.Instance); }
+            finally { SynchronizationContext.SetSynchronizationContext(outside); }
             if (frame.IsFaulted) ExceptionDispatchInfo.Capture(frame.Exception.InnerException).Throw();
         }
 
@@ -134,6 +139,14 @@ namespace UnityEngine
                 lock (queue) { due = queue.ToArray(); queue.Clear(); }
                 foreach (var task in due) TryExecuteTask(task);
             }
+        }
+
+        /// <summary>Posts to the main thread's queue, run at the start of the next frame.</summary>
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            public static readonly MainThreadContext Instance = new MainThreadContext();
+
+            public override void Post(SendOrPostCallback d, object state) { new Task(() => d(state)).Start(MainThread.Instance); }
         }
 
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
