@@ -339,6 +339,8 @@ public class LoggedInUserData {
     /// </summary>
     public void SpendEquippedAccessories() {
         foreach (UserAccessory accessory in ActiveWeaponAccessories) {
+            // An equipped id the player holds no entry for is null here, as in the ability loops.
+            if (accessory == null) continue;
             accessory.Count -= 1;
             if (accessory.Count <= 0) {
                 switch (accessory.Slot) {

@@ -1479,6 +1479,8 @@ public class PlayerHUD : MonoBehaviour
 
         foreach (var accessory in weaponAccessories)
         {
+            // A fitted id the player holds no entry for is null, and shows nothing.
+            if (accessory == null) continue;
             // Shows what will remain after this round. One of each equipped accessory is taken by
             // SpendEquippedAccessories in StartReplay. Example: Count 3 shows 2.
             int amount = accessory.Count - 1;

@@ -555,6 +555,20 @@ public class BattleTests : EngineTest
         Assert.Equal(2, SmartFoxConnection.LoggedInUser.ActiveWeaponAccessories.Single(a => a.Slot == Constants.AccessorySlot.Charm).Count);
     }
 
+    // J54: a fitted charm the inventory holds no entry for is passed over when the round ends and when a replay spends the accessories.
+    [Fact]
+    public void AFittedCharmWithNoInventoryEntryIsPassedOverAtTheRoundsEnd()
+    {
+        var server = Battle.Start(profile: "\"accessories\":[{\"accessorySlot\":1,\"accessoryId\":1,\"active\":true,\"count\":10}]");
+        server.Push("gameEnd", TestGame.Json(Battle.BattleStats));
+        Engine.RunFrames(2);
+        Assert.True(PlayerHUD.Instance.RoundOverPanel.activeSelf);
+
+        server.Push("startReplay", TestGame.Json("{}"));
+        Engine.RunFrames(2);
+        Assert.Equal(9, SmartFoxConnection.LoggedInUser.GetAccessoryById(Constants.AccessorySlot.Bullets, 1).Count);
+    }
+
     // J54: Finish leaves the room for the main menu, which shows the battle's stats; closing them goes on to the rank
     // gained (its rewards), then the level gained (its reward), then the daily missions the server reports completed.
     [Fact]
