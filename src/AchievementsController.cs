@@ -126,7 +126,8 @@ public class AchievementsController : MonoBehaviour {
     }
 
     private void DisplayAchievementsUnlocked() {
-        int obtainedCount = SmartFoxConnection.LoggedInUser.AchievementsObtained;
+        // Another user's list is opened from their profile, which holds their count.
+        int obtainedCount = userId == SmartFoxConnection.LoggedInUser.UserId ? SmartFoxConnection.LoggedInUser.AchievementsObtained : menuController.UserInfo.userData.AchievementsObtained;
         int totalCount = SmartFoxConnection.ServerData.GetNonVipAchievementsCount();
         TextAchievementsUnlocked.text = obtainedCount + "/" + totalCount;
         // If no non-VIP achievements exist, the total is zero and the fill becomes NaN or

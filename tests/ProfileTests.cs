@@ -448,7 +448,7 @@ public class ProfileTests : EngineTest
         Assert.Equal(2, Count(server, "getAchievements"));
     }
 
-    // J16: another player's achievements show the reached stages without a claim button, and no VIP tab.
+    // J16: another player's achievements show their count and reached stages without a claim button, and no VIP tab.
     [Fact]
     public void OtherPlayersAchievementsCannotBeClaimed()
     {
@@ -456,6 +456,7 @@ public class ProfileTests : EngineTest
         var list = ShowAchievements(server, 2002);
 
         Assert.Equal(2002, server.LastRequest("getAchievements").Params.GetInt("userId"));
+        Assert.Equal("3/3", list.TextAchievementsUnlocked.text);
         var first = list.AchievementsScrollView.content.GetChild(0).GetComponent<AchievementEntry>();
         Assert.False(first.CanClaim);
         Assert.Equal("10 / 10", first.ProgressText.text);
