@@ -167,9 +167,9 @@ public class WheelOfFortuneDialogController : MonoBehaviour
             int resultSlotId = sfsObject.GetInt("result");
             Debug.Log("Spin result: " + resultSlotId);
             // The target is absolute: six full turns plus the slot offset, for example slot 3
-            // gives -(2160 + 135) = -2295 degrees. The 600 is a speed in degrees per second, not a
-            // duration.
-            SlotsContainer.transform.DORotate(new Vector3(0, 0, -(360f * 6f + slotAngle * resultSlotId)), 600, RotateMode.Fast).SetSpeedBased().SetRelative(false).OnComplete(() => 
+            // gives -(2160 + 135) = -2295 degrees; FastBeyond360 keeps the full turns. The 600 is a
+            // speed in degrees per second, not a duration.
+            SlotsContainer.transform.DORotate(new Vector3(0, 0, -(360f * 6f + slotAngle * resultSlotId)), 600, RotateMode.FastBeyond360).SetSpeedBased().SetRelative(false).OnComplete(() => 
             {
                 DisplayPrizeAnimation(resultSlotId, RestoreInteractivity);
             });

@@ -140,11 +140,14 @@ public class RewardTests : EngineTest
         Assert.True(confirm.gameObject.activeSelf);
         Assert.Equal("Spin the wheel for 10 diamonds?", confirm.QuestionMessage.text);
         confirm.OnConfirm();
+        float spun = Time.time;
         Engine.RunFor(2);
         Assert.False(wheel.ButtonSpin.interactable);
 
         var prize = wheel.WheelSlotRewards[3].GetComponentInChildren<Image>().transform;
         Assert.True(Engine.RunUntil(() => prize.localScale.x > 1.4f, 5));
+        // Six full turns and three slots, 2295 degrees at 600 a second, take 3.8 s before the prize pulses.
+        Assert.True(Time.time - spun > 3.8f);
         Engine.RunFor(1);
         Assert.NotNull(server.LastRequest("spinWheel"));
         Assert.Equal(360f - 3 * 45f, wheel.SlotsContainer.transform.localEulerAngles.z, 1);
@@ -166,7 +169,7 @@ public class RewardTests : EngineTest
         Assert.Equal("Free spins: 1", wheel.TextFreeSpinsLeft.text);
 
         wheel.SpinWheel();
-        Engine.RunFor(4);
+        Engine.RunFor(5);
 
         Assert.False(TestGame.Scene<ConfirmationDialog>().gameObject.activeSelf);
         Assert.NotNull(server.LastRequest("spinWheel"));

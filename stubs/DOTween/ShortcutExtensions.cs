@@ -34,7 +34,7 @@ namespace DG.Tweening
 
         public static TweenerCore<Vector3> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
-            return Tweens.RotationTween(target, () => target.rotation, q => target.rotation = q, endValue, duration);
+            return Tweens.RotationTween(target, () => target.rotation, q => target.rotation = q, endValue, duration, mode);
         }
 
         public static TweenerCore<Vector3> DOLocalRotate(this Transform target, Vector3 endValue, float duration)

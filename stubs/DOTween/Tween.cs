@@ -10,8 +10,8 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo }
 
-    /// <summary>Fast: the rotation takes the shortest way, never more than 360 degrees.</summary>
-    public enum RotateMode { Fast }
+    /// <summary>Fast: the rotation takes the shortest way, never more than 360 degrees; FastBeyond360: full turns are kept.</summary>
+    public enum RotateMode { Fast, FastBeyond360 }
 
     public enum ScrambleMode { None, Numerals }
 

@@ -27,13 +27,15 @@ namespace DG.Tweening
         }
 
         /// <summary>A rotation tweened through its Euler angles. Fast mode takes each angle's short way as DOTween does: an end above 360
-        /// is taken modulo 360, then a turn beyond 180 degrees goes the other way round; a negative end is not wrapped (-2295 from 0 turns -1935).</summary>
-        internal static TweenerCore<Vector3> RotationTween(object target, DOGetter<Quaternion> getter, DOSetter<Quaternion> setter, Vector3 endValue, float duration)
+        /// is taken modulo 360, then a turn beyond 180 degrees goes the other way round; a negative end is not wrapped (-2295 from 0 turns -1935).
+        /// FastBeyond360 turns straight to the end angles, full turns included (-2295 from 0 turns -2295).</summary>
+        internal static TweenerCore<Vector3> RotationTween(object target, DOGetter<Quaternion> getter, DOSetter<Quaternion> setter, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             TweenerCore<Vector3> t = null;
             t = VectorTween(target, () => getter().eulerAngles, v => setter(Quaternion.Euler(v)), endValue, duration);
             t.endFrom = start => t.isRelative
                 ? start + endValue
+                : mode == RotateMode.FastBeyond360 ? endValue
                 : start + new Vector3(FastTurn(start.x, endValue.x), FastTurn(start.y, endValue.y), FastTurn(start.z, endValue.z));
             return t;
         }
