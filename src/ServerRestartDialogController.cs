@@ -25,6 +25,8 @@ public class ServerRestartDialogController: MonoBehaviour
         // the server restart timestamp.
         double currServerTimestampMs = System.DateTime.UtcNow.Subtract(new DateTime(1970,1,1)).TotalMilliseconds;
         secondsToRestart = (SmartFoxConnection.ServerData.ServerRestartTimestamp - currServerTimestampMs) / 1000;
+        // Disabling the component alone leaves its countdown running, so it is stopped before a new one starts.
+        StopAllCoroutines();
         StartCoroutine(TimerCoroutine());
     }
     

@@ -212,7 +212,7 @@ public class MainMenuTests : EngineTest
         Assert.False(PlayerPrefs.HasKey("Account_SocialMediaToken"));
     }
 
-    // J05: the server's restart alert opens the countdown to the restart.
+    // J05: the server's restart alert opens the countdown to the restart, which keeps one pace when the dialog is re-enabled.
     [Fact]
     public void ServerRestartAlertShowsTheCountdown()
     {
@@ -225,6 +225,12 @@ public class MainMenuTests : EngineTest
         var dialog = ComponentGetter.Instance.PanelServerRestart;
         Assert.True(dialog.gameObject.activeSelf);
         Assert.Equal("2:04", dialog.GetComponentInChildren<Text>().text);
+
+        // Disabled and enabled again on its shown object, it goes on counting one second a second.
+        dialog.enabled = false;
+        dialog.enabled = true;
+        Engine.RunFor(3.5f);
+        Assert.Equal("2:02", dialog.GetComponentInChildren<Text>().text);
     }
 
     const string Messages = "{\"messages\": [{\"id\": 1, \"message\": \"Old news\"}, {\"id\": 2, \"message\": \"Double money weekend\"}, {\"id\": 3, \"message\": \"New map\"}]}";
