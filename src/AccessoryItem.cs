@@ -52,6 +52,10 @@ public class AccessoryItem : MonoBehaviour, IPointerClickHandler {
             LocalizationManager.GetTranslation("Items/Accessories/" + accessory.Name + "_desc");
         Description.color = isActive ? Color.black : Color.white;
 
+        // A lock from earlier data comes off; the branches below put back the one that applies.
+        rankLockObject.SetActive(false);
+        specialRequirementsObject.SetActive(false);
+
         // Buy button currency: Money uses the dollar button, and any other currency uses the rubin
         // button.
         if (accessory.CanPurchase) {
@@ -72,8 +76,6 @@ public class AccessoryItem : MonoBehaviour, IPointerClickHandler {
                 // A plain rank lock applies only when there is no extra requirement. Otherwise the
                 // special requirements marker is shown.
                 if (accessory.ExtraRequirements == Constants.PurchaseRequirement.None) {
-                    // Neither lock object is turned off in this method, so a reused card can keep
-                    // a lock from earlier data.
                     rankLockObject.SetActive(true);
                     rankLockDescription.text = LocalizationManager.GetTranslation("user_rank_" + accessory.Rank);
                     rankLockImage.sprite = IconRepository.Instance.GetUserRankIcon(accessory.Rank);

@@ -34,11 +34,11 @@ public class ArmouryArmorUpgradeController : MonoBehaviour {
     private UserArmor curArmor;
 
     /// <summary>
-    /// This resumes the countdown after the object is re-enabled. It needs DisplayUpgradeInfo to
-    /// have set curArmor, otherwise it fails on null.
+    /// This resumes the countdown after the object is re-enabled. Before DisplayUpgradeInfo has
+    /// set curArmor there is no countdown to resume.
     /// </summary>
     private void OnEnable() {
-        if (curArmor.UpgradeDeliveryInProgress && curArmor.DeliveredUpgradeType == UpgradeType) {
+        if (curArmor != null && curArmor.UpgradeDeliveryInProgress && curArmor.DeliveredUpgradeType == UpgradeType) {
             // Upgrade levels start at 1, so level N uses index N-1 of the upgrade list.
             ArmorItem.Upgrade upgrade = curArmor.ArmorDefinition.Upgrades[UpgradeType][curArmor.UpgradeLevels[UpgradeType]-1];
             currentUpgradeDelay = upgrade.DelayMilliseconds;

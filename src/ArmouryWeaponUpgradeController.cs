@@ -37,12 +37,12 @@ public class ArmouryWeaponUpgradeController : MonoBehaviour
     private UserWeapon curWeapon;
 
     /// <summary>
-    /// curWeapon is only set by DisplayUpgradeInfo, so enabling this before that call would throw
-    /// on null.
+    /// curWeapon is only set by DisplayUpgradeInfo, so enabling this before that call has no
+    /// countdown to resume.
     /// </summary>
     private void OnEnable()
     {
-        if (curWeapon.UpgradeDeliveryInProgress && curWeapon.DeliveredUpgradeType == UpgradeType)
+        if (curWeapon != null && curWeapon.UpgradeDeliveryInProgress && curWeapon.DeliveredUpgradeType == UpgradeType)
         {
             // The delivery uses the upgrade entry at the current level minus 1, the same index
             // used for purchase.

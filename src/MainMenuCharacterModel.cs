@@ -336,8 +336,8 @@ public class MainMenuCharacterModel : MonoBehaviour
 
 		}
 
-		// Runs even when no prefab loaded, and then uses the previous currentWeapon.
-		if (UsesStanceDPosition)
+		// Only a weapon placed by this call is moved; with no prefab there is none.
+		if (UsesStanceDPosition && instance != null)
 		{
 			PositionWeaponStanceD();
 		}

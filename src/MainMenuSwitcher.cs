@@ -263,8 +263,9 @@ public class MainMenuSwitcher : MonoBehaviour
             }
 
             // With history [main, arsenal, armor], back from armor removes armor and makes arsenal
-            // current.
-            currentPanel = panelHistory[panelHistory.Count - 1];
+            // current. A panel opened before Start leaves no main menu beneath it, so that back
+            // empties the history and returns to the main menu.
+            currentPanel = panelHistory.Count > 0 ? panelHistory[panelHistory.Count - 1] : mainMenuPanel;
 
             if (ShouldDisplayCharacterModelInPanel(currentPanel))
             {

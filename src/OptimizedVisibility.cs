@@ -7,6 +7,8 @@ public class OptimizedVisibility : MonoBehaviour
 {
     private void Awake()
     {
+        // A hide before Awake has already taken the shown position, which is kept.
+        if (this.initialized) return;
         this.originalPosition = base.transform.localPosition;
         this.initialized = true;
     }

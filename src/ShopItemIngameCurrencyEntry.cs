@@ -25,14 +25,17 @@ public class ShopItemIngameCurrencyEntry : MonoBehaviour
 		if (Purchaser.Controller == null)
 		{
 			Debug.LogWarning("Purchaser.Controller is null");
+			return;
 		}
 		if (Purchaser.Controller.products.WithID(shopItem.Name) == null)
 		{
 			Debug.LogWarning("Product is null");
+			return;
 		}
 		if (Purchaser.Controller.products.WithID(shopItem.Name).metadata == null)
 		{
 			Debug.LogWarning("Product meatadata is null");
+			return;
 		}
 		if (Purchaser.Controller.products.WithID(shopItem.Name).metadata.localizedPriceString == null)
 		{

@@ -19,9 +19,8 @@ public class TextTruncExt : UnityEngine.UI.Text {
         cachedTextGenerator.Populate (text, settings);
 		if (textRectSize.x/preferredWidth < 1f)
 		{
-			// If characterCount is below 4, the length passed to Substring is negative and the
-			// call throws.
-			updatedText = text.Substring(0, cachedTextGenerator.characterCount - 4);
+			// Below 4 characters nothing of the text is kept before the dots.
+			updatedText = text.Substring(0, System.Math.Max(0, cachedTextGenerator.characterCount - 4));
 			updatedText += "...";
 		}
 
@@ -38,6 +37,8 @@ public class TextTruncExt : UnityEngine.UI.Text {
 		if ( this.updatedText != string.Empty && this.updatedText != this.text )
 		{
 			this.text = this.updatedText;
+			// Applied once: a later text that fits is not overwritten with this one.
+			this.updatedText = string.Empty;
 		}
 	}
 }

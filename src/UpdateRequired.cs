@@ -6,9 +6,9 @@ public class UpdateRequired : MonoBehaviour {
 	public string webSiteIOS = "http://www.google.com";
 
 	/// <summary>
-	/// Opens webSiteAndroid on every platform, and webSiteIOS is not read here.
+	/// Opens webSiteIOS on an iOS device and webSiteAndroid everywhere else.
 	/// </summary>
 	public void DownloadUpdate(){
-		Application.OpenURL (webSiteAndroid);
+		Application.OpenURL (Application.platform == RuntimePlatform.IPhonePlayer ? webSiteIOS : webSiteAndroid);
 	}
 }

@@ -3,6 +3,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
+        IPhonePlayer = 8,
         Android = 11
     }
 
