@@ -20,6 +20,8 @@ public class AdministrationServerConnector : MonoBehaviour
         if (SmartFoxConnection.IsInitialized)
         {
             sfs = SmartFoxConnection.Connection;
+            // The shared connection still carries the listeners of an earlier instance.
+            sfs.RemoveAllEventListeners();
             if (!sfs.IsConnected)
             {
                 sfs.Connect(this.ServerSettings.ActiveServer.IP, this.ServerSettings.ActiveServer.Port);

@@ -13,10 +13,10 @@ public class ArrowVisibility : MonoBehaviour
 
     public void OnScroll(Vector2 scrollingPosition)
     {
-        // Comparisons use >= and <=, so at the exact ends both arrows stay visible; only
-        // overscroll past 0 or 1 hides one.
-        SwitchArrowVisibility(ArrowLeft, scrollingPosition.x >= 0);
-        SwitchArrowVisibility(ArrowRight, scrollingPosition.x <= 1);
+        // An arrow shows only while there is more to scroll its way, so at the start (0) or the
+        // end (1), and past them, the arrow pointing over the edge fades out.
+        SwitchArrowVisibility(ArrowLeft, scrollingPosition.x > 0);
+        SwitchArrowVisibility(ArrowRight, scrollingPosition.x < 1);
     }
 
     private void SwitchArrowVisibility(Image arrow, Boolean isVisible)

@@ -184,7 +184,8 @@ public class MainMenuServerConnector : MonoBehaviour
 
     void OnApplicationFocus()
     {
-        if (!sfs.IsConnected)
+        // sfs stays null when Awake found no connection, as in Update.
+        if (sfs != null && !sfs.IsConnected)
         {
             // A drop that happened while the app was unfocused is reported to the registered
             // connection-lost handler here. The synthetic event carries only an empty type, so

@@ -101,9 +101,8 @@ public class UserData {
         // The last weapon flagged Active wins. If none is flagged, ActiveWeapon stays null.
         foreach (var item in weapons) {
             UserWeapon weapon = new UserWeapon (item as ISFSObject);
-            // The list gets its own instance, built from the same item, so ActiveWeapon is not the
-            // same object as the entry in Weapons.
-            Weapons.Add (new UserWeapon (item as ISFSObject));
+            // ActiveWeapon is the same object as its entry in Weapons.
+            Weapons.Add (weapon);
             if (weapon.Active) {
                 ActiveWeapon = weapon;
             }
