@@ -158,6 +158,7 @@ public class DuelDialogController : MonoBehaviour
         InvitedPlayerSlot.SetActive(false);
 
         UpdatePlayButton();
+        CheckAllPlayersJoined();
     }
 
     public void InitializeFromSFS(Sfs2X.Entities.Data.ISFSObject sfsObject)
@@ -303,6 +304,7 @@ public class DuelDialogController : MonoBehaviour
         serverConnector.JoinGame();
 
         UpdatePlayButton();
+        CheckAllPlayersJoined();
     }
 
     public void OnPlayerJoinedGame(Sfs2X.Entities.Data.ISFSObject sfsObject)
@@ -311,6 +313,7 @@ public class DuelDialogController : MonoBehaviour
         // Whichever slot is not the local user's is the remote one, so it is marked as ready.
         UpdatePlayButton();
         (isOwner ? InvitedSlot : OwnerSlot).OnPlayerJoined();
+        CheckAllPlayersJoined();
     }
 
     private void ResetPlayersJoinStatus()
@@ -319,14 +322,20 @@ public class DuelDialogController : MonoBehaviour
         localPlayerJoined = false;
         UpdatePlayButton();
         (isOwner ? InvitedSlot : OwnerSlot).ResetJoinStatus();
+        CheckAllPlayersJoined();
     }
 
     private void CheckAllPlayersJoined()
     {
-        // Input is blocked only when exactly two joins have been counted.
+        // Input is blocked only when exactly two joins have been counted, and unblocked when the
+        // count is reset (a map change, the guest leaving, the dialog opening again).
         if (playersJoined == maxPlayers)
         {
             PanelBlockInput.SetActive(true);
+        }
+        else
+        {
+            PanelBlockInput.SetActive(false);
         }
     }
 

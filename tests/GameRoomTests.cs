@@ -96,8 +96,8 @@ public class GameRoomTests : EngineTest
         Engine.RunFrames(2);
     }
 
-    // J42: the duel room: invite a friend (withdraw, invite again), they accept, the owner picks a map and plays; their join and the room's start take the owner into the battle on that map,
-    // which waits for the players until the server's gameReady.
+    // J42: the duel room: invite a friend (withdraw, invite again), they accept, the owner picks a map and plays; their join blocks the room's input and the room's start takes the owner
+    // into the battle on that map, which waits for the players until the server's gameReady.
     [Fact]
     public void DuelOwnerInvitesPicksAMapAndPlays()
     {
@@ -131,8 +131,10 @@ public class GameRoomTests : EngineTest
         duel.JoinGame();
         Assert.NotNull(server.LastRequest("joinGame"));
         Assert.False(duel.OwnerSlot.ButtonPlay.interactable);
+        Assert.False(duel.PanelBlockInput.activeSelf);
         Push(server, "playerJoinedGame", "{\"playerId\": 2002}");
         Assert.True(duel.InvitedSlot.ObjectReady.activeSelf);
+        Assert.True(duel.PanelBlockInput.activeSelf);
 
         Push(server, "gameRoomStarted", "{\"openRoom\": \"Duel_3\", \"gameType\": 2, \"map\": 1}");
         Assert.Equal("Harbor", SceneManager.GetActiveScene().name);
@@ -164,7 +166,7 @@ public class GameRoomTests : EngineTest
         Assert.False(duel.ButtonTimeout.activeSelf);
     }
 
-    // J42: the invited player leaving empties their seat; the room closing takes the owner back to the main menu.
+    // J42: the invited player leaving, even after both joined, empties their seat and lifts the input block; the room closing takes the owner back to the main menu.
     [Fact]
     public void TheGuestLeavingEmptiesTheDuelSeatAndTheRoomClosingReturnsToTheMenu()
     {
@@ -173,8 +175,11 @@ public class GameRoomTests : EngineTest
         var duel = Menu.DuelDialog;
         OpenInviteDialog(server, duel.InvitePlayer).Invite();
         Push(server, "acceptGameInvitation", Rival);
+        duel.JoinGame();
+        Push(server, "playerJoinedGame", "{\"playerId\": 2002}");
 
         Push(server, "playerLeftGameRoom", "{\"playerId\": 2002}");
+        Assert.False(duel.PanelBlockInput.activeSelf);
         Assert.True(duel.EmptySlot.activeSelf);
         Assert.False(duel.InvitedPlayerSlot.activeSelf);
         Assert.False(duel.OwnerSlot.ButtonPlay.gameObject.activeSelf);
