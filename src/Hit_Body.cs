@@ -95,6 +95,7 @@ public class Hit_Body : AS_BulletHiter
                         DarkTonic.MasterAudio.MasterAudio.PlaySound("ingame_kill_enemy");
                         TutorialController.Instance.MoveToNextStage();
                         base.OnHit(hit, bullet);
+                        return;
                     }
                     else if(TutorialController.Instance.currentStage == TutorialStage.KillEnemy)
                     {
@@ -113,6 +114,7 @@ public class Hit_Body : AS_BulletHiter
                             base.OnHit(hit, bullet);
                             enemy.HurtAnimation(Suffix);
                         }
+                        return;
                     }
                 }
                 else
@@ -120,10 +122,12 @@ public class Hit_Body : AS_BulletHiter
                     DarkTonic.MasterAudio.MasterAudio.PlaySound("ingame_hit_enemy");
                     base.OnHit(hit, bullet);
                     enemy.HurtAnimation(Suffix);
+                    return;
                 }
             }
         }
 
+        // Hits not handled above (no enemy, the server's logic, other tutorial stages) sound here.
         DarkTonic.MasterAudio.MasterAudio.PlaySound("ingame_hit_enemy");
         base.OnHit(hit, bullet);
     }

@@ -76,9 +76,10 @@ public class PowerupManager : MonoBehaviour {
 		
 		if (curSpawnTimer > 0) {
 			curSpawnTimer -= Time.deltaTime;
-			if (curSpawnTimer <= 0) {
-				SpawnPowerup();
-			}
+		}
+		// With every spawn position taken, the spawn is retried each frame until one is freed.
+		if (curSpawnTimer <= 0) {
+			SpawnPowerup();
 		}
 	}
 	

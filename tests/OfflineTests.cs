@@ -1,4 +1,5 @@
 using System.Linq;
+using DarkTonic.MasterAudio;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -39,6 +40,7 @@ public class OfflineTests : EngineTest
         Assert.Equal(TutorialStage.Shoot, tutorial.currentStage);
         hud.OnActionButtonShoot();
         Assert.True(Engine.RunUntil(() => tutorial.currentStage == TutorialStage.PostShootMessage, 2));
+        Assert.DoesNotContain("ingame_hit_enemy", MasterAudio.PlayedSounds); // the kill sounds as a kill only
 
         CloseMessage();
         Assert.Equal(TutorialStage.UseTracker, tutorial.currentStage);
@@ -96,8 +98,8 @@ public class OfflineTests : EngineTest
     }
 
     // J57: without the server's logic the map fills every spawn point with a bot; a shot kills one locally (score popup,
-    // feed message, enemyKilled and gainScore to the server) and a new bot takes its place, which the tracker marks;
-    // powerups appear and a shot one is applied and reported.
+    // feed message, enemyKilled and gainScore to the server, one hit sound) and a new bot takes its place, which the tracker marks;
+    // powerups appear and a shot one is applied and reported, and its point, taken when the next was due, gets a new one.
     [Fact]
     public void LocalPlayKillsBotsThatRespawnAndPicksUpPowerups()
     {
@@ -108,6 +110,7 @@ public class OfflineTests : EngineTest
 
         hud.OnActionButtonShoot();
         Assert.True(Engine.RunUntil(() => server.LastRequest("enemyKilled") != null, 2));
+        Assert.Single(MasterAudio.PlayedSounds, "ingame_hit_enemy");
         Assert.True(server.LastRequest("enemyKilled").Params.GetBool("isHeadshot"));
         Assert.Equal(new[] { 20, 2 }, server.Requests.Where(r => r.Command == "gainScore").Select(r => r.Params.GetInt("amount")));
         Assert.Null(server.LastRequest("playerHitEnemy"));
@@ -124,13 +127,16 @@ public class OfflineTests : EngineTest
         Assert.True(newBot.TrackerMarkObject.activeSelf);
         Assert.Equal(newBot.HeadCollider.transform.position, newBot.TrackerMarkObject.transform.position);
 
-        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Powerup>().Length > 0, 5));
+        // The next spawn comes due (at most 8 s) with every point taken.
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Powerup>().Length == Scenes.PowerupSpawnPositions.Length, 30));
+        Engine.RunFor(8.5f);
         var powerup = Object.FindObjectsOfType<Powerup>()[0];
         Battle.AimAt(powerup.transform.position);
         hud.OnActionButtonShoot();
         Assert.True(Engine.RunUntil(() => server.LastRequest("powerupHit") != null, 2));
         Engine.RunFrame();
         Assert.True(powerup == null);
+        Assert.Equal(Scenes.PowerupSpawnPositions.Length, Object.FindObjectsOfType<Powerup>().Length);
         Assert.Contains(MessageManager.FindObjectOfType<MessageManager>().messageList, m => m.message.StartsWith("Player подобрал"));
     }
 
