@@ -32,8 +32,8 @@ public class BattleStats
 	{
 		get
 		{
-			// Whole percent, rounded down: 9 hits from 10 shots gives 90.
-			return Mathf.FloorToInt((float)Hits / Shots * 100);
+			// Whole percent, rounded down: 9 hits from 10 shots gives 90; no shots gives 0.
+			return Shots == 0 ? 0 : Mathf.FloorToInt((float)Hits / Shots * 100);
 		}
 	}
 

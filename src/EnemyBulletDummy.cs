@@ -33,6 +33,8 @@ public class EnemyBulletDummy : MonoBehaviour
             trail.Clear();
         rigidBody = GetComponent<Rigidbody>();
         ambientSound.enabled = true;
+        // The pool has placed the bullet where it is fired; hits measure their distance from here.
+        positionTmp = transform.position;
     }
     /// <summary>
     /// Zeroing velocity stops a reused bullet from starting with the speed of its previous flight.
@@ -67,7 +69,7 @@ public class EnemyBulletDummy : MonoBehaviour
         RaycastHit hit;
 
         // RAYCAST //
-        if (Physics.Raycast(transform.position, direction, out hit, 3f))
+        if (Physics.Raycast(transform.position, direction, out hit, Raysize))
         {
 
             if (hit.collider)
@@ -95,9 +97,9 @@ public class EnemyBulletDummy : MonoBehaviour
                     {
 
                         bool wasAlive = damageManager.hp <= 0;
-                        damageManager.ApplyDamage(DamageAmount, rigidBody.velocity, null, Vector3.Distance(positionTmp, hit.point), hitBody.Suffix);
+                        damageManager.ApplyDamage(DamageAmount, rigidBody.velocity, null, Vector3.Distance(positionTmp, hit.point), hitBody != null ? hitBody.Suffix : 0);
 
-                        if (damageManager.hp <= 0 && !wasAlive)
+                        if (damageManager.hp <= 0 && !wasAlive && shooter != null)
                         {
                             damageManager.lastToShootThis = scoreManager.GetPlayerData(shooter.playerIndex);
                         }

@@ -281,9 +281,12 @@ public class PlayerHUD : MonoBehaviour
 
         VerticalZoomSliderOn = (PlayerPrefs.GetInt("VerticalZoomSlider", 0) == 1);
         Player = GameObject.Find("Player");
-        ambientThermal = Player.GetComponent<AmbientSound>();
-        ambientThermal.enabled = false;
-        vignetteShader = Player.GetComponentInChildren<VignetteCustom>();
+        if (Player)
+        {
+            ambientThermal = Player.GetComponent<AmbientSound>();
+            ambientThermal.enabled = false;
+            vignetteShader = Player.GetComponentInChildren<VignetteCustom>();
+        }
 
         ThermoController = ThermoVisionController.Instance;
         thermalVisionBatteryText = ThermalVisionButton.GetComponentInChildren<Text>();
@@ -1154,7 +1157,10 @@ public class PlayerHUD : MonoBehaviour
         fpsController.ClearCameraInput();
         fpsController.FPSmain.transform.localRotation = Quaternion.Euler(0f, -135f, 0f);
 
-        fpsInputControllerMobile.MarkRespawnTime();
+        if (fpsInputControllerMobile != null)
+        {
+            fpsInputControllerMobile.MarkRespawnTime();
+        }
     }
 
     public void ToggleScoreboard()
@@ -1865,11 +1871,12 @@ public class PlayerHUD : MonoBehaviour
         // Standard In-Game Process
         else
         {
-            // There is no return after toggling auto mode. With charges left and the player alive,
-            // the same tap also calls ActivateOneShotKill.
+            // While a one-shot is pending, a tap only toggles auto mode and never spends a
+            // charge.
             if (abilitiesManager.IsOneShotKillActive())
             {
                 abilitiesManager.OneshotAuto = !abilitiesManager.OneshotAuto;
+                return;
             }
 
             if (playerAlive && !roundOver && SmartFoxConnection.LoggedInUser.BoosterOneShotKill > 0)

@@ -61,10 +61,10 @@ public class ReloadingMinigame : MonoBehaviour {
         SafeZoneIndicator.transform.localScale = new Vector3(width, 1, 1);
         SafeZoneIndicator.transform.localPosition = new Vector3(posX, 0, 0);
 
-        // These bounds stay in -100..100 space, unlike AttemptReload, which shifts the slider into
-        // 0..200 before comparing.
-        this.safeZoneIndicatorStart = (this.SafeZoneStartFrame / (float)minigameEndFrame) * 200 - 100;
-        this.safeZoneIndicatorEnd = (this.SafeZoneEndFrame / (float)minigameEndFrame) * 200 - 100;
+        // The bounds are in the 0..200 space that AttemptReload shifts the slider into before
+        // comparing; only the indicator is drawn in -100..100.
+        this.safeZoneIndicatorStart = (this.SafeZoneStartFrame / (float)minigameEndFrame) * 200;
+        this.safeZoneIndicatorEnd = (this.SafeZoneEndFrame / (float)minigameEndFrame) * 200;
     }
 
     public void SetupSafeZoneIndicator(float safeZoneWidth) {
