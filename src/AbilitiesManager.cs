@@ -276,7 +276,7 @@ public class AbilitiesManager : MonoBehaviour {
     }
 
     public void ResetAdrenaline() {
-        usedAdrenaline = false;
+        localPlayer.usedAdrenaline = false;
         if (AdrenalineAuto) {
             ActivateAdrenaline();
             playerHUD.UpdateAbilitiesDisplay();

@@ -20,7 +20,7 @@ public class DummyBotTarget : MonoBehaviour
             : Vector3.zero;
 
         // Not normalized, so the impulse grows with distance. A target 10 units away gives an
-        // impulse of magnitude 40.
+        // impulse of magnitude 10 * ShootForce.
         Vector3 shotDirection = (target.transform.position + aimTargetOffset - transform.position);
         Vector3 shootPosition = transform.position + Vector3.up;
 
@@ -31,7 +31,7 @@ public class DummyBotTarget : MonoBehaviour
         var rb = bullet.GetComponent<Rigidbody>();
         if (rb)
         {
-            rb.AddForce(shotDirection * 4, ForceMode.Impulse);
+            rb.AddForce(shotDirection * ShootForce, ForceMode.Impulse);
         }
     }
 }

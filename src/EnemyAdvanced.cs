@@ -545,7 +545,7 @@ public class EnemyAdvanced : MonoBehaviour
             {
                 Mesh normalMeshFilter = normalMesh.GetComponentInChildren<MeshFilter>() != null ? normalMesh.GetComponentInChildren<MeshFilter>().sharedMesh : normalMesh.GetComponentInChildren<SkinnedMeshRenderer>().sharedMesh;
                 target.gameObject.GetComponent<MeshFilter>().sharedMesh = normalMeshFilter;
-                target.material = Resources.Load<Material>(armorData.MaterialPath);
+                target.material = Resources.Load<Material>(armorData.MaterialEnemyPath);
             }
             else
             {

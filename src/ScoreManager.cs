@@ -139,13 +139,14 @@ public class ScoreManager : MonoBehaviour {
 
 			// Messages chain back to back: the first appears at t=10 and hides at 10.85, and the
 			// next appears at 11.0 and hides at 11.85.
-			newEntry.appearTimestamp = lastMessageDisappearTimestamp < 0 ? Time.time : lastMessageDisappearTimestamp + messageTweenTime;
+			bool noMessage = lastMessageDisappearTimestamp < 0;
+			newEntry.appearTimestamp = noMessage ? Time.time : lastMessageDisappearTimestamp + messageTweenTime;
 			newEntry.disappearTimestamp = newEntry.appearTimestamp + messageDisplayTime - messageTweenTime;
 			lastMessageDisappearTimestamp = newEntry.disappearTimestamp;
 
-			// Shown at once only when nothing is on screen and nothing is waiting, which keeps the
-			// arrival order.
-			if (currentMessageDisappearTimestamp < Time.time && messageQueue.Count == 0) {
+			// Shown at once only when nothing is on screen, hiding or waiting, which keeps the
+			// arrival order; a message that comes during the hide tween waits for it in the queue.
+			if (noMessage) {
 				currentMessageDisappearTimestamp = newEntry.disappearTimestamp;
 				DisplayMessage(newEntry.message);
 			} else {

@@ -48,6 +48,11 @@ public class ScoreboardEntry : MonoBehaviour {
             score.color = highlightColor;
             kills.color = highlightColor;
             deaths.color = highlightColor;
+        } else {
+            playerName.color = Color.white;
+            score.color = Color.white;
+            kills.color = Color.white;
+            deaths.color = Color.white;
         }
     }
 

@@ -88,7 +88,7 @@ public class TutorialController : MonoBehaviour
 				DisplayMinorMessage(LocalizationManager.GetTranslation("Tutorial/msg_find_enemy"));
 				EnemyAdvanced enemy1 = Pooly.Spawn("BotNewModel", firstEnemySpawnPoint.transform.position, Quaternion.identity).gameObject.GetComponent<EnemyAdvanced>();
 				enemy1.enabled = true;
-				enemy1.spawnPointComponent = secondEnemySpawnPoint.GetComponent<SpawnPoint>();
+				enemy1.spawnPointComponent = firstEnemySpawnPoint.GetComponent<SpawnPoint>();
 				enemy1.InitModelTutorialWeak();
 				currentEnemy = enemy1;
 				currentEnemyRank = 1;
