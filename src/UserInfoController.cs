@@ -405,6 +405,9 @@ public class UserInfoController : MonoBehaviour
         bool isAddingFriend = !SmartFoxConnection.LoggedInUser.Friends.Contains(userId);
         serverConnector.ChangeFriendStatus(userId, !SmartFoxConnection.LoggedInUser.Friends.Contains(userId), result =>
          {
+             // Only a change the server accepted reloads the profile and is reported.
+             if (!result.GetBool("success"))
+                 return;
              serverConnector.ReloadProfileInfo(() =>
              {
                  MainMenuController.Instance.DisplayInformationMessage(LocalizationManager.GetTranslation(isAddingFriend ? "Profile/msg_added_friend" : "Profile/msg_removed_friend"));

@@ -188,6 +188,21 @@ public class ProfileTests : EngineTest
         Assert.Equal(views + 1, Count(server, "getOtherUserInfo"));
     }
 
+    // J12: a friend change the server refuses reports nothing and leaves the button as it was.
+    [Fact]
+    public void RefusedFriendChangeShowsNoSuccess()
+    {
+        var server = StartWithProfile("{}");
+        var profile = ShowProfile(server, 2002);
+        server.Reply("changeFriendStatus", TestGame.Json("""{"success": false}"""));
+
+        profile.OnChangeFriendStatus();
+        Engine.RunFrames(3);
+        Assert.NotNull(server.LastRequest("changeFriendStatus"));
+        Assert.False(MainMenuController.Instance.SimpleMessageDialog.gameObject.activeSelf);
+        Assert.Equal("Profile/btn_add_friend", profile.ButtonFriendUnfriend.GetComponentInChildren<Text>().text);
+    }
+
     // J12: a player who asked to join the user's squad: the invite accepts the request, or the request is rejected.
     [Fact]
     public void JoinRequestOnAProfileIsAcceptedOrRejected()
