@@ -71,10 +71,15 @@ public class ChatRoomController : MonoBehaviour
 
     private void OnEnable()
     {
-        // A Squad of 0 means no squad, so the squad tab stays disabled.
+        // A Squad of 0 means no squad, so the squad tab is disabled; a player who has joined one
+        // since gets it back.
         if (SmartFoxConnection.LoggedInUser.Squad == 0)
         {
             TabSquad.interactable = false;
+        }
+        else
+        {
+            TabSquad.interactable = true;
         }
         UpdateUnreadMessages();
         if (readMessagesOnEnable)
@@ -95,10 +100,11 @@ public class ChatRoomController : MonoBehaviour
             {
                 // Once the room holds MaxMessagesInChat entries or more, the oldest (first)
                 // children are destroyed before the new entry is added. Destroy is deferred until
-                // the end of the frame, so childCount does not drop inside this loop.
+                // the end of the frame, so childCount does not drop inside this loop and each pass
+                // takes the next child.
                 for (int i = SmartFoxConnection.ServerData.MaxMessagesInChat - 1; i < getCurrentChatRoomScrollView().content.childCount; i++)
                 {
-                    Destroy(getCurrentChatRoomScrollView().content.GetChild(0).gameObject);
+                    Destroy(getCurrentChatRoomScrollView().content.GetChild(i - SmartFoxConnection.ServerData.MaxMessagesInChat + 1).gameObject);
                 }
             }
 
@@ -221,7 +227,9 @@ public class ChatRoomController : MonoBehaviour
     {
         serverConnector.ChatEnter(currentChatRoom, (rq) =>
         {           
-            // History entries are appended in array order, each added as the last sibling.
+            // The history replaces the room's entries: they are appended in array order, each added
+            // as the last sibling.
+            Utils.RemoveChildrenFromTransform(getCurrentChatRoomScrollView().content);
             ISFSArray chatMessages = rq.GetSFSArray("chatMessages");
             for (int i = 0; i < chatMessages.Size(); i++)
             {

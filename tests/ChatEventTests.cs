@@ -106,6 +106,32 @@ public class ChatEventTests : EngineTest
         Assert.Equal(1, sent.GetInt("chatRoom"));
     }
 
+    // J37: the squad tab, off without a squad, is on once the player has joined one; a room entered again shows its
+    // history once.
+    [Fact]
+    public void ChatAfterJoiningASquadOffersTheSquadTabAndShowsHistoryOnce()
+    {
+        var server = TestGame.StartToMainMenu();
+        var chat = OpenChat();
+        Assert.False(chat.TabSquad.interactable);
+        chat.OnLeave();
+        SquadTests.ReplyProfile(server, p => SquadTests.InWolves(p, 1));
+        MainMenuServerConnector.Instance.ReloadProfileInfo();
+        Engine.RunFrames(3);
+        chat = OpenChat();
+        Assert.True(chat.TabSquad.interactable);
+
+        server.Reply("chatEnter", TestGame.Json("{\"chatMessages\": [" + Message(1002, "Ghost", "Wolves", 5, "hello") + "]}"));
+        chat.OnTabGlobal();
+        Engine.RunFrames(3);
+        chat.OnTabSquad();
+        Engine.RunFrames(3);
+        chat.OnTabGlobal();
+        Engine.RunFrames(3);
+        Assert.Equal(new[] { "hello" }, Rows(chat.GlobalMessagesScrollView).Select(r => r.Message.text));
+        Assert.Single(Rows(chat.SquadMessagesScrollView));
+    }
+
     // J37: a paid message without the money shows a message and keeps the text; below the minimum rank the global
     // room cannot be posted to.
     [Fact]
