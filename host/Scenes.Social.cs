@@ -123,7 +123,8 @@ public static partial class Scenes
         t["PersonalRankingController.PersonalRankingEntryPrefab"] = _ => scene.Prefab("RankingPersonalEntryItem", typeof(RankingPersonalEntryItem));
 
         // The screens no field names are placed with the menu: the event screens hold their rankings
-        // and rewards tabs; friends, rankings and squad invitations are panels of their own.
+        // and rewards tabs; friends, rankings, squad invitations and the older squad search are
+        // panels of their own.
         t["MainMenuController.SquadInfo"] = _ =>
         {
             scene.Panel(scene.Controller<EventDescriptionController>(), "EventRankings", typeof(EventRankingsController));
@@ -134,6 +135,7 @@ public static partial class Scenes
             scene.Controller<FriendRankingController>();
             scene.Controller<PersonalRankingController>();
             scene.Controller<InvitationsPanelController>();
+            scene.Controller<FindSquadController>();
             return scene.Controller<SquadInfoController>();
         };
     }

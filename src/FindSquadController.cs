@@ -23,8 +23,7 @@ public class FindSquadController : MonoBehaviour {
 
 	public void GetSquadListFromServer(string searchString)
 	{
-		// The content stays hidden while the request runs. The callback shown never shows it
-		// again.
+		// The content stays hidden while the request runs; the callback shows it again.
 		ContentArea.SetActive(false);
 		serverConnector.GetSquadList(searchOnlyOpen, searchString, (result) =>
 		{
@@ -43,6 +42,7 @@ public class FindSquadController : MonoBehaviour {
                     controller.OnClick = () => { ViewSquadInfo(squadId); };
                 }
             }
+            ContentArea.SetActive(true);
 		});
 	}
 

@@ -511,6 +511,24 @@ public class SquadTests : EngineTest
         Assert.Equal("Wolves", TestGame.Scene<SquadInfoController>().SquadNameText.text);
     }
 
+    // J35: the older squad search sends its open-only query and shows its content again once the server answers.
+    [Fact]
+    public void OlderSquadSearchShowsItsContentOnTheReply()
+    {
+        var server = TestGame.StartToMainMenu();
+        server.Reply("getSquadList", TestGame.Json("{\"squads\": [{\"id\": 7, \"name\": \"Wolves\", \"emblemIcon\": 2, \"squadType\": 1, \"membersCount\": 2, \"level\": 1, \"totalScore\": 1200}]}"));
+        var search = TestGame.Scene<FindSquadController>();
+        search.gameObject.SetActive(true);
+        search.SearchStringInput.text = "wo";
+        search.OnSearch();
+        Engine.RunFrames(3);
+
+        var sent = server.LastRequest("getSquadList").Params;
+        Assert.True(sent.GetBool("onlyOpen"));
+        Assert.Equal("wo", sent.GetUtfString("searchString"));
+        Assert.True(search.ContentArea.activeSelf);
+    }
+
     // J36: a donation from the upgrade tab asks first, sends the amount, levels the squad up and refreshes it.
     [Fact]
     public void DonatingLevelsTheSquadUp()
