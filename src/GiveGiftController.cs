@@ -59,8 +59,8 @@ public class GiveGiftController : MonoBehaviour
 
 		if (inputGiftMoney.text.Length > 0)
 		{
-			// int.Parse throws on text that is not a plain integer, such as a lone "-".
-			int currentValue = int.Parse(inputGiftMoney.text);
+			// Text that is not an int, such as a lone "-" or a number past int range, counts as 0.
+			int.TryParse(inputGiftMoney.text, out int currentValue);
 
 			if (currentValue < 0) currentValue = 0;
 
@@ -77,7 +77,7 @@ public class GiveGiftController : MonoBehaviour
 
 		if (inputGiftRubies.text.Length > 0)
 		{
-			int currentValue = int.Parse(inputGiftRubies.text);
+			int.TryParse(inputGiftRubies.text, out int currentValue);
 
 			if (currentValue < 0) currentValue = 0;
 

@@ -687,15 +687,16 @@ public partial class SquadInfoController : MonoBehaviour
         // An empty name is never sent.
         if (this.inputSquadName.text.Length > 0)
         {
-            serverConnector.EditSquad(squadData.SquadId, inputSquadName.text, squadData.Description,
+            string newName = this.inputSquadName.text;
+            serverConnector.EditSquad(squadData.SquadId, newName, squadData.Description,
                 squadData.Emblem, squadData.DisplayedAward, squadData.SquadType + 1, result =>
                 {
                     if (result.GetBool("success"))
                     {
                         GetSquadInfoFromServer();
                         // The cached squad name is updated only after the server accepts the
-                        // change, using the text that is in the field when the reply arrives.
-                        SmartFoxConnection.LoggedInUser.SquadName = this.inputSquadName.text;
+                        // change, with the name that was sent.
+                        SmartFoxConnection.LoggedInUser.SquadName = newName;
                         MainMenuController.Instance.UpdateCurrentUserInfo();
                     }
                 });

@@ -152,7 +152,8 @@ public class SquadUpgradeController : MonoBehaviour {
             buttonUpgrade.interactable = false;
             return;
         }
-        int moneySpent = int.Parse(UpgradeMoneySpentInput.text);
+        // Text that is not an int (a lone "-", a number past int range) counts as 0.
+        int.TryParse(UpgradeMoneySpentInput.text, out int moneySpent);
         buttonUpgrade.interactable = moneySpent > 0;
     }
 }
