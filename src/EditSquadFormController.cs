@@ -27,8 +27,8 @@ public class EditSquadFormController : MonoBehaviour
         InitEmblemSelector();
 		SquadName.text = squadData.SquadName;
 		SquadDescription.text = squadData.Description;
-		// This assigns the stored type directly without the -1 used when sending, while saving
-		// adds 1. The two conventions must stay consistent.
+		// The stored type is already 0-based (SquadData takes 1 off the server's type), as the
+		// dropdown is; saving adds the 1 back.
 		SquadTypeDropdown.value = squadData.SquadType;
 		
 		// Users below vice-commander rank get the Disabled overlay over the form.

@@ -7,8 +7,9 @@ public class PopupSelectSquadRank : MonoBehaviour
     public Button[] SquadRanks;
 
     /// <summary>
-    /// Below commander, the caller only sees buttons for ranks above their own; e.g. rank 2 hides
-    /// the first two buttons. The argument is not used.
+    /// Below commander, the caller only sees buttons for ranks below their own, the ranks
+    /// SquadMemberEditEntry lets them give; e.g. rank 2 sees only the first button. The argument
+    /// is not used.
     /// </summary>
     public void DisplayPermittedRanks(int memberSquadRank)
     {

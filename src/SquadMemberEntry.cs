@@ -46,7 +46,7 @@ public class SquadMemberEntry : MonoBehaviour, IPointerClickHandler {
 		WeeklyScore.text = member.WeeklyScore.ToString();
 		TotalScore.text = member.TotalScore.ToString();
 
-		// This compares the userId field, which this method does not assign.
+		// This compares the userId field, which the caller sets before this call.
 		if(userId == SmartFoxConnection.LoggedInUser.UserId)
 		{
 			ScoreRanking.color = MyMemberEntryColor;
@@ -58,7 +58,7 @@ public class SquadMemberEntry : MonoBehaviour, IPointerClickHandler {
 	}
 
 	/// <summary>
-	/// This sends the userId field, which this method does not set.
+	/// This sends the userId field, which the caller sets with the row's member.
 	/// </summary>
 	public void OnPointerClick(PointerEventData eventData) {
 		SquadController.OnMemberSelected(userId);
