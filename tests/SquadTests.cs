@@ -477,7 +477,8 @@ public class SquadTests : EngineTest
         Assert.Equal("Name taken", Message);
     }
 
-    // J35: the squad search sends the typed text, lists the squads, and a row opens that squad.
+    // J35: the squad search sends the typed text, lists the squads, and a row opens that squad; the older search shows
+    // its content on the reply.
     [Fact]
     public void SquadSearchListsSquadsAndARowOpensTheSquad()
     {
@@ -509,24 +510,17 @@ public class SquadTests : EngineTest
         Assert.False(switcher.searchSquadPanel.activeSelf);
         Assert.Equal(7, server.LastRequest("getSquadInfo").Params.GetInt("squadId"));
         Assert.Equal("Wolves", TestGame.Scene<SquadInfoController>().SquadNameText.text);
-    }
 
-    // J35: the older squad search sends its open-only query and shows its content again once the server answers.
-    [Fact]
-    public void OlderSquadSearchShowsItsContentOnTheReply()
-    {
-        var server = TestGame.StartToMainMenu();
-        server.Reply("getSquadList", TestGame.Json("{\"squads\": [{\"id\": 7, \"name\": \"Wolves\", \"emblemIcon\": 2, \"squadType\": 1, \"membersCount\": 2, \"level\": 1, \"totalScore\": 1200}]}"));
-        var search = TestGame.Scene<FindSquadController>();
-        search.gameObject.SetActive(true);
-        search.SearchStringInput.text = "wo";
-        search.OnSearch();
+        // The older search sends its open-only query and shows its content again once the server answers.
+        var older = TestGame.Scene<FindSquadController>();
+        older.gameObject.SetActive(true);
+        older.SearchStringInput.text = "w";
+        older.OnSearch();
         Engine.RunFrames(3);
-
-        var sent = server.LastRequest("getSquadList").Params;
+        sent = server.LastRequest("getSquadList").Params;
         Assert.True(sent.GetBool("onlyOpen"));
-        Assert.Equal("wo", sent.GetUtfString("searchString"));
-        Assert.True(search.ContentArea.activeSelf);
+        Assert.Equal("w", sent.GetUtfString("searchString"));
+        Assert.True(older.ContentArea.activeSelf);
     }
 
     // J36: a donation from the upgrade tab asks first, sends the amount, levels the squad up and refreshes it.
