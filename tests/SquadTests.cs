@@ -477,7 +477,8 @@ public class SquadTests : EngineTest
         Assert.Equal("Name taken", Message);
     }
 
-    // J35: the squad search sends the typed text, lists the squads, and a row opens that squad.
+    // J35: the squad search sends the typed text, lists the squads, and a row opens that squad; the older search shows
+    // its content on the reply.
     [Fact]
     public void SquadSearchListsSquadsAndARowOpensTheSquad()
     {
@@ -509,6 +510,17 @@ public class SquadTests : EngineTest
         Assert.False(switcher.searchSquadPanel.activeSelf);
         Assert.Equal(7, server.LastRequest("getSquadInfo").Params.GetInt("squadId"));
         Assert.Equal("Wolves", TestGame.Scene<SquadInfoController>().SquadNameText.text);
+
+        // The older search sends its open-only query and shows its content again once the server answers.
+        var older = TestGame.Scene<FindSquadController>();
+        older.gameObject.SetActive(true);
+        older.SearchStringInput.text = "w";
+        older.OnSearch();
+        Engine.RunFrames(3);
+        sent = server.LastRequest("getSquadList").Params;
+        Assert.True(sent.GetBool("onlyOpen"));
+        Assert.Equal("w", sent.GetUtfString("searchString"));
+        Assert.True(older.ContentArea.activeSelf);
     }
 
     // J36: a donation from the upgrade tab asks first, sends the amount, levels the squad up and refreshes it.
