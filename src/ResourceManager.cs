@@ -10,9 +10,9 @@ public class ResourceManager : MonoBehaviour {
 	/// Adds this session's totals onto the saved ones, so each call adds them again.
 	/// </summary>
 	public void RecordCollectedResources() {
-		int newEnergy = PlayerPrefs.GetInt("Energy", (int)0);
-		int newMoney = PlayerPrefs.GetInt("Money", (int)0);
-		int newDiamonds = PlayerPrefs.GetInt("Diamonds", (int)0);
+		int newEnergy = PlayerPrefs.GetInt("Energy", 0);
+		int newMoney = PlayerPrefs.GetInt("Money", 0);
+		int newDiamonds = PlayerPrefs.GetInt("Diamonds", 0);
 		
 		newEnergy += collectedEnergy;
 		newMoney += collectedMoney;
