@@ -82,7 +82,7 @@ public class AppNotifications : MonoBehaviour
 
         // Bit 32 of the "Notifications" pref turns on daily reward reminders. When the pref is
         // unset it reads as 0, so the reminder is off.
-        if ((PlayerPrefs.GetInt("Notifications", 0) & 32) > 0)
+        if ((PlayerPrefs.GetInt("Notifications", 0) & Constants.NOTIFICATION_DAILY_REWARD) > 0)
         {
             // Midnight today plus 37 hours is 13:00 local time tomorrow.
             DateTime scheduleTime = DateTime.Today.AddHours(37);
@@ -96,7 +96,7 @@ public class AppNotifications : MonoBehaviour
         CancelNotification(NOTIFICATION_ID_DAILY_MISSIONS);
 
         // Bit 2 of the same pref turns on daily mission reminders.
-        if ((PlayerPrefs.GetInt("Notifications", 0) & 2) > 0)
+        if ((PlayerPrefs.GetInt("Notifications", 0) & Constants.NOTIFICATION_DAILY_MISSIONS) > 0)
         {
             // After 18:00 nothing is scheduled today, and the earlier cancel has already cleared
             // any pending reminder.
