@@ -277,7 +277,7 @@ public class AuthorizationController : MonoBehaviour
 
 					Debug.Log("Id is: " + id);
 
-					socialMediaUsed = 1;
+					socialMediaUsed = SOCIAL_MEDIA_FACEBOOK;
 					socialMediaId = id;
 
 					EventListenerDelegate OnLogoutLoginFacebook = (evt) => { };
@@ -288,7 +288,7 @@ public class AuthorizationController : MonoBehaviour
 						loginWithoutSocialMedia = false;
 
 						ISFSObject parameters = new SFSObject();
-						parameters.PutInt("socialMedia", 1);
+						parameters.PutInt("socialMedia", SOCIAL_MEDIA_FACEBOOK);
 						parameters.PutUtfString("socialMediaId", id);
 						sfs.Send(new LoginRequest("", "", ZoneGame, parameters));
 					};
@@ -360,7 +360,7 @@ public class AuthorizationController : MonoBehaviour
 		};
 
 		ISFSObject parameters = new SFSObject();
-		parameters.PutInt("socialMedia", 2);
+		parameters.PutInt("socialMedia", SOCIAL_MEDIA_GOOGLE_PLAY);
 		parameters.PutUtfString("email", PlayerPrefs.GetString("Account_Email"));
 		parameters.PutUtfString("token", PlayerPrefs.GetString("Account_SocialMediaToken"));
 
