@@ -392,8 +392,8 @@ public class AuthorizationController : MonoBehaviour
 			SmartFoxConnection.ServerData.Initialize(serverData);
 
 			Debug.LogWarning("Server version: " + SmartFoxConnection.ServerData.VersionMajor + "." + SmartFoxConnection.ServerData.VersionMinor);
-			if (SmartFoxConnection.ServerData.VersionMajor > 0 ||
-				(SmartFoxConnection.ServerData.VersionMajor == 0 && SmartFoxConnection.ServerData.VersionMinor > 80))
+			if (SmartFoxConnection.ServerData.VersionMajor > VERSION_MAJOR ||
+				(SmartFoxConnection.ServerData.VersionMajor == VERSION_MAJOR && SmartFoxConnection.ServerData.VersionMinor > VERSION_MINOR))
 			{
 				UpdateRequiredPanel.SetActive(true);
 				sfs.Send(new LogoutRequest());
