@@ -1115,7 +1115,7 @@ public class MainMenuServerConnector : MonoBehaviour
         string cmd = (string)evt.Params["cmd"];
 
         // The cast requires the params payload to be an SFSObject.
-        ISFSObject parameters2 = (SFSObject)evt.Params["params"];
+        ISFSObject parameters = (SFSObject)evt.Params["params"];
 
         // The command table is checked before the fixed branches below. An entry registered there
         // shadows the built-in handling for that command. For example, registering
@@ -1124,21 +1124,21 @@ public class MainMenuServerConnector : MonoBehaviour
         // falls through to the chain.
         if (serverResponsesCallback.ContainsKey(cmd) && serverResponsesCallback[cmd] != null)
         {
-            serverResponsesCallback[cmd].Invoke(parameters2);
+            serverResponsesCallback[cmd].Invoke(parameters);
         }
         else if (cmd == "serverRestartAlert")
         {
             // The timestamp is stored before the panel is activated, so the panel already finds it
             // when it becomes active.
-            SmartFoxConnection.ServerData.ServerRestartTimestamp = parameters2.GetLong("serverRestartTimestamp");
+            SmartFoxConnection.ServerData.ServerRestartTimestamp = parameters.GetLong("serverRestartTimestamp");
 
             ComponentGetter.Instance.PanelServerRestart.gameObject.SetActive(true);
         }
         else if (cmd == "getProfileInfo")
         {
-            if (parameters2.GetBool("success"))
+            if (parameters.GetBool("success"))
             {
-                SmartFoxConnection.LoggedInUser.InitProfileInfo(parameters2);
+                SmartFoxConnection.LoggedInUser.InitProfileInfo(parameters);
             }
 
             // Both callbacks run even when success is false and the profile was not reinitialized,
@@ -1162,434 +1162,434 @@ public class MainMenuServerConnector : MonoBehaviour
         {
             if (spinWheelCallback != null)
             {
-                spinWheelCallback.Invoke(parameters2);
+                spinWheelCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getCompletedDailyMissions")
         {
             if (getCompletedDailyMissionsCallback != null)
             {
-                getCompletedDailyMissionsCallback.Invoke(parameters2);
+                getCompletedDailyMissionsCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getOtherUserInfo")
         {
             if (otherUserInfoCallback != null)
             {
-                otherUserInfoCallback.Invoke(parameters2);
+                otherUserInfoCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getAchievements")
         {
             if (getAchievementsCallback != null)
             {
-                getAchievementsCallback.Invoke(parameters2);
+                getAchievementsCallback.Invoke(parameters);
             }
         }
         else if (cmd == "claimAchievementReward")
         {
             if (claimAchievementRewardCallback != null)
             {
-                claimAchievementRewardCallback.Invoke(parameters2);
+                claimAchievementRewardCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getVipRewards")
         {
             if (getVipRewardsCallback != null)
             {
-                getVipRewardsCallback.Invoke(parameters2);
+                getVipRewardsCallback.Invoke(parameters);
             }
         }
         else if (cmd == "claimVipReward")
         {
             if(claimVipRewardCallback != null)
             {
-                claimVipRewardCallback.Invoke(parameters2);
+                claimVipRewardCallback.Invoke(parameters);
             }
         }
         else if (cmd == "editProfile")
         {
             if (editProfileCallback != null)
             {
-                editProfileCallback.Invoke(parameters2);
+                editProfileCallback.Invoke(parameters);
             }
         }
         else if (cmd == "changeFriendStatus")
         {
             if (changeFriendStatusCallback != null)
             {
-                changeFriendStatusCallback.Invoke(parameters2);
+                changeFriendStatusCallback.Invoke(parameters);
             }
         }
         else if (cmd == "giveGift")
         {
             if (giveGiftCallback != null)
             {
-                giveGiftCallback.Invoke(parameters2);
+                giveGiftCallback.Invoke(parameters);
             }
         }
         else if (cmd == "createSquad")
         {
             if (createSquadCallback != null)
             {
-                createSquadCallback.Invoke(parameters2);
+                createSquadCallback.Invoke(parameters);
             }
         }
         else if (cmd == "editSquad")
         {
             if (editSquadCallback != null)
             {
-                editSquadCallback.Invoke(parameters2);
+                editSquadCallback.Invoke(parameters);
             }
         }
         else if (cmd == "joinSquad")
         {
             if (joinSquadCallback != null)
             {
-                joinSquadCallback.Invoke(parameters2);
+                joinSquadCallback.Invoke(parameters);
             }
         }
         else if (cmd == "requestJoinSquad")
         {
             if (requestJoinSquadCallback != null)
             {
-                requestJoinSquadCallback.Invoke(parameters2);
+                requestJoinSquadCallback.Invoke(parameters);
             }
         }
         else if (cmd == "leaveSquad")
         {
             if (leaveSquadCallback != null)
             {
-                leaveSquadCallback.Invoke(parameters2);
+                leaveSquadCallback.Invoke(parameters);
             }
         }
         else if (cmd == "upgradeSquad")
         {
             if (upgradeSquadCallback != null)
             {
-                upgradeSquadCallback.Invoke(parameters2);
+                upgradeSquadCallback.Invoke(parameters);
             }
         }
         else if (cmd == "acceptJoinRequest")
         {
             if (acceptJoinRequestCallback != null)
             {
-                acceptJoinRequestCallback.Invoke(parameters2);
+                acceptJoinRequestCallback.Invoke(parameters);
             }
         }
         else if (cmd == "rejectJoinRequest")
         {
             if (rejectJoinRequestCallback != null)
             {
-                rejectJoinRequestCallback.Invoke(parameters2);
+                rejectJoinRequestCallback.Invoke(parameters);
             }
         }
         else if (cmd == "acceptInvite")
         {
             if (acceptInviteCallback != null)
             {
-                acceptInviteCallback.Invoke(parameters2);
+                acceptInviteCallback.Invoke(parameters);
             }
         }
         else if (cmd == "sendInvite")
         {
             if (sendInviteCallback != null)
             {
-                sendInviteCallback.Invoke(parameters2);
+                sendInviteCallback.Invoke(parameters);
             }
         }
         else if (cmd == "changeSquadMemberRank")
         {
             if (changeSquadMemberRankCallback != null)
             {
-                changeSquadMemberRankCallback.Invoke(parameters2);
+                changeSquadMemberRankCallback.Invoke(parameters);
             }
         }
         else if (cmd == "kickSquadMember")
         {
             if (kickSquadMemberCallback != null)
             {
-                kickSquadMemberCallback.Invoke(parameters2);
+                kickSquadMemberCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getSquadList")
         {
             if (getSquadListCallback != null)
             {
-                getSquadListCallback.Invoke(parameters2);
+                getSquadListCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getPlayerRankings")
         {
             if (getPlayerRankingsCallback != null)
             {
-                getPlayerRankingsCallback.Invoke(parameters2);
+                getPlayerRankingsCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getFriendRankings")
         {
             if (getFriendRankingsCallback != null)
             {
-                getFriendRankingsCallback.Invoke(parameters2);
+                getFriendRankingsCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getEventRankings")
         {
             if (getEventRankingsCallback != null)
             {
-                getEventRankingsCallback.Invoke(parameters2);
+                getEventRankingsCallback.Invoke(parameters);
             }
         }
         else if (cmd == "claimEventScoreReward")
         {
             if (claimEventScoreRewardCallback != null)
             {
-                claimEventScoreRewardCallback.Invoke(parameters2);
+                claimEventScoreRewardCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getSquadEventRankings")
         {
             if (getSquadEventRankingsCallback != null)
             {
-                getSquadEventRankingsCallback.Invoke(parameters2);
+                getSquadEventRankingsCallback.Invoke(parameters);
             }
         }
         else if (cmd == "claimSquadEventScoreReward")
         {
             if (claimSquadEventScoreRewardCallback != null)
             {
-                claimSquadEventScoreRewardCallback.Invoke(parameters2);
+                claimSquadEventScoreRewardCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getSquadInfo")
         {
             if (getSquadInfoCallback != null)
             {
-                getSquadInfoCallback.Invoke(parameters2);
+                getSquadInfoCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getSquadMembers")
         {
             if (getSquadMembersCallback != null)
             {
-                getSquadMembersCallback.Invoke(parameters2);
+                getSquadMembersCallback.Invoke(parameters);
             }
         }
         else if (cmd == "chatEnter")
         {
             if(chatEnterCallback != null)
             {
-                chatEnterCallback.Invoke(parameters2);
+                chatEnterCallback.Invoke(parameters);
             }
         }
         else if (cmd == "chatLeave")
         {
             if(chatLeaveCallback != null)
             {
-                chatLeaveCallback.Invoke(parameters2);
+                chatLeaveCallback.Invoke(parameters);
             }
         }
         else if (cmd == "chatNewMessage")
         {
             if(chatNewMessageCallback != null)
             {
-                chatNewMessageCallback.Invoke(parameters2);
+                chatNewMessageCallback.Invoke(parameters);
             }
         }
         else if (cmd == "newSquadChatMessage")
         {
             if (newSquadChatMessageCallback != null)
             {
-                newSquadChatMessageCallback.Invoke(parameters2);
+                newSquadChatMessageCallback.Invoke(parameters);
             }
         }
         else if (cmd == "updateChatMembers")
         {
             if(chatMembersUpdateCallback != null)
             {
-                chatMembersUpdateCallback.Invoke(parameters2);
+                chatMembersUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseIngameCurrency")
         {
             if (purchaseIngameCurrencyCallback != null)
             {
-                purchaseIngameCurrencyCallback.Invoke(parameters2);
+                purchaseIngameCurrencyCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseShopItem")
         {
             if (purchaseShopItemCallback != null)
             {
-                purchaseShopItemCallback.Invoke(parameters2);
+                purchaseShopItemCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseDiamondsSubscription")
         {
             if (purchaseDiamondsSubscriptionCallback != null)
             {
-                purchaseDiamondsSubscriptionCallback.Invoke(parameters2);
+                purchaseDiamondsSubscriptionCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseWeapon")
         {
             if (purchaseWeaponCallback != null)
             {
-                purchaseWeaponCallback.Invoke(parameters2);
+                purchaseWeaponCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseWeaponUpgrade")
         {
             if (purchaseWeaponUpgradeCallback != null)
             {
-                purchaseWeaponUpgradeCallback.Invoke(parameters2);
+                purchaseWeaponUpgradeCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseArmor")
         {
             if (purchaseArmorCallback != null)
             {
-                purchaseArmorCallback.Invoke(parameters2);
+                purchaseArmorCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseArmorUpgrade")
         {
             if (purchaseArmorUpgradeCallback != null)
             {
-                purchaseArmorUpgradeCallback.Invoke(parameters2);
+                purchaseArmorUpgradeCallback.Invoke(parameters);
             }
         }
         else if (cmd == "purchaseAccessory")
         {
             if (purchaseAccessoryCallback != null)
             {
-                purchaseAccessoryCallback.Invoke(parameters2);
+                purchaseAccessoryCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getSecondsToEnergyRecharge")
         {
             if (getSecondsToEnergyRechargeCallback != null)
             {
-                getSecondsToEnergyRechargeCallback.Invoke(parameters2);
+                getSecondsToEnergyRechargeCallback.Invoke(parameters);
             }
         }
         else if (cmd == "createOrFindGame")
         {
             if (CreateFindGameCallback != null)
             {
-                CreateFindGameCallback.Invoke(parameters2);
+                CreateFindGameCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getInviteablePlayers")
         {
             if (getInviteablePlayersCallback != null)
             {
-                getInviteablePlayersCallback.Invoke(parameters2);
+                getInviteablePlayersCallback.Invoke(parameters);
             }
         }
         else if (cmd == "gameInvitation")
         {
             if (GameInvitationCallback != null)
             {
-                GameInvitationCallback.Invoke(parameters2);
+                GameInvitationCallback.Invoke(parameters);
             }
         }
         else if (cmd == "withdrawInvitation")
         {
             if (WithdrawInvitationCallback != null)
             {
-                WithdrawInvitationCallback.Invoke(parameters2);
+                WithdrawInvitationCallback.Invoke(parameters);
             }
         }
         else if (cmd == "acceptGameInvitation")
         {
             if (AcceptGameInvitationCallback != null)
             {
-                AcceptGameInvitationCallback.Invoke(parameters2);
+                AcceptGameInvitationCallback.Invoke(parameters);
             }
         }
         else if (cmd == "inviteToGameRoom")
         {
             if (InviteToGameRoomCallback != null)
             {
-                InviteToGameRoomCallback.Invoke(parameters2);
+                InviteToGameRoomCallback.Invoke(parameters);
             }
         }
         else if (cmd == "declineInvitation")
         {
             if (DeclineInvitationCallback != null)
             {
-                DeclineInvitationCallback.Invoke(parameters2);
+                DeclineInvitationCallback.Invoke(parameters);
             }
         }
         else if (cmd == "repeatDeclineTimeout")
         {
             if(RepeatDeclineTimeoutCallback != null)
             {
-                RepeatDeclineTimeoutCallback.Invoke(parameters2);
+                RepeatDeclineTimeoutCallback.Invoke(parameters);
             }
         }
         else if (cmd == "repeatDeclineTimeoutEnd")
         {
             if (RepeatDeclineTimeoutEndCallback != null)
             {
-                RepeatDeclineTimeoutEndCallback.Invoke(parameters2);
+                RepeatDeclineTimeoutEndCallback.Invoke(parameters);
             }
         }
         else if (cmd == "changeGameType")
         {
             if (ChangeGameTypeCallback != null)
             {
-                ChangeGameTypeCallback.Invoke(parameters2);
+                ChangeGameTypeCallback.Invoke(parameters);
             }
         }
         else if (cmd == "changeGameMap")
         {
             if (ChangeGameMapCallback != null)
             {
-                ChangeGameMapCallback.Invoke(parameters2);
+                ChangeGameMapCallback.Invoke(parameters);
             }
         }
         else if (cmd == "playerEnterGameRoom")
         {
             if (PlayerEnterGameRoomCallback != null)
             {
-                PlayerEnterGameRoomCallback.Invoke(parameters2);
+                PlayerEnterGameRoomCallback.Invoke(parameters);
             }
         }
         else if (cmd == "playerLeftGameRoom")
         {
             if (PlayerLeftGameRoomCallback != null)
             {
-                PlayerLeftGameRoomCallback.Invoke(parameters2);
+                PlayerLeftGameRoomCallback.Invoke(parameters);
             }
         }
         else if (cmd == "playerJoinedGame")
         {
             if (PlayerJoinedGameCallback != null)
             {
-                PlayerJoinedGameCallback.Invoke(parameters2);
+                PlayerJoinedGameCallback.Invoke(parameters);
             }
         }
         else if (cmd == "gameRoomClosed")
         {
             if (GameRoomClosedCallback != null)
             {
-                GameRoomClosedCallback.Invoke(parameters2);
+                GameRoomClosedCallback.Invoke(parameters);
             }
         }
         else if (cmd == "gameRoomStarted")
         {
             if (GameRoomStartedCallback != null)
             {
-                GameRoomStartedCallback.Invoke(parameters2);
+                GameRoomStartedCallback.Invoke(parameters);
             }
         }
         else if (cmd == "getGameRoomData")
         {
             if (getGameRoomDataCallback != null)
             {
-                getGameRoomDataCallback.Invoke(parameters2);
+                getGameRoomDataCallback.Invoke(parameters);
             }
         }
         else if (cmd == "profileUpdate")
@@ -1602,79 +1602,79 @@ public class MainMenuServerConnector : MonoBehaviour
         {
             if (moneyUpdateCallback != null)
             {
-                moneyUpdateCallback.Invoke(parameters2);
+                moneyUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "diamondsUpdate")
         {
             if (diamondsUpdateCallback != null)
             {
-                diamondsUpdateCallback.Invoke(parameters2);
+                diamondsUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "energyUpdate")
         {
             if (energyUpdateCallback != null)
             {
-                energyUpdateCallback.Invoke(parameters2);
+                energyUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "rankUpdate")
         {
             if (rankUpdateCallback != null)
             {
-                rankUpdateCallback.Invoke(parameters2);
+                rankUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "levelUpdate")
         {
             if (levelUpdateCallback != null)
             {
-                levelUpdateCallback.Invoke(parameters2);
+                levelUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "achievementsUpdate")
         {
             if (achievementsUpdateCallback != null)
             {
-                achievementsUpdateCallback.Invoke(parameters2);
+                achievementsUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "vipStatusUpdate")
         {
             // Stored on LoggedInUser before the callback, so the handler and any other reader see
             // the new status.
-            SmartFoxConnection.LoggedInUser.VipStatus = parameters2.GetInt("vipStatus");
-            SmartFoxConnection.LoggedInUser.VipProgress = parameters2.GetInt("vipProgress");
+            SmartFoxConnection.LoggedInUser.VipStatus = parameters.GetInt("vipStatus");
+            SmartFoxConnection.LoggedInUser.VipProgress = parameters.GetInt("vipProgress");
 
             if (vipStatusUpdateCallback != null)
             {
-                vipStatusUpdateCallback.Invoke(parameters2);
+                vipStatusUpdateCallback.Invoke(parameters);
             }
         }
         else if (cmd == "usersOnlineUpdate")
         {
             // Stored before the callback, so the handler reads the new count from ServerData as
             // well as from the message.
-            SmartFoxConnection.ServerData.UsersOnline = parameters2.GetInt("usersOnline");
+            SmartFoxConnection.ServerData.UsersOnline = parameters.GetInt("usersOnline");
 
             if (usersOnlineUpdateCallback != null)
             {
-                usersOnlineUpdateCallback.Invoke(parameters2);
+                usersOnlineUpdateCallback.Invoke(parameters);
             }
         }
         else if(cmd == "weaponUpgradeDelivered")
         {
             if(weaponUpgradeDeliveredCallback != null)
             {
-                weaponUpgradeDeliveredCallback.Invoke(parameters2);
+                weaponUpgradeDeliveredCallback.Invoke(parameters);
             }
         }
         else if (cmd == "armorUpgradeDelivered")
         {
             if (armorUpgradeDeliveredCallback != null)
             {
-                armorUpgradeDeliveredCallback.Invoke(parameters2);
+                armorUpgradeDeliveredCallback.Invoke(parameters);
             }
         }
     }
