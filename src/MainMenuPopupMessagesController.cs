@@ -26,17 +26,17 @@ public class MainMenuPopupMessagesController : MonoBehaviour {
 			Action<int> readMessage = null;
 			// Walks the array by index through recursion. The end of the array is the only place
 			// the shown list is saved and the dialog is hidden.
-			readMessage = delegate(int messageId) {
-				if(messageId >= sfsMessages.Count) {
+			readMessage = delegate(int messageIndex) {
+				if(messageIndex >= sfsMessages.Count) {
 					SaveShownMessagesPrefs();
 					MainMenuController.Instance.HideSimpleMessage();
 					return;
 				}
-				ISFSObject sfsMessage = sfsMessages.GetSFSObject(messageId);
+				ISFSObject sfsMessage = sfsMessages.GetSFSObject(messageIndex);
 				// Ids already seen are skipped without showing anything, so a fully seen list just
 				// saves and hides.
 				if(this.shownMessages.Contains(sfsMessage.GetInt("id"))) {
-					readMessage(messageId + 1);
+					readMessage(messageIndex + 1);
 					return;
 				}
 				MainMenuController.Instance.DisplaySimpleMessage(sfsMessage.GetUtfString("message"),
@@ -45,7 +45,7 @@ public class MainMenuPopupMessagesController : MonoBehaviour {
 						if(!this.shownMessages.Contains(sfsMessage.GetInt("id"))) {
 							this.shownMessages.Add(sfsMessage.GetInt("id"));
 						}
-						readMessage(messageId + 1);
+						readMessage(messageIndex + 1);
 					});
 			};
 			readMessage(0);
