@@ -170,8 +170,7 @@ public class ServerData
             shopIngameCurrency.Name = sfsShopIngameCurrency.GetUtfString("name");
             shopIngameCurrency.ImageName = sfsShopIngameCurrency.GetUtfString("imageName");
             shopIngameCurrency.CurrencyWithoutBonus = sfsShopIngameCurrency.GetInt("currencyWithoutBonus");
-            // CurrencyAmonut is the field's spelling, while the server key is "currencyAmount".
-            shopIngameCurrency.CurrencyAmonut = sfsShopIngameCurrency.GetInt("currencyAmount");
+            shopIngameCurrency.CurrencyAmount = sfsShopIngameCurrency.GetInt("currencyAmount");
             shopIngameCurrency.BonusPercent = sfsShopIngameCurrency.GetInt("bonusPercent");
             shopIngameCurrency.Cost = sfsShopIngameCurrency.GetInt("cost");
 
@@ -789,7 +788,7 @@ public class ShopItemIngameCurrency
     public string Name;
     public string ImageName;
     public int CurrencyWithoutBonus;
-    public int CurrencyAmonut;
+    public int CurrencyAmount;
     public int BonusPercent;
     public int Cost;
 }

@@ -19,7 +19,7 @@ public class ShopItemIngameCurrencyEntry : MonoBehaviour
 		ShopItemId = shopItem.ShopItemId;
 		Name.text = LocalizationManager.GetTranslation("Shop/" + shopItem.Name);
 		ItemImage.sprite = Resources.Load<Sprite>("Images/ShopItems/Currency/" + shopItem.ImageName);
-		CurrencyAmount.text = shopItem.CurrencyAmonut.ToString();
+		CurrencyAmount.text = shopItem.CurrencyAmount.ToString();
 
 		Debug.Log("Load price for: " + shopItem.Name + ".android");
 		if (Purchaser.Controller == null)
