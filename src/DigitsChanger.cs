@@ -40,30 +40,30 @@ public class DigitsChanger : MonoBehaviour
 
     public void ChangeResultTextValue()
     {
-        Tweener donnieDarko = null;
+        Tweener textTween = null;
         if(this.resultType == DigitType.eOneNumber)
         {
             // Random.Range with ints excludes the upper bound, so +1 makes hihgRange itself
             // possible (0..10 by default).
-            donnieDarko = this.textToChange.DOText((UnityEngine.Random.Range(lowRange, this.hihgRange + 1)).ToString(), this.timeToChange, true, this.scrambleMode);
+            textTween = this.textToChange.DOText((UnityEngine.Random.Range(lowRange, this.hihgRange + 1)).ToString(), this.timeToChange, true, this.scrambleMode);
         }
         else if(this.resultType == DigitType.eIpNumber)
         {
-            donnieDarko = this.textToChange.DOText((UnityEngine.Random.Range(0, 256)).ToString() + "." + UnityEngine.Random.Range(0, 256) + "." + UnityEngine.Random.Range(0, 256) + "." + UnityEngine.Random.Range(0, 256), this.timeToChange, true, this.scrambleMode);
+            textTween = this.textToChange.DOText((UnityEngine.Random.Range(0, 256)).ToString() + "." + UnityEngine.Random.Range(0, 256) + "." + UnityEngine.Random.Range(0, 256) + "." + UnityEngine.Random.Range(0, 256), this.timeToChange, true, this.scrambleMode);
         }
         else if(this.resultType == DigitType.eTwoNumberWithCharecter)
         {
-            donnieDarko = this.textToChange.DOText(UnityEngine.Random.Range(lowRange, this.hihgRange + 1) + characterBetweenNumbers + UnityEngine.Random.Range(lowRange, this.hihgRange + 1), this.timeToChange, true, this.scrambleMode);
+            textTween = this.textToChange.DOText(UnityEngine.Random.Range(lowRange, this.hihgRange + 1) + characterBetweenNumbers + UnityEngine.Random.Range(lowRange, this.hihgRange + 1), this.timeToChange, true, this.scrambleMode);
         }
         else if (this.resultType == DigitType.eCoordinates)
         {
             // The int ranges exclude the top, so the digit is 0–8 and the four-digit part is
             // 1000–9998.
-            donnieDarko = this.textToChange.DOText(UnityEngine.Random.Range(0, 9) + "" + UnityEngine.Random.Range(1000, 9999) + "." + UnityEngine.Random.Range(0, 9) + UnityEngine.Random.Range(1000, 9999) + ", " + coordinatesSymbol, this.timeToChange, true, this.scrambleMode);
+            textTween = this.textToChange.DOText(UnityEngine.Random.Range(0, 9) + "" + UnityEngine.Random.Range(1000, 9999) + "." + UnityEngine.Random.Range(0, 9) + UnityEngine.Random.Range(1000, 9999) + ", " + coordinatesSymbol, this.timeToChange, true, this.scrambleMode);
         }
 
         // Each finished tween starts the next one, so the text keeps changing as long as the
         // object is alive.
-        donnieDarko.OnComplete(new TweenCallback(this.ChangeResultTextValue)).SetDelay(this.startDelay).Play<Tweener>();
+        textTween.OnComplete(new TweenCallback(this.ChangeResultTextValue)).SetDelay(this.startDelay).Play<Tweener>();
     }
 }
