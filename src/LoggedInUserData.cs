@@ -444,8 +444,8 @@ public class LoggedInUserData {
     }
 
     public bool HasSquadInvite(int squadId) {
-        foreach (SquadInvite request in SquadInvites) {
-            if (request.SquadId == squadId) {
+        foreach (SquadInvite invite in SquadInvites) {
+            if (invite.SquadId == squadId) {
                 return true;
             }
         }

@@ -277,9 +277,9 @@ public class ServerData
         // Same rule as armor: a repeated accessory id within a slot keeps the last entry.
         Accessories[slot] = new Dictionary<int, Accessory>();
 
-        foreach (ISFSObject sfsArmorItem in sfsObject.GetSFSArray(fieldName))
+        foreach (ISFSObject sfsAccessory in sfsObject.GetSFSArray(fieldName))
         {
-            Accessory accessory = new Accessory(sfsArmorItem, slot);
+            Accessory accessory = new Accessory(sfsAccessory, slot);
             Accessories[slot][accessory.AccessoryId] = accessory;
         }
     }
@@ -724,9 +724,9 @@ public class VipReward
         Name = sfsObject.GetUtfString("name");
         IconName = sfsObject.GetUtfString("iconName");
         // Each stage is a plain int threshold, not an object like achievement stages.
-        foreach (int sfsStageObject in sfsObject.GetSFSArray("stages"))
+        foreach (int stage in sfsObject.GetSFSArray("stages"))
         {
-            Stages.Add(sfsStageObject);
+            Stages.Add(stage);
         }
 
         RewardType = sfsObject.GetInt("rewardType");
