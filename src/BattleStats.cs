@@ -86,7 +86,7 @@ public class BattleStats
 			BonusLeader = sfsObj.GetBool("victory");
 			BonusPunisher = sfsObj.GetInt("avengerCount") >= 5;
 			// Accuracy here uses only this message's counts, not the running totals.
-			int acc = (int)Mathf.FloorToInt((float)sfsObj.GetInt("shotsHits") / (float)sfsObj.GetInt("shots") * 100f);
+			int acc = Mathf.FloorToInt((float)sfsObj.GetInt("shotsHits") / (float)sfsObj.GetInt("shots") * 100f);
 			BonusSharpshooter = acc >= 90;
 			BonusProfessional = sfsObj.GetInt("longestKillStreak") >= 3;
 		}
