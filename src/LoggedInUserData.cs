@@ -375,7 +375,7 @@ public class LoggedInUserData {
         foreach (UserArmor armor in ArmorItems[slot]) {
             if (armor.ArmorId == armorId) {
                 // The old piece is deactivated first so only one item per slot carries Active.
-                // Line 352 assigns the slot either way.
+                // The assignment after the if sets the slot either way.
                 if (ActiveArmor.ContainsKey(slot)) {
                     ActiveArmor[slot].Active = false;
                 } else {
