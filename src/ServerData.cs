@@ -170,8 +170,7 @@ public class ServerData
             shopIngameCurrency.Name = sfsShopIngameCurrency.GetUtfString("name");
             shopIngameCurrency.ImageName = sfsShopIngameCurrency.GetUtfString("imageName");
             shopIngameCurrency.CurrencyWithoutBonus = sfsShopIngameCurrency.GetInt("currencyWithoutBonus");
-            // CurrencyAmonut is the field's spelling, while the server key is "currencyAmount".
-            shopIngameCurrency.CurrencyAmonut = sfsShopIngameCurrency.GetInt("currencyAmount");
+            shopIngameCurrency.CurrencyAmount = sfsShopIngameCurrency.GetInt("currencyAmount");
             shopIngameCurrency.BonusPercent = sfsShopIngameCurrency.GetInt("bonusPercent");
             shopIngameCurrency.Cost = sfsShopIngameCurrency.GetInt("cost");
 
@@ -278,9 +277,9 @@ public class ServerData
         // Same rule as armor: a repeated accessory id within a slot keeps the last entry.
         Accessories[slot] = new Dictionary<int, Accessory>();
 
-        foreach (ISFSObject sfsArmorItem in sfsObject.GetSFSArray(fieldName))
+        foreach (ISFSObject sfsAccessory in sfsObject.GetSFSArray(fieldName))
         {
-            Accessory accessory = new Accessory(sfsArmorItem, slot);
+            Accessory accessory = new Accessory(sfsAccessory, slot);
             Accessories[slot][accessory.AccessoryId] = accessory;
         }
     }
@@ -725,9 +724,9 @@ public class VipReward
         Name = sfsObject.GetUtfString("name");
         IconName = sfsObject.GetUtfString("iconName");
         // Each stage is a plain int threshold, not an object like achievement stages.
-        foreach (int sfsStageObject in sfsObject.GetSFSArray("stages"))
+        foreach (int stage in sfsObject.GetSFSArray("stages"))
         {
-            Stages.Add(sfsStageObject);
+            Stages.Add(stage);
         }
 
         RewardType = sfsObject.GetInt("rewardType");
@@ -789,7 +788,7 @@ public class ShopItemIngameCurrency
     public string Name;
     public string ImageName;
     public int CurrencyWithoutBonus;
-    public int CurrencyAmonut;
+    public int CurrencyAmount;
     public int BonusPercent;
     public int Cost;
 }
