@@ -74,13 +74,13 @@ public class VipAwardsController : MonoBehaviour
         }
         Utils.SortChildrenInTransform(VipAwardsScrollView.content, (a, b) =>
         {
-            VipRewardEntry a1 = a.gameObject.GetComponent<VipRewardEntry>();
-            VipRewardEntry b1 = b.gameObject.GetComponent<VipRewardEntry>();
-            bool claimA = a1.CanClaim;
-            bool claimB = b1.CanClaim;
+            VipRewardEntry entryA = a.gameObject.GetComponent<VipRewardEntry>();
+            VipRewardEntry entryB = b.gameObject.GetComponent<VipRewardEntry>();
+            bool claimA = entryA.CanClaim;
+            bool claimB = entryB.CanClaim;
             if (claimA == claimB)
             {
-                return a1.RewardId.CompareTo(b1.RewardId);
+                return entryA.RewardId.CompareTo(entryB.RewardId);
             }
             return claimB.CompareTo(claimA);
 
