@@ -68,9 +68,9 @@ public class VipAwardsController : MonoBehaviour
         Utils.RemoveChildrenFromTransform(VipAwardsScrollView.content);
         foreach (VipReward vipReward in SmartFoxConnection.ServerData.VipRewards.Values)
         {
-            GameObject vipRewardEntrygameObject = Instantiate(VipRewardEntryPrefab, VipAwardsScrollView.content);
-            vipRewardEntrygameObject.GetComponent<VipRewardEntry>().DisplayVipRewardData(vipReward, sfsVipRewards);
-            vipRewardEntrygameObject.GetComponent<VipRewardEntry>().OnClaim = ClaimReward;
+            GameObject vipRewardEntryGameObject = Instantiate(VipRewardEntryPrefab, VipAwardsScrollView.content);
+            vipRewardEntryGameObject.GetComponent<VipRewardEntry>().DisplayVipRewardData(vipReward, sfsVipRewards);
+            vipRewardEntryGameObject.GetComponent<VipRewardEntry>().OnClaim = ClaimReward;
         }
         Utils.SortChildrenInTransform(VipAwardsScrollView.content, (a, b) =>
         {
