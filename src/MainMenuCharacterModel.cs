@@ -325,9 +325,9 @@ public class MainMenuCharacterModel : MonoBehaviour
 			{
 
 				// Unknown accessory ids give null, which is passed on as no charm or camouflage.
-				Accessory MainMenuCharm = SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Charm].ContainsKey(player.Charm) ? SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Charm][player.Charm] : null;
+				Accessory charm = SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Charm].ContainsKey(player.Charm) ? SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Charm][player.Charm] : null;
 
-				instance.GetComponent<GunCharmModel>().DisplayCharm(MainMenuCharm);
+				instance.GetComponent<GunCharmModel>().DisplayCharm(charm);
 
 				Accessory camo = SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Camouflage].ContainsKey(player.Camouflage) ? SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Camouflage][player.Camouflage] : null;
 
