@@ -31,7 +31,7 @@ public class PopupSelectAvatar : MonoBehaviour
 		{
 			if (SmartFoxConnection.LoggedInUser.Avatars.Contains(avatar.AvatarId))
 			{
-				GameObject iconEntryObject = (GameObject)Instantiate(PrefabIconEntry, ScrollIconList.content);
+				GameObject iconEntryObject = Instantiate(PrefabIconEntry, ScrollIconList.content);
 
 				SelectIconEntry iconEntry = iconEntryObject.GetComponent<SelectIconEntry>();
 				iconEntry.DisplayImage(IconRepository.Instance.GetAvatarIcon(avatar));
