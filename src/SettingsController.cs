@@ -277,8 +277,7 @@ public class SettingsController : MonoBehaviour
             PlayerPrefs.SetFloat(playerPrefKey, defaultValue);
             PlayerPrefs.Save();
         }
-        var value = PlayerPrefs.GetFloat(playerPrefKey);
-        slider.value = value;
+        slider.value = PlayerPrefs.GetFloat(playerPrefKey);
     }
 
     /// <summary>
