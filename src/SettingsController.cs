@@ -401,13 +401,13 @@ public class SettingsController : MonoBehaviour
         
         // Default 0 means every notification starts off until the player enables it.
         var notificationSettings = PlayerPrefs.GetInt("Notifications", 0);
-        toggleUpgradeDelivered.isOn = (notificationSettings & 1) > 0;
-        toggleDailyMissions.isOn = (notificationSettings & 2) > 0;
-        toggleEnergyRecharged.isOn = (notificationSettings & 4) > 0;
-        toggleResultsLegend.isOn = (notificationSettings & 8) > 0;
-        toggleResultsSquad.isOn = (notificationSettings & 16) > 0;
-        toggleDailyRewards.isOn = (notificationSettings & 32) > 0;
-        toggleNewEvent.isOn = (notificationSettings & 64) > 0;
+        toggleUpgradeDelivered.isOn = (notificationSettings & Constants.NOTIFICATION_UPGRADE_DELIVERED) > 0;
+        toggleDailyMissions.isOn = (notificationSettings & Constants.NOTIFICATION_DAILY_MISSIONS) > 0;
+        toggleEnergyRecharged.isOn = (notificationSettings & Constants.NOTIFICATION_ENERGY_RECHARGED) > 0;
+        toggleResultsLegend.isOn = (notificationSettings & Constants.NOTIFICATION_RESULTS_LEGEND) > 0;
+        toggleResultsSquad.isOn = (notificationSettings & Constants.NOTIFICATION_RESULTS_SQUAD) > 0;
+        toggleDailyRewards.isOn = (notificationSettings & Constants.NOTIFICATION_DAILY_REWARD) > 0;
+        toggleNewEvent.isOn = (notificationSettings & Constants.NOTIFICATION_NEW_EVENT) > 0;
         
         toggleUpgradeDelivered.onValueChanged.AddListener(UpdateNotificationSettings);
         toggleDailyMissions.onValueChanged.AddListener(UpdateNotificationSettings);
@@ -425,13 +425,13 @@ public class SettingsController : MonoBehaviour
     private void UpdateNotificationSettings(bool newValue)
     {
         var value = 0;
-        if (toggleUpgradeDelivered.isOn) value += 1;
-        if (toggleDailyMissions.isOn) value += 2;
-        if (toggleEnergyRecharged.isOn) value += 4;
-        if (toggleResultsLegend.isOn) value += 8;
-        if (toggleResultsSquad.isOn) value += 16;
-        if (toggleDailyRewards.isOn) value += 32;
-        if (toggleNewEvent.isOn) value += 64;
+        if (toggleUpgradeDelivered.isOn) value += Constants.NOTIFICATION_UPGRADE_DELIVERED;
+        if (toggleDailyMissions.isOn) value += Constants.NOTIFICATION_DAILY_MISSIONS;
+        if (toggleEnergyRecharged.isOn) value += Constants.NOTIFICATION_ENERGY_RECHARGED;
+        if (toggleResultsLegend.isOn) value += Constants.NOTIFICATION_RESULTS_LEGEND;
+        if (toggleResultsSquad.isOn) value += Constants.NOTIFICATION_RESULTS_SQUAD;
+        if (toggleDailyRewards.isOn) value += Constants.NOTIFICATION_DAILY_REWARD;
+        if (toggleNewEvent.isOn) value += Constants.NOTIFICATION_NEW_EVENT;
         PlayerPrefs.SetInt("Notifications", value);
         PlayerPrefs.Save();
         
