@@ -68,19 +68,19 @@ public class VipAwardsController : MonoBehaviour
         Utils.RemoveChildrenFromTransform(VipAwardsScrollView.content);
         foreach (VipReward vipReward in SmartFoxConnection.ServerData.VipRewards.Values)
         {
-            GameObject vipRewardEntrygameObject = Instantiate(VipRewardEntryPrefab, VipAwardsScrollView.content);
-            vipRewardEntrygameObject.GetComponent<VipRewardEntry>().DisplayVipRewardData(vipReward, sfsVipRewards);
-            vipRewardEntrygameObject.GetComponent<VipRewardEntry>().OnClaim = ClaimReward;
+            GameObject vipRewardEntryGameObject = Instantiate(VipRewardEntryPrefab, VipAwardsScrollView.content);
+            vipRewardEntryGameObject.GetComponent<VipRewardEntry>().DisplayVipRewardData(vipReward, sfsVipRewards);
+            vipRewardEntryGameObject.GetComponent<VipRewardEntry>().OnClaim = ClaimReward;
         }
         Utils.SortChildrenInTransform(VipAwardsScrollView.content, (a, b) =>
         {
-            VipRewardEntry a1 = a.gameObject.GetComponent<VipRewardEntry>();
-            VipRewardEntry b1 = b.gameObject.GetComponent<VipRewardEntry>();
-            bool claimA = a1.CanClaim;
-            bool claimB = b1.CanClaim;
+            VipRewardEntry entryA = a.gameObject.GetComponent<VipRewardEntry>();
+            VipRewardEntry entryB = b.gameObject.GetComponent<VipRewardEntry>();
+            bool claimA = entryA.CanClaim;
+            bool claimB = entryB.CanClaim;
             if (claimA == claimB)
             {
-                return a1.RewardId.CompareTo(b1.RewardId);
+                return entryA.RewardId.CompareTo(entryB.RewardId);
             }
             return claimB.CompareTo(claimA);
 
