@@ -31,15 +31,15 @@ public class GunCamouflageTexture : MonoBehaviour
 
     public void DisplayLocalUser()
     {
-        int weaponId = SmartFoxConnection.LoggedInUser.ActiveWeapon.ActiveCamouflage;
+        int camouflageId = SmartFoxConnection.LoggedInUser.ActiveWeapon.ActiveCamouflage;
         // -1 means no camouflage is equipped and the shader effect is switched off.
-        if (weaponId == -1)
+        if (camouflageId == -1)
         {
             DisplayCamouflage(null);
         }
         else
         {
-            Accessory camouflage = SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Camouflage][weaponId];
+            Accessory camouflage = SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Camouflage][camouflageId];
             DisplayCamouflage(camouflage);
         }
     }

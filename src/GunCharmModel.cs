@@ -25,14 +25,14 @@ public class GunCharmModel : MonoBehaviour
 
     public void DisplayLocalUserCharm()
     {
-        int weaponId = SmartFoxConnection.LoggedInUser.ActiveWeapon.ActiveCharm;
-        if (weaponId == -1)
+        int charmId = SmartFoxConnection.LoggedInUser.ActiveWeapon.ActiveCharm;
+        if (charmId == -1)
         {
             DisplayCharm(null);
         }
         else
         {
-            Accessory accessoryItem = SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Charm][weaponId];
+            Accessory accessoryItem = SmartFoxConnection.ServerData.Accessories[Constants.AccessorySlot.Charm][charmId];
             DisplayCharm(accessoryItem);
         }
     }
