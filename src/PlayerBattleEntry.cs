@@ -24,8 +24,7 @@ public class PlayerBattleEntry : MonoBehaviour {
 		DateTime firstDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		firstDate = firstDate.AddMilliseconds(battleEntry.Date);
 		DateTime localDate = firstDate.ToLocalTime();
-		string fDate = String.Format("{0:dd.MM.yyyy}", localDate).ToUpper();
-		Date.text = fDate;
+		Date.text = String.Format("{0:dd.MM.yyyy}", localDate).ToUpper();
 		// Maps is indexed by battleEntry.MapId.
 		Map map = SmartFoxConnection.ServerData.Maps[battleEntry.MapId];
 		Map.text = LocalizationManager.GetTranslation("Maps/" + map.Name);
