@@ -283,7 +283,7 @@ public class DetailedArmouryItemView : MonoBehaviour {
                 // Weapons that cannot be bought show no purchase button.
                 if (SmartFoxConnection.ServerData.Weapons[DisplayedWeapon.WeaponId].CanPurchase) {
                     // CurrencyType 1 means money. Any other value is shown as a diamond price.
-                    if (DisplayedWeapon.CurrencyType == 1) {
+                    if (DisplayedWeapon.CurrencyType == (int) Constants.Currency.Money) {
                         ButtonBuyMoney.gameObject.SetActive(true);
                         MoneyPrice.text = DisplayedWeapon.Cost.ToString();
                     } else {
@@ -304,7 +304,7 @@ public class DetailedArmouryItemView : MonoBehaviour {
 
                 // Armour above the player's rank shows no purchase button.
                 if (DisplayedArmor.Rank <= SmartFoxConnection.LoggedInUser.Rank) {
-                    if (DisplayedArmor.CurrencyType == 1) {
+                    if (DisplayedArmor.CurrencyType == (int) Constants.Currency.Money) {
                         ButtonBuyMoney.gameObject.SetActive(true);
                         MoneyPrice.text = DisplayedArmor.Cost.ToString();
                     } else {

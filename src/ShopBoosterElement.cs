@@ -30,7 +30,7 @@ public class ShopBoosterElement : MonoBehaviour
         foreach (var item in SmartFoxConnection.ServerData.ShopItems)
         {
             // Group 3 is the group of items whose ids are looked up in the booster table.
-            if (item.ShopItemGroup == 3)
+            if (item.ShopItemGroup == (int) Constants.ShopItemGroups.Booster)
             {
                 BoosterPack booster;
                 // The TryGetValue result is ignored; an item id missing from Boosters leaves
@@ -76,11 +76,11 @@ public class ShopBoosterElement : MonoBehaviour
         
         switch (shopItems[packId].CurrencyType)
         {
-            case 1:
+            case (int) CurrencyType.IngameMoney:
                 ButtonBuyMoney.gameObject.SetActive(true);
                 ButtonBuyMoney.GetComponentInChildren<Text>().text = shopItems[packId].Cost.ToString();
                 break;
-            case 2:
+            case (int) CurrencyType.Diamond:
                 ButtonBuyDiamonds.gameObject.SetActive(true);
                 ButtonBuyDiamonds.GetComponentInChildren<Text>().text = shopItems[packId].Cost.ToString();
                 break;
