@@ -388,10 +388,10 @@ public class DetailedArmouryItemView : MonoBehaviour {
                                 armouryController.DisplayArmouryItems();
                                 DisplayDetailedInfo(DisplayedArmor);
 
-                                Dictionary<string, object> weaponData = new Dictionary<string, object>();
-                                weaponData.Add("ArmorSlot", DisplayedArmor.Slot.ToString());
-                                weaponData.Add("ArmorName", DisplayedArmor.Name);
-                                AppMetrica.Instance.ReportEvent("PurchaseArmor", weaponData);
+                                Dictionary<string, object> armorData = new Dictionary<string, object>();
+                                armorData.Add("ArmorSlot", DisplayedArmor.Slot.ToString());
+                                armorData.Add("ArmorName", DisplayedArmor.Name);
+                                AppMetrica.Instance.ReportEvent("PurchaseArmor", armorData);
                             });
                         });
                     },
