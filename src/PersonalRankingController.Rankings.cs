@@ -11,7 +11,7 @@ public partial class PersonalRankingController
     /// so the previous list stays until new data exists; the rows are the same as in the friend
     /// ranking, and the content area hidden by the request is shown again.
     /// </summary>
-    private void ts(ISFSObject result)
+    private void OnPlayerRankingsReceived(ISFSObject result)
     {
         for (int i = 0; i < RankingsScrollView.content.childCount; i++)
         {

@@ -19,7 +19,7 @@ public partial class PersonalRankingController : MonoBehaviour {
 	private void GetRankingsFromServer() {
 		// The content area is hidden while the rankings are requested.
 		ContentArea.SetActive(false);
-		serverConnector.GetPlayerRankings(ts);
+		serverConnector.GetPlayerRankings(OnPlayerRankingsReceived);
 	}
 
 	public void OnUserSelected(int userId) {
