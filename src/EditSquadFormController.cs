@@ -55,9 +55,9 @@ public class EditSquadFormController : MonoBehaviour
                          || SquadTypeDropdown.value != squadData.SquadType;
         // Saving also requires that the user owns the chosen emblem. Picking a locked emblem
         // therefore disables Save even if other fields changed.
-        var userHasEnablemt = SmartFoxConnection.LoggedInUser.Emblems.Contains(SelectedEmblem);
+        var userOwnsEmblem = SmartFoxConnection.LoggedInUser.Emblems.Contains(SelectedEmblem);
 
-        return hasChanges && userHasEnablemt;
+        return hasChanges && userOwnsEmblem;
     }
 
 	public void InitEmblemSelector()
