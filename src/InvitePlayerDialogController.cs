@@ -75,8 +75,8 @@ public class InvitePlayerDialogController : MonoBehaviour
             foreach (ISFSObject playerInfo in players)
             {
                 // A player who is not a friend goes to the squad tab.
-                ScrollRect squadView = playerInfo.GetBool("isFriend") ? InviteablePlayersFriendsView : InviteablePlayersSquadView;
-                var gameObject = Instantiate(InvitePlayerEntryPrefab, squadView.content);
+                ScrollRect targetView = playerInfo.GetBool("isFriend") ? InviteablePlayersFriendsView : InviteablePlayersSquadView;
+                var gameObject = Instantiate(InvitePlayerEntryPrefab, targetView.content);
                 // The callback is set before DisplayPlayerInfo so the entry never holds the
                 // default no-op.
                 gameObject.GetComponent<InvitePlayerEntry>().OnInvite = OnInvite;
