@@ -33,7 +33,7 @@ public class PopupSelectSquadAward : MonoBehaviour
 		{
 			if(award.AvailableForSquad(squad))
 			{
-				GameObject iconEntryObject = (GameObject)Instantiate(PrefabIconEntry, ScrollAwardList.content);
+				GameObject iconEntryObject = Instantiate(PrefabIconEntry, ScrollAwardList.content);
 
 				SelectIconEntry iconEntry = iconEntryObject.GetComponent<SelectIconEntry>();
 				iconEntry.DisplayImage(award.Image);
@@ -45,7 +45,7 @@ public class PopupSelectSquadAward : MonoBehaviour
 		}
 		// The clear entry is built last and added to iconList, so it can be highlighted and
 		// choosing it reports id 0.
-		GameObject clearIconEntryObject = (GameObject)Instantiate(PrefabIconEntry, ScrollAwardList.content);
+		GameObject clearIconEntryObject = Instantiate(PrefabIconEntry, ScrollAwardList.content);
 		SelectIconEntry clearIconEntry = clearIconEntryObject.GetComponent<SelectIconEntry>();
 		clearIconEntry.DisplayImage(EmptyAwardIcon);
 		clearIconEntry.ID = 0;
@@ -69,7 +69,7 @@ public class PopupSelectSquadAward : MonoBehaviour
 	/// </summary>
 	public void AddIcon(Sprite image, int id)
 	{
-		GameObject iconEntryObject = (GameObject)Instantiate(PrefabIconEntry, ScrollAwardList.content);
+		GameObject iconEntryObject = Instantiate(PrefabIconEntry, ScrollAwardList.content);
 
 		SelectIconEntry iconEntry = iconEntryObject.GetComponent<SelectIconEntry>();
 		iconEntry.DisplayImage(image);

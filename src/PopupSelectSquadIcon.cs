@@ -29,7 +29,7 @@ public class PopupSelectSquadIcon : MonoBehaviour
 		{
 			if (SmartFoxConnection.LoggedInUser.Emblems.Contains(emblem.EmblemId))
 			{
-				GameObject iconEntryObject = (GameObject)Instantiate(PrefabIconEntry, ScrollIconList.content);
+				GameObject iconEntryObject = Instantiate(PrefabIconEntry, ScrollIconList.content);
 
 				SelectIconEntry iconEntry = iconEntryObject.GetComponent<SelectIconEntry>();
 				iconEntry.DisplayImage(IconRepository.Instance.GetEmblemIcon(emblem));
@@ -59,7 +59,7 @@ public class PopupSelectSquadIcon : MonoBehaviour
 	/// </summary>
 	public void AddIcon(Sprite image, int id)
 	{
-		GameObject iconEntryObject = (GameObject)Instantiate(PrefabIconEntry, ScrollIconList.content);
+		GameObject iconEntryObject = Instantiate(PrefabIconEntry, ScrollIconList.content);
 
 		SelectIconEntry iconEntry = iconEntryObject.GetComponent<SelectIconEntry>();
 		iconEntry.DisplayImage(image);

@@ -70,7 +70,7 @@ public class SquadMemberEditEntry : MonoBehaviour, IPointerClickHandler {
 		DropdownRank.interactable = areValidChangeRank;
 		// The listener is added after the value is set, so filling the row does not raise
 		// OnChangeRank. The +1 turns the index back into a squad rank.
-		DropdownRank.onValueChanged.AddListener((int rank) => OnChangeRank((int)userId, rank + 1));
+		DropdownRank.onValueChanged.AddListener((int rank) => OnChangeRank(userId, rank + 1));
 
 		// Both buttons start hidden, and only the kick button can be shown again below.
 		ButtonChangeRank.gameObject.SetActive(false);
@@ -80,7 +80,7 @@ public class SquadMemberEditEntry : MonoBehaviour, IPointerClickHandler {
 		if(SmartFoxConnection.LoggedInUser.UserId != userId && member.SquadRank < SmartFoxConnection.LoggedInUser.SquadRank)
 		{
 			ButtonKick.gameObject.SetActive(true);
-			ButtonKick.onClick.AddListener(() => OnKick((int)userId));
+			ButtonKick.onClick.AddListener(() => OnKick(userId));
 		}
 
 	}
