@@ -60,7 +60,7 @@ public class SquadChatController : MonoBehaviour
 	{
 		// The callback is cleared before leaving so no message arrives for an inactive panel.
 		serverConnector.SetChatNewMessageCallback(null);
-		serverConnector.ChatLeave(1, delegate (ISFSObject result)
+		serverConnector.ChatLeave(Constants.CHAT_ROOM_TYPE_SQUAD, delegate (ISFSObject result)
 		{
 
 		});
@@ -70,7 +70,7 @@ public class SquadChatController : MonoBehaviour
 	{
 		// Content stays hidden until ChatEnter's result is handled elsewhere.
 		ContentArea.SetActive(false);
-		serverConnector.ChatEnter(1, delegate (ISFSObject result)
+		serverConnector.ChatEnter(Constants.CHAT_ROOM_TYPE_SQUAD, delegate (ISFSObject result)
 		{
 
 		});
@@ -95,7 +95,7 @@ public class SquadChatController : MonoBehaviour
 		// checked.
 		string message = MessageInput.text.Replace("\n", " ").Trim();
 		MasterAudio.PlaySound("ui_send_chat_message");
-		serverConnector.ChatSendMessage(1, message);
+		serverConnector.ChatSendMessage(Constants.CHAT_ROOM_TYPE_SQUAD, message);
 		MessageInput.text = "";
 	}
 }

@@ -141,7 +141,7 @@ public partial class SquadInfoController : MonoBehaviour
             this.ButtonBattle.gameObject.SetActive(true);
             this.ButtonLeave.gameObject.SetActive(true);
             this.ButtonEdit.gameObject.SetActive(true);
-            if (squadData.MembersCount > 1 && (SmartFoxConnection.LoggedInUser.SquadRank == 5))
+            if (squadData.MembersCount > 1 && (SmartFoxConnection.LoggedInUser.SquadRank == Constants.SQUAD_RANK_COMMANDER))
             {
                 ButtonLeave.GetComponent<Image>().color = ButtonDisabledColor;
             }
