@@ -24,7 +24,7 @@ public class SquadEntry : MonoBehaviour, UnityEngine.EventSystems.IPointerClickH
 		Number.text = number;
 		Name.text = name;
 		// Type 0 is public; any other value is shown as moderated in highlighted colour.
-		if (squadType == 0)
+		if (squadType == Constants.SQUAD_TYPE_PUBLIC)
 		{
 			// Only the public branch reactivates the label, so a hidden label stays hidden for
 			// moderated squads.

@@ -164,12 +164,12 @@ public partial class SquadInfoController : MonoBehaviour
         // is used in OnJoin.
         switch (squadData.SquadType)
         {
-            case 0:
+            case Constants.SQUAD_TYPE_PUBLIC:
                 ButtonJoin.GetComponent<Image>().color = DefaultButtonEnabledColor;
                 ButtonJoin.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation("Main Menu/button_join_squad");
                 break;
 
-            case 1:
+            case Constants.SQUAD_TYPE_MODERATED:
                 if (SmartFoxConnection.LoggedInUser.HasSquadRequest(squadId))
                 {
                     ButtonJoin.GetComponent<Image>().color = DefaultButtonEnabledColor;
@@ -182,7 +182,7 @@ public partial class SquadInfoController : MonoBehaviour
                 }
                 break;
 
-            case 2:
+            case Constants.SQUAD_TYPE_PRIVATE:
                 ButtonJoin.GetComponent<Image>().color = ButtonDisabledColor;
                 ButtonJoin.GetComponentInChildren<Text>(true).text = LocalizationManager.GetTranslation("Main Menu/squad_is_closed");
                 break;
@@ -234,13 +234,13 @@ public partial class SquadInfoController : MonoBehaviour
             string translationKey = "Squad/";
             switch (squadData.SquadType)
             {
-                case 0:
+                case Constants.SQUAD_TYPE_PUBLIC:
                     translationKey += "type_public";
                     break;
-                case 1:
+                case Constants.SQUAD_TYPE_MODERATED:
                     translationKey += "type_moderated";
                     break;
-                case 2:
+                case Constants.SQUAD_TYPE_PRIVATE:
                     translationKey += "type_private";
                     break;
             }
@@ -492,7 +492,7 @@ public partial class SquadInfoController : MonoBehaviour
 
         switch (this.squadData.SquadType)
         {
-            case 0:
+            case Constants.SQUAD_TYPE_PUBLIC:
                 menuController.DisplayConfirmationDialog(LocalizationManager.GetTranslation("Squad/msg_confirm_join"), () =>
                 {
                     serverConnector.JoinSquad(squadId, result =>
@@ -511,7 +511,7 @@ public partial class SquadInfoController : MonoBehaviour
                 });
                 break;
 
-            case 1:
+            case Constants.SQUAD_TYPE_MODERATED:
                 // A second request is never sent while one is pending. Pressing the button again
                 // in that state does nothing.
                 if (!SmartFoxConnection.LoggedInUser.HasSquadRequest(this.squadId))
@@ -531,7 +531,7 @@ public partial class SquadInfoController : MonoBehaviour
                 }
                 break;
 
-            case 2:
+            case Constants.SQUAD_TYPE_PRIVATE:
                 // you can't do anything. private squads are closed
                 break;
 
