@@ -30,8 +30,7 @@ public class SquadEventRankingItem : MonoBehaviour, IPointerClickHandler
     {
         gameObject.SetActive(true);
 
-        int ranking = squadEntry.GetInt("ranking");
-        Ranking.text = ranking.ToString();
+        Ranking.text = squadEntry.GetInt("ranking").ToString();
         SquadName.text = squadEntry.GetUtfString("name");
         ImageEmblem.sprite = IconRepository.Instance.GetEmblemIcon(squadEntry.GetInt("emblemId"));
         SquadLevel.text = LocalizationManager.GetTranslation("Squad/level") + " " + squadEntry.GetInt("level");
@@ -58,8 +57,7 @@ public class SquadEventRankingItem : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void DisplayTopSquadInfo(ISFSObject squadEntry)
     {
-        int ranking = squadEntry.GetInt("ranking");
-        Ranking.text = ranking.ToString();
+        Ranking.text = squadEntry.GetInt("ranking").ToString();
         SquadName.text = squadEntry.GetUtfString("squadName");
         ImageEmblem.sprite = IconRepository.Instance.GetEmblemIcon(squadEntry.GetInt("squadEmblem"));
         SquadLevel.text = LocalizationManager.GetTranslation("Squad/level") + " " + squadEntry.GetInt("level");
