@@ -902,7 +902,7 @@ public class PlayerHUD : MonoBehaviour
         for (int i = messageManager.messageList.Count - 1; i >= 0; i--)
         {
             var entry = messageManager.messageList[i];
-            GameObject msgObj = Instantiate(messagePrefab, messagesContainer.transform) as GameObject;
+            GameObject msgObj = Instantiate(messagePrefab, messagesContainer.transform);
             msgObj.GetComponent<Text>().text = entry.message;
             addIndex++;
         }

@@ -242,7 +242,7 @@ public class ScoreManager : MonoBehaviour {
 	/// Adds the local score to the saved total, so each call adds it again.
 	/// </summary>
 	public void RecordScore() {
-		int totalScore = PlayerPrefs.GetInt("Score", (int)0);
+		int totalScore = PlayerPrefs.GetInt("Score", 0);
 		totalScore += playerScores[0].Score;
 		PlayerPrefs.SetInt("Score", totalScore);
 	}
