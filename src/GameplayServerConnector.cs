@@ -404,7 +404,7 @@ public class GameplayServerConnector : MonoBehaviour
             // Social media token - for login purposes
             else
             {
-                sfsObject.PutInt("socialMedia", 2);
+                sfsObject.PutInt("socialMedia", (int)MySocialMedia.Google);
                 sfsObject.PutUtfString("email", PlayerPrefs.GetString("Account_Email"));
                 sfsObject.PutUtfString("token", PlayerPrefs.GetString("Account_SocialMediaToken"));
             }
