@@ -39,7 +39,7 @@ public class ScoreManager : MonoBehaviour {
 	public int Kills;
 	public int Deaths;
 	public float BestDistance;
-	private float lastestDistance;
+	private float latestDistance;
 	private string hitType;
 	
 	public List<MessageEntry> scoringMessagesList = new List<MessageEntry>();
