@@ -49,9 +49,9 @@ public class ReloadingMinigame : MonoBehaviour {
     /// Maps animation frames onto the 200-unit bar; e.g. frames 30..40 of 100 give width 20 and
     /// left edge -40.
     /// </summary>
-    public void SetupSafeZoneIndicator(int startZoneStartFrame, int startZoneEndFrame, int minigameEndFrame, float minigameEndNormalizedTime) {
-        this.SafeZoneStartFrame = startZoneStartFrame;
-        this.SafeZoneEndFrame = startZoneEndFrame;
+    public void SetupSafeZoneIndicator(int safeZoneStartFrame, int safeZoneEndFrame, int minigameEndFrame, float minigameEndNormalizedTime) {
+        this.SafeZoneStartFrame = safeZoneStartFrame;
+        this.SafeZoneEndFrame = safeZoneEndFrame;
 
         this.minigameEndAnimationNormalizedTime = minigameEndNormalizedTime;
 
