@@ -201,11 +201,11 @@ public class TutorialController : MonoBehaviour
 		// before the stronger enemy spawns, and closing it moves to UseTracker.
 		yield return new WaitForSeconds(3.5f);
 		DisplayMajorMessage(LocalizationManager.GetTranslation("Tutorial/msg_post_shoot"), () => MoveToNextStage());
-		EnemyAdvanced enemy1 = Pooly.Spawn("BotNewModel", secondEnemySpawnPoint.transform.position, Quaternion.identity).gameObject.GetComponent<EnemyAdvanced>();
-		enemy1.enabled = true;
-		enemy1.spawnPointComponent = secondEnemySpawnPoint.GetComponent<SpawnPoint>();
-		enemy1.InitModelTutorialStrong();
-		currentEnemy = enemy1;
+		EnemyAdvanced enemy2 = Pooly.Spawn("BotNewModel", secondEnemySpawnPoint.transform.position, Quaternion.identity).gameObject.GetComponent<EnemyAdvanced>();
+		enemy2.enabled = true;
+		enemy2.spawnPointComponent = secondEnemySpawnPoint.GetComponent<SpawnPoint>();
+		enemy2.InitModelTutorialStrong();
+		currentEnemy = enemy2;
 		currentEnemyRank = 37;
 	}
 
