@@ -7,7 +7,7 @@ public class MessageDisplay : MonoBehaviour
 {
     private void Update()
     {
-        List<MessageDisplay.MessageEntry> list = new List<MessageDisplay.MessageEntry>();
+        List<MessageDisplay.MessageEntry> expiredEntries = new List<MessageDisplay.MessageEntry>();
         using (List<MessageDisplay.MessageEntry>.Enumerator enumerator = this.currentMessages.GetEnumerator())
         {
             while (enumerator.MoveNext())
@@ -18,11 +18,11 @@ public class MessageDisplay : MonoBehaviour
                 if (messageEntry.ExpireTimestamp <= Time.time)
                 {
                     messageEntry.MessageComponent.DespawnThis();
-                    list.Add(messageEntry);
+                    expiredEntries.Add(messageEntry);
                 }
             }
         }
-        foreach (MessageDisplay.MessageEntry item in list)
+        foreach (MessageDisplay.MessageEntry item in expiredEntries)
         {
             this.currentMessages.Remove(item);
         }
@@ -47,19 +47,19 @@ public class MessageDisplay : MonoBehaviour
             return;
         }
         // Notices spawned after the round ends are skipped by the early return above.
-        GameObject gameObject = Pooly.Spawn("IngameMessage_PlayerKilled", Vector3.zero, Quaternion.identity, Vector3.one, this.MessagesContainer.transform).gameObject;
-        gameObject.GetComponent<IngameMessageEntry>();
-        gameObject.GetComponent<MessagePlayerKilledDisplay>().DisplayKillMessage(killer, target);
+        GameObject messageObject = Pooly.Spawn("IngameMessage_PlayerKilled", Vector3.zero, Quaternion.identity, Vector3.one, this.MessagesContainer.transform).gameObject;
+        messageObject.GetComponent<IngameMessageEntry>();
+        messageObject.GetComponent<MessagePlayerKilledDisplay>().DisplayKillMessage(killer, target);
         // Each kill notice lives for five seconds from the moment it is spawned.
-        this.currentMessages.Add(new MessageDisplay.MessageEntry(gameObject, Time.time + 5f));
+        this.currentMessages.Add(new MessageDisplay.MessageEntry(messageObject, Time.time + 5f));
         this.CheckMessageLimit();
     }
 
     private void AddIconToMessage(IngameMessageEntry messageEntry, Sprite iconSprite)
     {
-        GameObject gameObject = Pooly.Spawn("ComplexMessage_Icon", Vector3.zero, Quaternion.identity, Vector3.one, messageEntry.transform).gameObject;
-        gameObject.GetComponent<Image>().sprite = iconSprite;
-        messageEntry.AddChild(gameObject);
+        GameObject iconObject = Pooly.Spawn("ComplexMessage_Icon", Vector3.zero, Quaternion.identity, Vector3.one, messageEntry.transform).gameObject;
+        iconObject.GetComponent<Image>().sprite = iconSprite;
+        messageEntry.AddChild(iconObject);
     }
 
     private void DisplayPlayerInfo(GameObject infoObject, PlayerInGame playerInfo)
