@@ -155,7 +155,7 @@ public class BotManager : MonoBehaviour
         GameObject spawnPosition = freePositions[spawnPositionIndex];
 
         // Instantiate bot object
-        GameObject botObjectInstance = (GameObject)Instantiate(botObject, spawnPosition.transform.position, Quaternion.identity);
+        GameObject botObjectInstance = Instantiate(botObject, spawnPosition.transform.position, Quaternion.identity);
         EnemyAdvanced enemyScript = botObjectInstance.GetComponent<EnemyAdvanced>();
         enemyScript.InitModelRandom();
         enemyScript.spawnPoint = spawnPosition;
@@ -193,7 +193,7 @@ public class BotManager : MonoBehaviour
         GameObject spawnPosition = freePositions[spawnPositionIndex];
 
         // Instantiate bot object
-        GameObject botObjectInstance = (GameObject)Instantiate(botObject, spawnPosition.transform.position, Quaternion.identity);
+        GameObject botObjectInstance = Instantiate(botObject, spawnPosition.transform.position, Quaternion.identity);
         EnemyAdvanced enemyScript = botObjectInstance.GetComponent<EnemyAdvanced>();
         enemyScript.InitModelRandom();
         enemyScript.spawnPoint = spawnPosition;

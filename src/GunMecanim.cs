@@ -100,7 +100,7 @@ public class GunMecanim : Gun {
 
 		//Clip
 
-		ClipSize = (int)SmartFoxConnection.LoggedInUser.GetClipSize();
+		ClipSize = SmartFoxConnection.LoggedInUser.GetClipSize();
 		// One round sits in the chamber as AmmoIn, so the clip holds one fewer, as
 		// ResetToIdleState also sets.
 		Clip = ClipSize -1;
@@ -178,7 +178,7 @@ public class GunMecanim : Gun {
 							
 							// boltout limits ejection to one casing per bolt cycle.
 							if(Shell && ShellSpawn && !boltout){
-								GameObject casing = Instantiate(Shell, ShellSpawn.position, ShellSpawn.rotation) as GameObject;
+								GameObject casing = Instantiate(Shell, ShellSpawn.position, ShellSpawn.rotation);
 								
 								Rigidbody rigidcasing = casing.GetComponent<Rigidbody>();
 								rigidcasing.AddForce(ShellSpawn.transform.right * 2.0f);

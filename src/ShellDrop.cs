@@ -36,7 +36,7 @@ public class ShellDrop : MonoBehaviour {
 		}
 		
 		if(ParticleHit){
-			GameObject hit = Instantiate(ParticleHit, transform.position, transform.rotation) as GameObject;
+			GameObject hit = Instantiate(ParticleHit, transform.position, transform.rotation);
 			Destroy(hit, 3.0f);
 		}
 	}
