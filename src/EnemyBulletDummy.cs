@@ -96,10 +96,10 @@ public class EnemyBulletDummy : MonoBehaviour
                     if (damageManager)
                     {
 
-                        bool wasAlive = damageManager.hp <= 0;
+                        bool wasDead = damageManager.hp <= 0;
                         damageManager.ApplyDamage(DamageAmount, rigidBody.velocity, null, Vector3.Distance(positionTmp, hit.point), hitBody != null ? hitBody.Suffix : 0);
 
-                        if (damageManager.hp <= 0 && !wasAlive && shooter != null)
+                        if (damageManager.hp <= 0 && !wasDead && shooter != null)
                         {
                             damageManager.lastToShootThis = scoreManager.GetPlayerData(shooter.playerIndex);
                         }
