@@ -320,11 +320,11 @@ public class EnemyAdvanced : MonoBehaviour
 
         if (Projectile)
         {
-            GameObject ss = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
-            ss.GetComponent<EnemyBullet>().shooter = this;
-            ss.GetComponent<EnemyBullet>().RaycastLength = 15;
-            ss.transform.forward = forwardVector;
-            Rigidbody rb = ss.GetComponent<Rigidbody>();
+            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
+            bullet.GetComponent<EnemyBullet>().shooter = this;
+            bullet.GetComponent<EnemyBullet>().RaycastLength = 15;
+            bullet.transform.forward = forwardVector;
+            Rigidbody rb = bullet.GetComponent<Rigidbody>();
             if (rb)
             {
                 Debug.Log("Dummy force velocity: " + (forwardVector * 3f));
@@ -916,11 +916,11 @@ public class EnemyAdvanced : MonoBehaviour
         }
         if (Projectile)
         {
-            GameObject ss = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
-            ss.GetComponent<EnemyBullet>().shooter = this;
-            ss.GetComponent<EnemyBullet>().RaycastLength = 15;
-            ss.transform.forward = forwardVector;
-            Rigidbody rb = ss.GetComponent<Rigidbody>();
+            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
+            bullet.GetComponent<EnemyBullet>().shooter = this;
+            bullet.GetComponent<EnemyBullet>().RaycastLength = 15;
+            bullet.transform.forward = forwardVector;
+            Rigidbody rb = bullet.GetComponent<Rigidbody>();
             if (rb)
             {
                 // The unnormalised vector is scaled, so the impulse grows with distance to the aim
