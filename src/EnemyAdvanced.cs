@@ -311,16 +311,16 @@ public class EnemyAdvanced : MonoBehaviour
     public void TutorialShootPlayer()
     {
         Vector3 forwardVector = OnlineGameManager.Instance.PlayerTarget.transform.position - MuzzlePoint.transform.position;
-        Vector3 shootTarget = transform.position + Vector3.up;
+        Vector3 shootPosition = transform.position + Vector3.up;
 
         if (MuzzlePoint)
         {
-            shootTarget = MuzzlePoint.transform.position;
+            shootPosition = MuzzlePoint.transform.position;
         }
 
         if (Projectile)
         {
-            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
+            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootPosition, transform.rotation).gameObject;
             bullet.GetComponent<EnemyBullet>().shooter = this;
             bullet.GetComponent<EnemyBullet>().RaycastLength = 15;
             bullet.transform.forward = forwardVector;
@@ -908,15 +908,15 @@ public class EnemyAdvanced : MonoBehaviour
         }
         inaccuracyTarget.y -= 0.025f;
         Vector3 forwardVector = inaccuracyTarget - spawnPoint_EnemyBullet.transform.position;
-        Vector3 shootTarget = transform.position + Vector3.up;
+        Vector3 shootPosition = transform.position + Vector3.up;
 
         if (spawnPoint_EnemyBullet)
         {
-            shootTarget = spawnPoint_EnemyBullet.transform.position;
+            shootPosition = spawnPoint_EnemyBullet.transform.position;
         }
         if (Projectile)
         {
-            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
+            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootPosition, transform.rotation).gameObject;
             bullet.GetComponent<EnemyBullet>().shooter = this;
             bullet.GetComponent<EnemyBullet>().RaycastLength = 15;
             bullet.transform.forward = forwardVector;
