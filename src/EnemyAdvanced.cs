@@ -268,8 +268,7 @@ public class EnemyAdvanced : MonoBehaviour
         GetComponent<DamageManager>().enabled = true;
 
         Target = null;
-        AbilitiesManager inst = AbilitiesManager.Instance;
-        SetIsTracked(inst.IsTrackerActive());
+        SetIsTracked(AbilitiesManager.Instance.IsTrackerActive());
     }
 
     private void SetupAnimatorForCurrentPose()
@@ -426,9 +425,7 @@ public class EnemyAdvanced : MonoBehaviour
         // The gun prefab is looked up as PrefabName plus "_Enemy" under the enemy gun folder; a
         // missing prefab makes Instantiate fail here. OnDespawned destroys this gun, so each spawn
         // must call InitModel again.
-        GameObject gun = Instantiate(Resources.Load<GameObject>("Prefabs/Guns/EnemyCharacters/" + SmartFoxConnection.ServerData.Weapons[playerData.Weapon].PrefabName + "_Enemy"), GunContainer.transform);
-
-        CurrentGun = gun;
+        CurrentGun = Instantiate(Resources.Load<GameObject>("Prefabs/Guns/EnemyCharacters/" + SmartFoxConnection.ServerData.Weapons[playerData.Weapon].PrefabName + "_Enemy"), GunContainer.transform);
         weaponSound = SmartFoxConnection.ServerData.Weapons[playerData.Weapon].SoundFire;
     }
 
@@ -610,8 +607,7 @@ public class EnemyAdvanced : MonoBehaviour
                 {
                     spottedTimer = -1;
                     Vector3 pos = spottedParticlePosition.transform.position;
-                    GameObject go = Ez.Pooly.Pooly.Spawn("SpottedParticle", pos, Quaternion.identity).gameObject;
-                    curSpottedFxObject = go;
+                    curSpottedFxObject = Ez.Pooly.Pooly.Spawn("SpottedParticle", pos, Quaternion.identity).gameObject;
                 }
             }
         }
