@@ -268,8 +268,7 @@ public class EnemyAdvanced : MonoBehaviour
         GetComponent<DamageManager>().enabled = true;
 
         Target = null;
-        AbilitiesManager inst = AbilitiesManager.Instance;
-        SetIsTracked(inst.IsTrackerActive());
+        SetIsTracked(AbilitiesManager.Instance.IsTrackerActive());
     }
 
     private void SetupAnimatorForCurrentPose()
@@ -311,20 +310,20 @@ public class EnemyAdvanced : MonoBehaviour
     public void TutorialShootPlayer()
     {
         Vector3 forwardVector = OnlineGameManager.Instance.PlayerTarget.transform.position - MuzzlePoint.transform.position;
-        Vector3 shootTarget = transform.position + Vector3.up;
+        Vector3 shootPosition = transform.position + Vector3.up;
 
         if (MuzzlePoint)
         {
-            shootTarget = MuzzlePoint.transform.position;
+            shootPosition = MuzzlePoint.transform.position;
         }
 
         if (Projectile)
         {
-            GameObject ss = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
-            ss.GetComponent<EnemyBullet>().shooter = this;
-            ss.GetComponent<EnemyBullet>().RaycastLength = 15;
-            ss.transform.forward = forwardVector;
-            Rigidbody rb = ss.GetComponent<Rigidbody>();
+            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootPosition, transform.rotation).gameObject;
+            bullet.GetComponent<EnemyBullet>().shooter = this;
+            bullet.GetComponent<EnemyBullet>().RaycastLength = 15;
+            bullet.transform.forward = forwardVector;
+            Rigidbody rb = bullet.GetComponent<Rigidbody>();
             if (rb)
             {
                 Debug.Log("Dummy force velocity: " + (forwardVector * 3f));
@@ -426,9 +425,7 @@ public class EnemyAdvanced : MonoBehaviour
         // The gun prefab is looked up as PrefabName plus "_Enemy" under the enemy gun folder; a
         // missing prefab makes Instantiate fail here. OnDespawned destroys this gun, so each spawn
         // must call InitModel again.
-        GameObject gun = Instantiate(Resources.Load<GameObject>("Prefabs/Guns/EnemyCharacters/" + SmartFoxConnection.ServerData.Weapons[playerData.Weapon].PrefabName + "_Enemy"), GunContainer.transform);
-
-        CurrentGun = gun;
+        CurrentGun = Instantiate(Resources.Load<GameObject>("Prefabs/Guns/EnemyCharacters/" + SmartFoxConnection.ServerData.Weapons[playerData.Weapon].PrefabName + "_Enemy"), GunContainer.transform);
         weaponSound = SmartFoxConnection.ServerData.Weapons[playerData.Weapon].SoundFire;
     }
 
@@ -610,8 +607,7 @@ public class EnemyAdvanced : MonoBehaviour
                 {
                     spottedTimer = -1;
                     Vector3 pos = spottedParticlePosition.transform.position;
-                    GameObject go = Ez.Pooly.Pooly.Spawn("SpottedParticle", pos, Quaternion.identity).gameObject;
-                    curSpottedFxObject = go;
+                    curSpottedFxObject = Ez.Pooly.Pooly.Spawn("SpottedParticle", pos, Quaternion.identity).gameObject;
                 }
             }
         }
@@ -908,19 +904,19 @@ public class EnemyAdvanced : MonoBehaviour
         }
         inaccuracyTarget.y -= 0.025f;
         Vector3 forwardVector = inaccuracyTarget - spawnPoint_EnemyBullet.transform.position;
-        Vector3 shootTarget = transform.position + Vector3.up;
+        Vector3 shootPosition = transform.position + Vector3.up;
 
         if (spawnPoint_EnemyBullet)
         {
-            shootTarget = spawnPoint_EnemyBullet.transform.position;
+            shootPosition = spawnPoint_EnemyBullet.transform.position;
         }
         if (Projectile)
         {
-            GameObject ss = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootTarget, transform.rotation).gameObject;
-            ss.GetComponent<EnemyBullet>().shooter = this;
-            ss.GetComponent<EnemyBullet>().RaycastLength = 15;
-            ss.transform.forward = forwardVector;
-            Rigidbody rb = ss.GetComponent<Rigidbody>();
+            GameObject bullet = Ez.Pooly.Pooly.Spawn("Enemy_Bullet", shootPosition, transform.rotation).gameObject;
+            bullet.GetComponent<EnemyBullet>().shooter = this;
+            bullet.GetComponent<EnemyBullet>().RaycastLength = 15;
+            bullet.transform.forward = forwardVector;
+            Rigidbody rb = bullet.GetComponent<Rigidbody>();
             if (rb)
             {
                 // The unnormalised vector is scaled, so the impulse grows with distance to the aim
